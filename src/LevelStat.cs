@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.IO;
 using SimpleJSON;
 
 /// <summary>
@@ -95,6 +96,10 @@ public class LevelStat : MonoSingleton<LevelStat>
     /// <param name="filepath">Путь к файлу.</param>        
     public static void WriteData(Dictionary<int, List<LevelProgress>> data, string filepath)
     {
+        JSONArray json = new JSONArray();
+        foreach (var pair in data)
+            json[json.Count] = LevelData.SerializeToJson(new LevelData { level = pair.Key, progress = pair.Value.ToArray() });
+        File.WriteAllText(filepath, json.ToString());
     }
 
     /// <summary>
@@ -107,7 +112,15 @@ public class LevelStat : MonoSingleton<LevelStat>
         // Returns an empty dictionary rather than null, so LoadCurrent always leaves currData
         // usable.
         Dictionary<int, List<LevelProgress>> result = new Dictionary<int, List<LevelProgress>>();
+        if (!File.Exists(filepath))
+            return result;
 
+        JSONNode json = JSONNode.Parse(File.ReadAllText(filepath));
+        for (int i = 0; i < json.Count; i++)
+        {
+            LevelData ld = LevelData.DeserializeFromJson(json[i]);
+            result[ld.level] = new List<LevelProgress>(ld.progress);
+        }
         return result;
     }
 
