@@ -1,4 +1,3 @@
-using Match3Engine.Progress;
 using UnityEngine;
 
 namespace Match3Engine

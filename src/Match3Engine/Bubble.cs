@@ -1,7 +1,6 @@
 using System.Collections;
 using DG.Tweening;
 using Match3Engine.UI.EventQueueController;
-using Smooth.Collections;
 using UnityEngine;
 
 namespace Match3Engine

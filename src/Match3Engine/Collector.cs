@@ -1,4 +1,3 @@
-using Match3Engine.Progress;
 
 namespace Match3Engine
 {

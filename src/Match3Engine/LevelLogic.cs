@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AssetsLoader;
 using Assets.Scripts.Core;
 using Match3Engine;
 using Match3Engine.NewFUE;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Utils;
 using Match3Level;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Match3Level;
 using System.Collections.Generic;
-using Utils;
 
 namespace Match3Engine
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Match3Level;
-using Utils;
 using System.Linq;
 
 namespace Match3Engine

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using Match3Engine.NewFUE;
 using UnityEngine;
-using Utils;
 
 namespace Match3Engine
 {

@@ -258,6 +258,13 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>Plays the clip once the ones playing now have ended.</summary>
+        public void PlayQueued(string name)
+        {
+            float start = _playing.Values.Where(end => end > Time.time).DefaultIfEmpty(Time.time).Max();
+            _playing[name] = start + State(name).length;
+        }
+
         public void Stop() { _playing.Clear(); }
         public void Stop(string name) { _playing.Remove(name); }
         public bool IsPlaying(string name) { return _playing.TryGetValue(name, out float end) && Time.time < end; }

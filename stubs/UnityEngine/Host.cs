@@ -42,9 +42,6 @@ namespace UnityEngine
         /// <summary>The folder Resources.Load reads.</summary>
         public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        /// <summary>Field types that blank wiring leaves null: objects the game itself hands on at run time.</summary>
-        public static readonly List<Type> NotWired = new List<Type>();
-
         internal static IEnumerable<GameObject> SceneObjects() { return _objects.Where(o => !o.destroyed).ToArray(); }
 
         /// <summary>Drops every object, coroutine and invoke without messages, and sets time back to 0.</summary>
@@ -342,6 +339,19 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// What an editor sets on a scene or view object: engine parts, assets and serializable data always; a
+        /// game component only where the field is marked [SerializeField] (public ones are links made at run time)
+        /// or the view file names it.
+        /// </summary>
+        private static bool EditorSet(FieldInfo f)
+        {
+            var ft = f.FieldType.IsArray ? f.FieldType.GetElementType()
+                : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+            if (!typeof(Component).IsAssignableFrom(ft) || ft.Assembly == typeof(Host).Assembly) return true;
+            return f.IsDefined(typeof(SerializeField), true);
+        }
+
+        /// <summary>
         /// Fills each null serialized field of a scene or view object as the editor would have left it: a blank
         /// child carrying the component, a blank asset, an empty array or list (or one of the length a view
         /// file gives), a new serializable class.
@@ -354,9 +364,9 @@ namespace UnityEngine
                 var ft = f.FieldType;
                 var val = f.GetValue(target);
                 if (val is Object uo ? (bool)uo : val != null) continue;
-                if (NotWired.Any(t => t.IsAssignableFrom(ft))) continue;
                 int len = 0;
-                lengths?.TryGetValue(target.GetType().Name + "." + f.Name, out len);
+                bool named = lengths != null && lengths.TryGetValue(target.GetType().Name + "." + f.Name, out len);
+                if (!named && !EditorSet(f)) continue;
                 if (ft.IsArray)
                 {
                     var arr = Array.CreateInstance(ft.GetElementType(), len);
@@ -388,7 +398,7 @@ namespace UnityEngine
             }
             if (typeof(Component).IsAssignableFrom(ft))
             {
-                if (owner == null || ft.IsAbstract || NotWired.Any(t => t.IsAssignableFrom(ft))) return null;
+                if (owner == null || ft.IsAbstract) return null;
                 if (ft == typeof(Transform) || ft == typeof(RectTransform))
                     return ((GameObject)Blank(typeof(GameObject), owner, name, depth)).transform;
                 var go = new GameObject(name, owner.inScene);

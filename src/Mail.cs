@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+
+/// <summary>A mail the garden sends: its picture, texts and rewards.</summary>
+public class Mail
+{
+    public string UISpriteName;
+    public string TitleTextKey;
+    public string MailTextKey;
+    public string ButtonTextKey;
+    public List<BaseReward> Rewards = new List<BaseReward>();
+}
+
+public class CoinsMailReward : BaseReward
+{
+    public int Coins;
+}
+
+public class BoosterMailReward : BaseReward
+{
+    public BoosterType Type;
+}

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+
+namespace Match3Engine
+{
+    /// <summary>
+    /// The match-3 HUD: the level label, moves or time, the goals, the energy bar, the collect panel of the
+    /// finish, and the popups shown over the board.
+    /// </summary>
+    public class HUDController : MonoSingleton<HUDController>
+    {
+        public TMP_Text coinsCountTextElement;
+        public TMP_Text starsCounterTextElement;
+        [SerializeField] private EnergyBar energyBar;
+        [SerializeField] private ProgressPanel progressPanel;
+
+        [NonSerialized] public bool secondary;
+        [NonSerialized] public bool hiddenEnergyBar;
+
+        public string LevelLabel { get; private set; }
+        public int MovesCount { get; private set; }
+        public float TimeLeft { get; private set; }
+        public bool TimeLimitMode { get; private set; }
+        public bool Visible { get; private set; }
+        public bool ShufflePopupShown { get; private set; }
+        public bool PauseButtonEnabled { get; private set; }
+        public bool FinishButtonShown { get; private set; }
+        public bool ProgressLocked { get; private set; }
+        public Dictionary<string, KeyValuePair<int, int>> Tasks { get; private set; }
+        public readonly Dictionary<int, int> CollectPanel = new Dictionary<int, int>();
+
+        public ProgressPanel ProgressPanel { get { return progressPanel; } }
+
+        public EnergyBar GetEnergyBar() { return energyBar; }
+
+        public void ResetToInitialState()
+        {
+            LevelLabel = "";
+            ShufflePopupShown = false;
+            hiddenEnergyBar = false;
+            CollectPanel.Clear();
+        }
+
+        public void SetNoLevelNum() { LevelLabel = ""; }
+        public void SetLevelNum(int num) { LevelLabel = "Level " + num; }
+        public void SetSeqLevelNum(int seqNum, int seqLength) { LevelLabel = seqNum + "/" + seqLength; }
+        public void SetInfLevelNum() { LevelLabel = "Endless"; }
+        public void SetMovesCount(int count) { MovesCount = count; }
+        public void SetTimeLeft(float time) { TimeLeft = time; }
+        public void SetTimeLimitMode(bool timed) { TimeLimitMode = timed; }
+        public void HideAlice(bool hide) { }
+        public void HideInventory() { }
+        public void ShowHUD() { Visible = true; }
+        public void ShowShufflePopup() { ShufflePopupShown = true; }
+        public void HideShufflePopup() { ShufflePopupShown = false; }
+        public void HideEnergyBar() { hiddenEnergyBar = true; }
+        public void EnablePauseButton() { PauseButtonEnabled = true; }
+        public void RefreshFinishButtonStatus(bool show) { FinishButtonShown = show; }
+        public void LockUpdateProgress(bool locked) { ProgressLocked = locked; }
+        public void ShowTaskPanel(int levelNum, Dictionary<string, KeyValuePair<int, int>> tasks) { Tasks = tasks; }
+
+        public void RefreshBoosterButtons() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        public void SetScore(int energy, float fill) { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        public void ShowExplosionChainPopup(Vector3 pos, int length) { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+
+        public Vector3? GetCollectPanelSlotPos(UIMainScreen.SlotType slot) { return GetCollectPanelSlotPos((int)slot); }
+        public Vector3? GetCollectPanelSlotPos(int slotId) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+        public void SetCollectPanelSlotData(int slotId, int value) { CollectPanel[slotId] = value; }
+        public void SetCollectPanelSlotData(int slotId, int value, int need) { CollectPanel[slotId] = value; }
+        public void AddSlotToCollectPanel(int slotId) { CollectPanel[slotId] = 0; }
+        public void ResetProgress() { CollectPanel.Clear(); }
+    }
+
+    /// <summary>The energy meter: full, it brings a rainbow onto the board.</summary>
+    public class EnergyBar : MonoBehaviour
+    {
+        public ParticleSystem bubblesPS;
+
+        public bool IsX3ScoreActive { get; set; }
+
+        public void PlayFilledAnim() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        public void StopFilledAnim() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        public void HideRainbow() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        public Vector3 GetChipBornPos() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        public void PlayRefreshAnim() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        public void SetX3Score(bool active) { IsX3ScoreActive = active; }
+    }
+
+    /// <summary>The panel the finish counts the leftover moves and coins on.</summary>
+    public class ProgressPanel : MonoBehaviour
+    {
+        public ParticleSystem particle;
+        public RectTransform movesCountRoot;
+
+        public ProgressSlot GetSlot(int slotId) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+        public void SetMovesCount(int count) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+    }
+
+    public class ProgressSlot : MonoBehaviour
+    {
+        public RectTransform endPointForAnim;
+    }
+
+    public class UIMainScreen
+    {
+        public enum SlotType
+        {
+            Coins,
+            Stars
+        }
+    }
+}

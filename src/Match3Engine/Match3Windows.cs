@@ -1,0 +1,148 @@
+using System;
+using UnityEngine;
+
+namespace Match3Engine
+{
+    public enum FlyingElementAnimType
+    {
+        M3Arc,
+        M3ArcWithScale,
+        chain_plus_tourpoint,
+        chain_plus_tourpoint_x3
+    }
+
+    /// <summary>How a flight of reward items from one point of the HUD to another plays.</summary>
+    public class UIFlyingAnimParams
+    {
+        public Vector3 startPoint, endPoint;
+        public Rect startWorldRect, endWorldRect;
+        public Action callback;
+        public Action<int> endFlyingItem;
+        public FlyingElementAnimType flyingAnimType;
+        public int totalRewardCount;
+        public float delayStep;
+    }
+
+    /// <summary>The match-3 window over the board: the win text and the flights of coins and points.</summary>
+    public class UIMatch3Window : UIBaseWindow
+    {
+        [SerializeField] public FlyingAnimController AnimController;
+
+        public void ShowWinText(float duration, Action<bool> isShowing) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+        public void PlayTournamentPointsAnim(int points, Vector3 startPos, FlyingElementAnimType type) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+        public void ProcessX3TPoints(int points, float delay) { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+    }
+
+    /// <summary>Flies reward items along the HUD.</summary>
+    public class FlyingAnimController : MonoBehaviour
+    {
+        public void PlayCoinsAnimation(UIFlyingAnimParams animParams) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+    }
+
+    /// <summary>The root of the popups shown over the board.</summary>
+    public class Match3PopupsRootWindow : UIBaseWindow
+    {
+    }
+
+    /// <summary>The tasks of a level of a sequence, shown before it starts.</summary>
+    public class UIMatch3TaskAdvancedWindow : UIBaseWindow
+    {
+        public void OpenWindowSequence() { throw new NotImplementedException("Daily challenges and endless play"); }
+    }
+
+    /// <summary>The animation a tutorial plays over the board.</summary>
+    public class UIMatch3FUEAnimationWindow : UIBaseWindow
+    {
+    }
+
+    /// <summary>Told when a lizard escapes: the player may push the lizards back and go on.</summary>
+    public class UILizardRunAwayWindow : UIBaseWindow
+    {
+        public void SetData(CollectItem[] collecting) { throw new NotImplementedException("Level modes"); }
+    }
+
+    /// <summary>A darkening of the screen with a hole, shown over the board by the swap booster.</summary>
+    public class UIImageMaskController : MonoBehaviour
+    {
+        public bool flipXY, mirrorX, mirrorY;
+        public Vector2 position;
+        public Vector2 scale;
+        public float opacity;
+
+        public void ApplyParams() { }
+    }
+
+    /// <summary>Goods bought during a level.</summary>
+    public abstract class Goods
+    {
+    }
+
+    public class ExtraBundle : Goods
+    {
+        public int BombsCount, DynamiteCount, WarheadsCount, LightningCount, HammerCount, SwapCount, MegaBombCount, DepthBombCount, MovesCount;
+        public float TimeAdd;
+    }
+
+    public class ExtraTime : Goods
+    {
+        public float Count;
+    }
+
+    public class ExtraMoves : Goods
+    {
+        public int Count;
+    }
+
+    public class ReturnLizards : Goods
+    {
+        public int Count;
+    }
+
+    public static class Extensions
+    {
+        /// <summary>The vector turned by the angle in degrees about z.</summary>
+        public static Vector3 Rotate2DVec(this Vector3 v, float degrees)
+        {
+            float r = degrees * Mathf.Deg2Rad, cos = Mathf.Cos(r), sin = Mathf.Sin(r);
+            return new Vector3(v.x * cos - v.y * sin, v.x * sin + v.y * cos, v.z);
+        }
+
+        /// <summary>The rect the transform covers in world units.</summary>
+        public static Rect GetWorldRect(this RectTransform rt, Vector3 canvasScale)
+        {
+            var size = new Vector2(rt.sizeDelta.x * canvasScale.x, rt.sizeDelta.y * canvasScale.y);
+            var pos = rt.position;
+            return new Rect(pos.x - size.x / 2, pos.y - size.y / 2, size.x, size.y);
+        }
+    }
+
+    public static class Constants
+    {
+        public static readonly Color TRANSPARENT_COLOR = new Color(1, 1, 1, 0);
+
+        /// <summary>The sounds of bomb blasts by radius.</summary>
+        public static readonly string[] BombCrushSounds = { "BombCrush0", "BombCrush1", "BombCrush2", "BombCrush3", "BombCrush4" };
+
+        /// <summary>Coins a special pays when it goes off after the level is won, by chip id.</summary>
+        public static readonly System.Collections.Generic.Dictionary<int, int> CoinsForBomb = new System.Collections.Generic.Dictionary<int, int>();
+
+        /// <summary>The localization keys of the goals, by chip id.</summary>
+        public static readonly string[] COLLECT_CHIP_LOC =
+        {
+            "CollectRed", "CollectOrange", "CollectYellow", "CollectGreen", "CollectBlue", "CollectViolet", "CollectNut",
+            "CollectGooseBerry", "CollectJam", "CollectChip9", "CollectChip10", "CollectGnome", "CollectCoins"
+        };
+    }
+
+    public static class InvokeHelper
+    {
+        public static void Invoke(Action action, float delay) { throw new NotImplementedException("The start, and a level's board is built"); }
+        public static void Invoke<T>(Action<T> action, T arg, float delay) { throw new NotImplementedException("The start, and a level's board is built"); }
+    }
+
+    public static class AppUtils
+    {
+        public static void LogToUnityServerWithLevel(string message) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+        public static void EnableScreenSleep(bool enable) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+    }
+}

@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using Match3Engine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SequenceRulesTests : GameTest
+    {
+        [Fact]
+        public void ChallengeSequenceStartsAtItsFirstStoredLevelAndEndsAtItsLength()
+        {
+            var llc = LevelLoadController.Instance;
+            llc.SetLevelSequence(LevelSequenceMod.DailyChallangeMode, new[] { 7, 8, 9, 10 }, 10, "bg");
+            Assert.Equal(7, llc.GetSeqFirstLevelNum());
+            Assert.Equal(7, llc.CurrSequenceNum);
+            Assert.Equal("bg", llc.match3BG);
+            Assert.True(llc.IsSequenceModeSequence());
+            Assert.False(llc.IsSequenceComplete());
+
+            llc.CurrSequenceNum = 10;
+            Assert.True(llc.IsSequenceComplete());
+        }
+
+        [Fact]
+        public void EndlessPlayHasNoStoredSequenceAndEveryLevelEndsIt()
+        {
+            var llc = LevelLoadController.Instance;
+            llc.SetLevelSequence(LevelSequenceMod.InfinityMode, new[] { 3 }, 5);
+            Assert.Equal(0, llc.CurrSequenceLength);
+            Assert.True(llc.IsSequenceComplete());
+        }
+
+        [Fact]
+        public void NormalPlayIsNoSequence()
+        {
+            var llc = LevelLoadController.Instance;
+            llc.SetLevelSequence(LevelSequenceMod.None, new[] { 3 }, 1);
+            Assert.False(llc.IsSequenceModeSequence());
+            Assert.False(llc.IsSequenceComplete());
+            Assert.False(llc.LoadLevelFromSequence(1));
+        }
+
+        [Fact]
+        public void TutorialLevelCallsBackOnce()
+        {
+            var llc = LevelLoadController.Instance;
+            var results = new List<bool>();
+            llc.LoadFUELevel(4, results.Add);
+            Assert.Equal(LevelSequenceMod.FUEMode, llc.SequenceMode);
+            Assert.Equal(4, llc.LoadedLevelNum);
+
+            llc.OnFUELevelCompeted(true);
+            llc.OnFUELevelCompeted(true);
+            Assert.Equal(new[] { true }, results);
+        }
+    }
+
+    public class SessionGatesTests : GameTest
+    {
+        [Fact]
+        public void LocksHoldTheBoardUntilReleased()
+        {
+            var session = SessionAssistant.Instance;
+            Assert.True(session.CanIWait());
+
+            session.Animate(1);
+            session.Matching(2);
+            Assert.False(session.CanIWait());
+            session.Animate(-1);
+            Assert.False(session.CanIWait());
+            session.Matching(-2);
+            Assert.True(session.CanIWait());
+
+            session.processing = 1;
+            Assert.True(session.CanIWait());
+            Assert.False(session.CanIFinish());
+        }
+
+        [Fact]
+        public void SelectedSlotsAreKeptPerType()
+        {
+            var session = SessionAssistant.Instance;
+            var cats = session.GetSelectedSlots(typeof(Cat));
+            cats.Add(null);
+            Assert.Same(cats, session.GetSelectedSlots(typeof(Cat)));
+            Assert.Empty(session.GetSelectedSlots(typeof(Fruitbox)));
+        }
+    }
+
+    public class ExplosionPointsTests
+    {
+        [Fact]
+        public void MixScoresAreScaledAndTruncated()
+        {
+            Assert.Equal(90, BoostManager.GetExplosionPoints(BoostManager.ExplosionMixType.R2x1_cross, 0, 1.5f));
+        }
+
+        [Theory]
+        [InlineData(0, 10)]
+        [InlineData(2, 40)]
+        [InlineData(4, 60)]
+        [InlineData(5, 0)]
+        public void PlainBombScoresByRadius(int radius, int points)
+        {
+            Assert.Equal(points, BoostManager.GetExplosionPoints(BoostManager.ExplosionMixType.None, radius));
+        }
+    }
+}
