@@ -2,24 +2,24 @@ using Match3Engine.NewFUE;
 using UnityEngine;
 
 /// <summary>
-/// Loads assets that the game downloads in bundles. Bundles can't be had here, so each asset is read from
-/// Resources under its path.
+/// Loads assets that the game downloads in bundles. Bundles are downloads that can't be had here, so each
+/// asset is read from Resources: a settings file under its path, a bundle's asset under bundle/name.
 /// </summary>
 public class AssetBundlesLoader : MonoSingleton<AssetBundlesLoader>
 {
     public TextAsset GetSettingsXMLAsset(string bundle, string variant, string path)
     {
-        throw new System.NotImplementedException("Level data");
+        return Resources.Load<TextAsset>(path);
     }
 
     public T GetBundleAssetByName<T>(string bundle, string asset, bool cache) where T : Object
     {
-        throw new System.NotImplementedException("Level data");
+        return Resources.Load<T>(bundle + "/" + asset);
     }
 
     public T GetResourceAsset<T>(string bundle, string folder, string name, string ext, bool cache) where T : Object
     {
-        throw new System.NotImplementedException("Level data");
+        return Resources.Load<T>(bundle + "/" + folder + "/" + name);
     }
 
     public FUESettings GetFUESettings(string bundle, string assetName)

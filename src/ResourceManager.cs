@@ -1,21 +1,39 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 /// <summary>Loads the game's resources and its settings files from Resources.</summary>
 public static class ResourceManager
 {
-    public static T GetResource<T>(string path) where T : Object
+    private static readonly Dictionary<Type, object> _settings = new Dictionary<Type, object>();
+
+    public static T GetResource<T>(string path) where T : UnityEngine.Object
     {
         return Resources.Load<T>(path);
     }
 
-    public static T GetResource<T>(string folder, string name) where T : Object
+    public static T GetResource<T>(string folder, string name) where T : UnityEngine.Object
     {
         return Resources.Load<T>(folder + "/" + name);
     }
 
-    public static GeneralSettings GetGeneralSettings() { throw new System.NotImplementedException("Level data"); }
-    public static GameSettings GetGameSettings() { throw new System.NotImplementedException("Level data"); }
-    public static TournamentSettings GetTournamentSettings() { throw new System.NotImplementedException("Level data"); }
+    public static GeneralSettings GetGeneralSettings() { return GetSettings<GeneralSettings>(); }
+    public static GameSettings GetGameSettings() { return GetSettings<GameSettings>(); }
+    public static TournamentSettings GetTournamentSettings() { return GetSettings<TournamentSettings>(); }
+
+    /// <summary>The settings file Settings/&lt;type name&gt;, read once.</summary>
+    private static T GetSettings<T>() where T : new()
+    {
+        object settings;
+        if (!_settings.TryGetValue(typeof(T), out settings))
+        {
+            var asset = Resources.Load<TextAsset>("Settings/" + typeof(T).Name);
+            settings = asset ? new LevelLoaderXML(new MemoryStream(asset.bytes)).Load<T>() : new T();
+            _settings[typeof(T)] = settings;
+        }
+        return (T)settings;
+    }
 }
 
 public class GeneralSettings

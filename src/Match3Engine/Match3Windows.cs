@@ -127,10 +127,13 @@ namespace Match3Engine
         public static readonly System.Collections.Generic.Dictionary<int, int> CoinsForBomb = new System.Collections.Generic.Dictionary<int, int>();
 
         /// <summary>The localization keys of the goals, by chip id.</summary>
-        public static readonly string[] COLLECT_CHIP_LOC =
+        public static readonly System.Collections.Generic.Dictionary<int, string> COLLECT_CHIP_LOC = new System.Collections.Generic.Dictionary<int, string>
         {
-            "CollectRed", "CollectOrange", "CollectYellow", "CollectGreen", "CollectBlue", "CollectViolet", "CollectNut",
-            "CollectGooseBerry", "CollectJam", "CollectChip9", "CollectChip10", "CollectGnome", "CollectCoins"
+            { 0, "CollectRed" }, { 1, "CollectOrange" }, { 2, "CollectYellow" }, { 3, "CollectGreen" }, { 4, "CollectBlue" },
+            { 5, "CollectViolet" }, { 6, "CollectNut" }, { 12, "CollectCoins" }, { 13, "CollectLadybug" }, { 16, "ClearHoney" },
+            { 17, "CollectColorBlock" }, { 30, "CollectClover" }, { 31, "CollectEnergotank" },
+            { 40, "CollectRedStar" }, { 41, "CollectOrangeStar" }, { 42, "CollectYellowStar" }, { 43, "CollectGreenStar" },
+            { 44, "CollectBlueStar" }, { 45, "CollectVioletStar" }, { 47, "CollectStar" }
         };
     }
 

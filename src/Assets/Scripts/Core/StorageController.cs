@@ -14,6 +14,7 @@ namespace Assets.Scripts.Core
     public class PlayerProgress
     {
         public bool InfM3LevelCompleted;
+        public string userName = "Player";
     }
 
     /// <summary>The player's achievements: levels won and boosters used.</summary>
