@@ -24,6 +24,6 @@ public class AssetBundlesLoader : MonoSingleton<AssetBundlesLoader>
 
     public FUESettings GetFUESettings(string bundle, string assetName)
     {
-        throw new System.NotImplementedException("Tutorials (FUE) on the levels that have one");
+        return Resources.Load<FUESettings>(assetName);
     }
 }

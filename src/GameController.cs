@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Assets.Scripts.Core;
 using Assets.Scripts.Models;
 using Match3Client;
 using Match3Engine.UI.EventQueueController;
@@ -12,7 +14,6 @@ using UnityEngine;
 public class GameController : MonoSingleton<GameController>
 {
     private const string Finish = "Winning, losing and leaving a level";
-    private const string Boosters = "Boosters, the energy meter and extra goods";
 
     [NonSerialized] public bool isMatch3Mode;
 
@@ -25,23 +26,62 @@ public class GameController : MonoSingleton<GameController>
     public DailyChallengesController DailyChallenges = new DailyChallengesController();
     public SpecialOffersController SpecialOffers = new SpecialOffersController();
 
-    public Camera GetMainCamera() { throw new NotImplementedException("The start, and a level's board is built"); }
-    public int GetMatch3Level() { throw new NotImplementedException("The start, and a level's board is built"); }
+    /// <summary>The garden's camera.</summary>
+    [SerializeField] private Camera mainCamera;
+
+    private readonly HashSet<BoosterType> _selectedBoosters = new HashSet<BoosterType>();
+
+    private PlayerProgress Progress { get { return MonoSingleton<StorageController>.Instance.Progress; } }
+
+    public Camera GetMainCamera() { return mainCamera; }
+
+    /// <summary>The level the player plays next.</summary>
+    public int GetMatch3Level() { return Progress.level; }
     public int GetRandomM3Level() { throw new NotImplementedException("Daily challenges and endless play"); }
     public void Match3LevelStarted() { throw new NotImplementedException(Finish); }
     public void CompleteMatch3Level(int addLevel, int coins, bool noKey) { throw new NotImplementedException(Finish); }
     public void QuitMatch3Level() { throw new NotImplementedException("Daily challenges and endless play"); }
-    public int GetCoins() { throw new NotImplementedException(Finish); }
-    public int GetStars() { throw new NotImplementedException(Finish); }
+    public int GetCoins() { return Progress.coins; }
+    public int GetStars() { return Progress.stars; }
     public bool IsUserReadyForTournaments() { throw new NotImplementedException(Finish); }
 
-    public bool IsBoosterLocked(BoosterType type) { throw new NotImplementedException(Boosters); }
-    public int GetBoosterCount(BoosterType type) { throw new NotImplementedException(Boosters); }
-    public bool IsBoosterSelected(BoosterType type) { throw new NotImplementedException(Boosters); }
-    public void DeselectBooster(BoosterType type) { throw new NotImplementedException(Boosters); }
-    public void ClearSelectedBoosters() { throw new NotImplementedException(Boosters); }
-    public bool UseBooster(BoosterType type) { throw new NotImplementedException(Boosters); }
-    public void AddBooster(BoosterType type, int count) { throw new NotImplementedException(Boosters); }
+    /// <summary>A booster is locked until the player reaches the level the game settings open it at.</summary>
+    public bool IsBoosterLocked(BoosterType type)
+    {
+        var unlock = ResourceManager.GetGameSettings().boosterUnlockLevels.Find(b => b.type == type);
+        return unlock == null || Progress.level < unlock.level;
+    }
+
+    public int GetBoosterCount(BoosterType type)
+    {
+        var stock = Progress.boosters.Find(b => b.type == type);
+        return stock != null ? stock.count : 0;
+    }
+
+    public bool IsBoosterSelected(BoosterType type) { return _selectedBoosters.Contains(type); }
+
+    /// <summary>Chooses a pre-level booster, as the booster buttons do.</summary>
+    public void SelectBooster(BoosterType type) { _selectedBoosters.Add(type); }
+
+    public void DeselectBooster(BoosterType type) { _selectedBoosters.Remove(type); }
+    public void ClearSelectedBoosters() { _selectedBoosters.Clear(); }
+
+    /// <summary>Takes one booster from the stock; false when there is none.</summary>
+    public bool UseBooster(BoosterType type)
+    {
+        if (GetBoosterCount(type) <= 0)
+            return false;
+        AddBooster(type, -1);
+        return true;
+    }
+
+    public void AddBooster(BoosterType type, int count)
+    {
+        var stock = Progress.boosters.Find(b => b.type == type);
+        if (stock == null)
+            Progress.boosters.Add(stock = new BoosterStock { type = type });
+        stock.count += count;
+    }
 }
 
 /// <summary>The garden's characters, hidden while the match-3 mode plays.</summary>

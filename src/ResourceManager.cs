@@ -48,6 +48,15 @@ public class GeneralSettings
 public class GameSettings
 {
     public int playableLevelsLimit;
+
+    /// <summary>The level each booster opens at.</summary>
+    public List<BoosterUnlock> boosterUnlockLevels = new List<BoosterUnlock>();
+}
+
+public class BoosterUnlock
+{
+    [System.Xml.Serialization.XmlAttribute] public BoosterType type;
+    [System.Xml.Serialization.XmlAttribute] public int level;
 }
 
 public class TournamentSettings

@@ -6,10 +6,24 @@ public class UIGameWindow : UIBaseWindow
 {
     [SerializeField] public UIRewardAnimation RewardAnimation;
 
-    public void HideHUD() { throw new NotImplementedException("The start, and a level's board is built"); }
-    public void ShowHUD() { throw new NotImplementedException("The start, and a level's board is built"); }
-    public void ShowHideIcons(bool show) { throw new NotImplementedException("The start, and a level's board is built"); }
-    public void UpdateElements() { throw new NotImplementedException("Winning, losing and leaving a level"); }
+    public bool HUDShown { get; private set; }
+    public bool IconsShown { get; private set; }
+
+    public void HideHUD() { HUDShown = false; }
+    public void ShowHUD() { HUDShown = true; }
+    public void ShowHideIcons(bool show) { IconsShown = show; }
+    public int Coins { get; private set; }
+    public int Stars { get; private set; }
+    public int Level { get; private set; }
+
+    /// <summary>Shows the player's coins, stars and level as they are now.</summary>
+    public void UpdateElements()
+    {
+        var game = MonoSingleton<GameController>.Instance;
+        Coins = game.GetCoins();
+        Stars = game.GetStars();
+        Level = game.GetMatch3Level();
+    }
     public void SetAddedTPointsCount(int points) { throw new NotImplementedException("Winning, losing and leaving a level"); }
     public void HideBottomElements() { throw new NotImplementedException("Mail, reward and special-offer popups"); }
     public void ShowBottomElements() { throw new NotImplementedException("Mail, reward and special-offer popups"); }

@@ -1,31 +1,52 @@
-// The start: plays Unity's part for the match-3 scene. It sets the engine stand-in up, then reads one
-// command a line from standard input, runs frames after each and prints what the player would see.
+// The start: plays Unity's part for the match-3 scene. It sets the engine stand-in up, makes the scene's root
+// objects, then reads one command a line from standard input, runs frames after each until the board is idle
+// and prints what the player sees: the board, the HUD and the open windows.
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Text;
+using Match3Engine;
 using UnityEngine;
 
 public static class Program
 {
+    private const float Cap = 30f;
+
     public static int Main(string[] args)
     {
         int seed = 1;
         int i = Array.IndexOf(args, "--seed");
         if (i >= 0 && i + 1 < args.Length) seed = int.Parse(args[i + 1]);
         Host.Reset(seed);
+        Debug.Silent = Array.IndexOf(args, "--log") < 0;
+
+        // The match-3 scene's root objects.
+        foreach (var root in new MonoBehaviour[] { LevelLoadController.Instance, UIMainController.Instance, GameController.Instance,
+                     SessionAssistant.Instance, FieldAssistant.Instance, FieldCamera.Instance, ControlAssistant.Instance, HUDController.Instance })
+            root.name = root.GetType().Name;
+        Host.RunFrames(1);
 
         string line;
         while ((line = Console.ReadLine()) != null)
         {
             var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0) continue;
+            if (words.Length == 0 || words[0].StartsWith("#")) continue;
+            if (words[0] == "quit") break;
             try
             {
-                if (!Run(words)) return 0;
+                if (!Run(words))
+                {
+                    Console.WriteLine("? " + line);
+                    continue;
+                }
             }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
             {
                 Console.WriteLine("? " + line);
+                continue;
             }
+            Settle();
+            Print();
         }
         return 0;
     }
@@ -34,16 +55,56 @@ public static class Program
     {
         switch (w[0])
         {
-            case "quit":
-                return false;
+            case "play":
+                LevelLoadController.Instance.StartMatch3Game();
+                return true;
+            case "level":
+                LevelLoadController.Instance.LoadLevel(int.Parse(w[1]));
+                return true;
             case "wait":
                 Host.RunUntil(() => false, float.Parse(w[1], CultureInfo.InvariantCulture));
-                break;
-            default:
-                Console.WriteLine("? " + string.Join(" ", w));
                 return true;
+            default:
+                return false;
         }
-        Console.WriteLine("time " + Time.time.ToString("F1", CultureInfo.InvariantCulture));
-        return true;
+    }
+
+    /// <summary>Runs frames until the board is idle, or the cap of game time passes.</summary>
+    private static void Settle()
+    {
+        Host.RunFrames(30);
+        Host.RunUntil(() => !SessionAssistant.Instance.isPlaying || SessionAssistant.Instance.CanIWait(), Cap);
+    }
+
+    private static void Print()
+    {
+        var field = FieldAssistant.Instance;
+        var sb = new StringBuilder();
+        for (int y = field.FieldHeight - 1; y >= 0; y--)
+        {
+            for (int x = 0; x < field.FieldWidth; x++)
+                sb.Append(Cell(field.GetSlot(x, y))).Append(' ');
+            sb.AppendLine();
+        }
+        var hud = HUDController.Instance;
+        sb.Append(hud.LevelLabel).Append(" | ");
+        sb.Append(hud.TimeLimitMode ? "time " + hud.TimeLeft.ToString("F1", CultureInfo.InvariantCulture) : "moves " + hud.MovesCount);
+        var logic = SessionAssistant.logic;
+        if (logic && logic.Collecting != null)
+            sb.Append(" | goals ").Append(string.Join(", ", logic.Collecting.Select(c => c.id + ":" + c.collected + "/" + c.need)));
+        sb.AppendLine();
+        var open = UnityEngine.Object.FindObjectsOfType<UIBaseWindow>().Where(wnd => wnd.CurrentState == WindowState.Opened).Select(wnd => wnd.name);
+        sb.Append("windows: ").AppendLine(string.Join(", ", open));
+        Console.Write(sb.ToString());
+    }
+
+    /// <summary>A slot as two characters: the chip (its id, or a letter for a special) and a mark for what lies on it.</summary>
+    private static string Cell(Slot slot)
+    {
+        if (!slot) return "  ";
+        var chip = slot.GetChip();
+        string c = !chip ? "." : chip.powerup == Chip.PowerupType.Rainbow ? "R" : chip.powerup == Chip.PowerupType.Bomb ? "B"
+            : chip.chipType == "Berry" ? chip.id.ToString() : chip.chipType.Substring(0, 1);
+        return c + " ";
     }
 }

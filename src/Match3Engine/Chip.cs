@@ -31,20 +31,99 @@ namespace Match3Engine
         /// <summary>Called when the chip is hidden; true when the owner handled it.</summary>
         [NonSerialized] public Func<bool> onHide;
 
-        public bool HasAnimatoion { get { throw new NotImplementedException("Playing moves"); } }
-        public bool AnimationIsPlaying { get { throw new NotImplementedException("Playing moves"); } }
-        public Animation GetAnimation() { throw new NotImplementedException("Playing moves"); }
-        public void PlayAnimation(string name, bool loop = false) { throw new NotImplementedException("Playing moves"); }
-        public void StopAnimation() { throw new NotImplementedException("Playing moves"); }
-        public bool IsMatcheble() { throw new NotImplementedException("Playing moves"); }
-        public void Flashing(int eventId) { throw new NotImplementedException("Playing moves"); }
+        private Animation _animation;
+
+        private void Awake()
+        {
+            _animation = GetComponent<Animation>();
+        }
+
+        private void OnDestroy()
+        {
+            if (MonoSingleton<FieldAssistant>.HasInstance)
+                MonoSingleton<FieldAssistant>.Instance.allChips.Remove(this);
+        }
+
+        public bool HasAnimatoion { get { return _animation; } }
+        public bool AnimationIsPlaying { get { return _animation && _animation.isPlaying; } }
+        public Animation GetAnimation() { return _animation; }
+
+        public void PlayAnimation(string name, bool loop = false)
+        {
+            if (_animation)
+                _animation.Play(name);
+        }
+
+        public void StopAnimation()
+        {
+            if (_animation)
+                _animation.Stop();
+        }
+
+        /// <summary>A chip on the board that may make a run: not locked from matching, not being destroyed, and of a colour.</summary>
+        public bool IsMatcheble()
+        {
+            return !lockMatch && !destroing && id >= 0 && parentSlot;
+        }
+
+        /// <summary>Plays the hint until the board changes.</summary>
+        public void Flashing(int eventId)
+        {
+            StartCoroutine(FlashingRoutine(eventId));
+        }
+
+        private System.Collections.IEnumerator FlashingRoutine(int eventId)
+        {
+            while (MonoSingleton<SessionAssistant>.Instance.EventCount == eventId && !destroing)
+            {
+                if (!AnimationIsPlaying)
+                    PlayAnimation("Hint");
+                yield return null;
+            }
+        }
         public void DestroyChip() { throw new NotImplementedException("Playing moves"); }
         public void ClearChip() { throw new NotImplementedException("Playing moves"); }
         public void ProcessMatchIn() { throw new NotImplementedException("Playing moves"); }
         public void ActivatePowerup() { throw new NotImplementedException("Playing moves"); }
-        public void ParentRemove() { throw new NotImplementedException("Playing moves"); }
-        public void HideChip() { throw new NotImplementedException("Playing moves"); }
-        public void PoolEnter() { throw new NotImplementedException("Playing moves"); }
-        public void PoolExit() { throw new NotImplementedException("Playing moves"); }
+        /// <summary>Detaches the chip from its slot; a slot that already holds another chip keeps it.</summary>
+        public void ParentRemove()
+        {
+            if (!parentSlot)
+                return;
+            if (parentSlot.chip == this)
+                parentSlot.chip = null;
+            prevSlot = parentSlot.slot;
+            parentSlot = null;
+        }
+
+        /// <summary>Takes the chip off the board with no effect; the owner of onHide may handle it instead.</summary>
+        public void HideChip()
+        {
+            if (onHide != null && onHide())
+                return;
+            ParentRemove();
+            GetComponent<ChipBehaviour>().Despawn();
+        }
+
+        /// <summary>The chip leaves its pool: it starts with no slot and no locks.</summary>
+        public void PoolExit()
+        {
+            parentSlot = null;
+            prevSlot = null;
+            shell = null;
+            lockSwap = lockMatch = lockReplace = lockGravity = lockDestroy = false;
+            friable = bonus = destroing = collapseToPowerup = move = swapping = swappingAnim = shuffled = false;
+            isExplodeAnotherBomb = false;
+            movementID = 0;
+            onMatchNear = null;
+            MonoSingleton<FieldAssistant>.Instance.allChips.Add(this);
+        }
+
+        /// <summary>The chip goes back to its pool.</summary>
+        public void PoolEnter()
+        {
+            ParentRemove();
+            MonoSingleton<FieldAssistant>.Instance.allChips.Remove(this);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Match3Engine
 {
@@ -43,6 +44,15 @@ namespace Match3Engine
         }
 
         public CollectItem[] Collecting { get; set; }
+
+        /// <summary>The goals are the level's tasks: an item id and how many are needed.</summary>
+        public override void Initialize(int levelNum, Match3Level.FieldData fd)
+        {
+            var tasks = MonoSingleton<LevelLoadController>.Instance.GetLevelTasks(levelNum);
+            Collecting = tasks == null ? new CollectItem[0]
+                : tasks.Values.Select(t => new CollectItem { id = t.Key, need = t.Value }).ToArray();
+            base.Initialize(levelNum, fd);
+        }
 
         public List<int> GetNeedCollectList(bool all = false) { throw new System.NotImplementedException("Playing moves"); }
         public List<int> GetNotCollectedList() { throw new System.NotImplementedException("Playing moves"); }

@@ -9,8 +9,10 @@ namespace Match3Engine
         public event Action<Slot> OnPressEndSlot;
         public event Action<Slot> OnSelectSlot;
 
-        public void LockInput() { throw new NotImplementedException("Playing moves"); }
-        public void UnlockInput() { throw new NotImplementedException("Playing moves"); }
+        public bool InputLocked { get; private set; } = true;
+
+        public void LockInput() { InputLocked = true; }
+        public void UnlockInput() { InputLocked = false; }
         public void UnlockSwap() { throw new NotImplementedException("Playing moves"); }
     }
 }

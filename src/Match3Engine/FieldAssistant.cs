@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Match3Engine
@@ -10,8 +11,6 @@ namespace Match3Engine
     /// </summary>
     public class FieldAssistant : MonoSingleton<FieldAssistant>
     {
-        private const string Board = "The start, and a level's board is built";
-
         [NonSerialized] public Field field;
         [NonSerialized] public Match3Level.FieldData fieldData;
         public float slotOffset = 0.7f;
@@ -71,29 +70,231 @@ namespace Match3Engine
             return ForceCachedItemsList(type).Count;
         }
 
-        public Slot GetSlot(int x, int y) { throw new NotImplementedException(Board); }
-        public void CreateField(Field f, Match3Level.FieldData data) { throw new NotImplementedException(Board); }
-        public void RemoveField() { throw new NotImplementedException(Board); }
-        public void RemoveFieldImmediately() { throw new NotImplementedException(Board); }
-        public Slot GetRandomSlot(List<Slot> except, Func<Slot, bool> filter) { throw new NotImplementedException(Board); }
-        public List<Slot> GetRandomSlots(Func<Slot, bool> filter, int count) { throw new NotImplementedException(Board); }
-        public Slot GetSlotAround(Slot slot, Func<Slot, bool> filter) { throw new NotImplementedException(Board); }
-        public void ApplySlotsAround(Slot slot, Action<Slot> action) { throw new NotImplementedException(Board); }
-        public bool IsAnyNearSlot(Slot slot, Predicate<Slot> filter) { throw new NotImplementedException(Board); }
-        public List<Slot> GetSlotsForMap(int x, int y, int[,] map) { throw new NotImplementedException(Board); }
-        public Chip GetNewBerry(int x, int y, Vector3 pos, int id) { throw new NotImplementedException(Board); }
-        public Chip GetNewNut(int x, int y, Vector3 pos) { throw new NotImplementedException(Board); }
-        public Chip GetNewJuice(int x, int y, Vector3 pos) { throw new NotImplementedException(Board); }
-        public Chip GetNewShovel(int x, int y, Vector3 pos) { throw new NotImplementedException(Board); }
-        public Chip GetNewLizard(int x, int y, Vector3 pos, int color) { throw new NotImplementedException(Board); }
-        public Bubble GetNewBubble(int x, int y, Vector3 pos) { throw new NotImplementedException(Board); }
-        public Chip GetNewBombByRadius(int x, int y, Vector3 pos, int radius) { throw new NotImplementedException(Board); }
-        public Chip GetNewRainbow(int x, int y, Vector3 pos, int id) { throw new NotImplementedException(Board); }
+        private Slot[,] _slots;
+
+        /// <summary>The slot at x, y; null off the board or on a hole.</summary>
+        public Slot GetSlot(int x, int y)
+        {
+            if (_slots == null || x < 0 || y < 0 || x >= _slots.GetLength(0) || y >= _slots.GetLength(1))
+                return null;
+            return _slots[x, y];
+        }
+
+        /// <summary>Where the slot at x, y stands: the board is centred on this object.</summary>
+        public Vector3 GetSlotPosition(int x, int y)
+        {
+            return transform.position + new Vector3((x - (FieldWidth - 1) / 2f) * slotOffset, (y - (FieldHeight - 1) / 2f) * slotOffset, 0);
+        }
+
+        /// <summary>
+        /// Builds the board of a level: a slot for each cell that has one (the first line of the level file is
+        /// the top row), its neighbours and walls, and a chip in each slot, drawn from ChipSet so that the board
+        /// starts with no ready match.
+        /// </summary>
+        public void CreateField(Field f, Match3Level.FieldData data)
+        {
+            if (_slots != null)
+                RemoveFieldImmediately();
+            field = f;
+            fieldData = data;
+            _slots = new Slot[f.width, f.height];
+            for (int i = 0; i < data.lines.Count && i < f.height; i++)
+            {
+                int y = f.height - 1 - i;
+                var cells = data.lines[i].cells;
+                for (int x = 0; x < cells.Count && x < f.width; x++)
+                {
+                    if (cells[x].hole)
+                        continue;
+                    f.slots[x, y] = true;
+                    f.wallsV[x, y] = cells[x].wallRight;
+                    f.wallsH[x, y] = cells[x].wallTop;
+                    var go = new GameObject("Slot " + x + "_" + y);
+                    go.transform.SetParent(transform, false);
+                    go.transform.position = GetSlotPosition(x, y);
+                    var slot = go.AddComponent<Slot>();
+                    slot.x = x;
+                    slot.y = y;
+                    var slotForChip = go.AddComponent<SlotForChip>();
+                    slotForChip.slot = slot;
+                    _slots[x, y] = slot;
+                    allSlots.Add(slot);
+                    allSlotsForChip.Add(slotForChip);
+                }
+            }
+            foreach (var slot in allSlots)
+            {
+                slot.topSlot = GetSlot(slot.x, slot.y + 1);
+                slot.bottomSlot = GetSlot(slot.x, slot.y - 1);
+                slot.leftSlot = GetSlot(slot.x - 1, slot.y);
+                slot.rightSlot = GetSlot(slot.x + 1, slot.y);
+            }
+            foreach (var slot in allSlots.OrderBy(s => s.y).ThenBy(s => s.x))
+            {
+                var cell = data.lines[f.height - 1 - slot.y].cells[slot.x];
+                int id = cell.chip >= 0 ? cell.chip : NewChipIdWithoutMatch(slot.x, slot.y);
+                f.chips[slot.x, slot.y] = id;
+                slot.SetChip(GetNewBerry(slot.x, slot.y, slot.transform.position, id));
+            }
+            MonoSingleton<FieldCamera>.Instance.ShowField();
+        }
+
+        private int NewChipIdWithoutMatch(int x, int y)
+        {
+            int id = ChipSet.GetRandomBerryId();
+            for (int tries = 0; tries < 20 && (MakesRun(id, x - 1, y, x - 2, y) || MakesRun(id, x, y - 1, x, y - 2)); tries++)
+                id = ChipSet.GetRandomBerryId();
+            return id;
+        }
+
+        private bool MakesRun(int id, int x1, int y1, int x2, int y2)
+        {
+            var a = GetSlot(x1, y1);
+            var b = GetSlot(x2, y2);
+            return a && b && a.GetChip() && b.GetChip() && a.GetChip().id == id && b.GetChip().id == id;
+        }
+
+        /// <summary>Takes the board away at the end of the frame.</summary>
+        public void RemoveField()
+        {
+            ClearField(false);
+        }
+
+        /// <summary>Takes the board away at once.</summary>
+        public void RemoveFieldImmediately()
+        {
+            ClearField(true);
+        }
+
+        private void ClearField(bool now)
+        {
+            var objects = new List<GameObject>();
+            foreach (var chip in allChips)
+                if (chip && chip.transform.parent == transform)
+                    objects.Add(chip.gameObject);
+            foreach (var slot in allSlots)
+                if (slot)
+                    objects.Add(slot.gameObject);
+            foreach (var o in objects)
+            {
+                if (now)
+                    DestroyImmediate(o);
+                else
+                    Destroy(o);
+            }
+            _slots = null;
+            allSlots.Clear();
+            allSlotsForChip.Clear();
+            allChips.Clear();
+            allBerries.Clear();
+            allBombs.Clear();
+            allRainbows.Clear();
+            allJuices.Clear();
+            allNuts.Clear();
+            allShovels.Clear();
+            allBubbles.Clear();
+            _cache.Clear();
+        }
+
+        public Slot GetRandomSlot(List<Slot> except, Func<Slot, bool> filter)
+        {
+            var slots = allSlots.FindAll(s => filter(s) && (except == null || !except.Contains(s)));
+            return slots.Count > 0 ? slots[UnityEngine.Random.Range(0, slots.Count)] : null;
+        }
+
+        /// <summary>Up to count different slots that pass the filter, picked at random.</summary>
+        public List<Slot> GetRandomSlots(Func<Slot, bool> filter, int count)
+        {
+            var result = new List<Slot>();
+            Slot slot;
+            while (result.Count < count && (slot = GetRandomSlot(result, filter)) != null)
+                result.Add(slot);
+            return result;
+        }
+
+        private IEnumerable<Slot> SlotsAround(Slot slot)
+        {
+            for (int dx = -1; dx <= 1; dx++)
+                for (int dy = -1; dy <= 1; dy++)
+                {
+                    var s = GetSlot(slot.x + dx, slot.y + dy);
+                    if ((dx != 0 || dy != 0) && s)
+                        yield return s;
+                }
+        }
+
+        /// <summary>The first of the eight slots around that passes the filter, or null.</summary>
+        public Slot GetSlotAround(Slot slot, Func<Slot, bool> filter)
+        {
+            foreach (var s in SlotsAround(slot))
+                if (filter(s))
+                    return s;
+            return null;
+        }
+
+        public void ApplySlotsAround(Slot slot, Action<Slot> action)
+        {
+            foreach (var s in SlotsAround(slot))
+                action(s);
+        }
+
+        /// <summary>Whether one of the four slots beside passes the filter.</summary>
+        public bool IsAnyNearSlot(Slot slot, Predicate<Slot> filter)
+        {
+            foreach (var side in Utils.straightSides)
+                if (slot[side] && filter(slot[side]))
+                    return true;
+            return false;
+        }
+
+        /// <summary>The slots at the offsets of the map around x, y; off-board offsets are left out.</summary>
+        public List<Slot> GetSlotsForMap(int x, int y, int[,] map)
+        {
+            var result = new List<Slot>();
+            for (int i = 0; i < map.GetLength(0); i++)
+            {
+                var s = GetSlot(x + map[i, 0], y + map[i, 1]);
+                if (s)
+                    result.Add(s);
+            }
+            return result;
+        }
+
+        /// <summary>A chip made from its view, placed at pos; the caller binds it to a slot.</summary>
+        private Chip NewChip(string view, int id, Vector3 pos)
+        {
+            var chip = MonoSingleton<PoolManager>.Instance.GetChip(view).GetChip();
+            chip.id = id;
+            chip.transform.SetParent(transform, false);
+            chip.transform.position = pos;
+            chip.name = view + " " + id;
+            return chip;
+        }
+
+        public Chip GetNewBerry(int x, int y, Vector3 pos, int id)
+        {
+            var chip = NewChip("Berry", id, pos);
+            var berry = chip.GetComponent<Berry>();
+            if (id >= 0 && id < berry.sprites.Length)
+                berry.Sr.sprite = berry.sprites[id];
+            return chip;
+        }
+
+        public Chip GetNewNut(int x, int y, Vector3 pos) { throw new NotImplementedException("Board items and creatures react to play"); }
+        public Chip GetNewJuice(int x, int y, Vector3 pos) { throw new NotImplementedException("Level modes"); }
+        public Chip GetNewShovel(int x, int y, Vector3 pos) { throw new NotImplementedException("Board items and creatures react to play"); }
+        public Chip GetNewLizard(int x, int y, Vector3 pos, int color) { throw new NotImplementedException("Level modes"); }
+        public Bubble GetNewBubble(int x, int y, Vector3 pos) { throw new NotImplementedException("Board items and creatures react to play"); }
+        public Chip GetNewBombByRadius(int x, int y, Vector3 pos, int radius) { throw new NotImplementedException("Playing moves"); }
+        public Chip GetNewRainbow(int x, int y, Vector3 pos, int id) { throw new NotImplementedException("Playing moves"); }
 
         public bool CanMakeSwap(int x1, int y1, int x2, int y2, bool powerup) { throw new NotImplementedException("Playing moves"); }
         public bool IsChipFree(Slot slot, bool forShuffle) { throw new NotImplementedException("Playing moves"); }
         public bool IsRainbowCanSwap(Slot slot) { throw new NotImplementedException("Playing moves"); }
-        public bool IsSlotLocked(Slot slot, bool withoutTransporters = false) { throw new NotImplementedException("Playing moves"); }
+        public bool IsSlotLocked(Slot slot, bool withoutTransporters = false)
+        {
+            return MonoSingleton<SessionAssistant>.Instance.IsSlotLocked(slot, withoutTransporters);
+        }
         public bool CanSetChip(Slot slot, bool a = false, bool b = false) { throw new NotImplementedException("Playing moves"); }
         public bool CanReplaceChip(Slot slot, bool a, bool b) { throw new NotImplementedException("Playing moves"); }
 

@@ -29,8 +29,12 @@ namespace Match3Engine
             }
         }
 
-        public Chip GetChip() { throw new System.NotImplementedException("The start, and a level's board is built"); }
-        public void SetChip(Chip chip) { throw new System.NotImplementedException("The start, and a level's board is built"); }
+        private SlotForChip _slotForChip;
+
+        private SlotForChip SlotForChip { get { return _slotForChip ? _slotForChip : (_slotForChip = GetComponent<SlotForChip>()); } }
+
+        public Chip GetChip() { return SlotForChip.GetChip(); }
+        public void SetChip(Chip chip) { SlotForChip.SetChip(chip); }
         public Block GetBlock() { throw new System.NotImplementedException("Board items and creatures react to play"); }
         public void SetBlock(Block block) { throw new System.NotImplementedException("Board items and creatures react to play"); }
         public Jelly GetJelly() { throw new System.NotImplementedException("Board items and creatures react to play"); }

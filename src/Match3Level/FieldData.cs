@@ -23,7 +23,7 @@ namespace Match3Level
         public LizardSettings lizardSettings;
         public CornSettings cornSettings;
         public RollerSettings rollerSettings;
-        [XmlArrayItem("bottle")] public List<ColorBottleData> colorBottles;
+        [XmlArrayItem("bottle")] public ColorBottleData[] colorBottles;
 
         [XmlIgnore] public bool fixedTasks;
         [XmlIgnore] public string LevelId { get; set; }

@@ -281,12 +281,11 @@ namespace UnityEngine
                     continue;
                 }
                 var y = top.Current;
-                if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
+                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { c.stack.Push(nested); continue; }
                 c.wait = y;
                 c.readyFrame = Time.frameCount + 1;
                 if (y is WaitForSeconds ws) c.until = Time.time + ws.seconds;
                 if (y is WaitForEndOfFrame) c.readyFrame = Time.frameCount;
-                if (y is CustomYieldInstruction cy && !cy.keepWaiting) c.readyFrame = Time.frameCount + 1;
                 return;
             }
         }

@@ -9,7 +9,11 @@ namespace Match3Engine.NewFUE
         public bool disableFUE;
         public List<FUEEntry> entries = new List<FUEEntry>();
 
-        public FUEEntry GetFUE(int levelNum, Match3Type type, string tag) { throw new System.NotImplementedException("Tutorials (FUE) on the levels that have one"); }
+        /// <summary>The tutorial of the level, or null.</summary>
+        public FUEEntry GetFUE(int levelNum, Match3Type type, string tag)
+        {
+            return entries.Find(e => e.level == levelNum);
+        }
     }
 
     /// <summary>A level's tutorial.</summary>
