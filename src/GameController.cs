@@ -38,7 +38,8 @@ public class GameController : MonoSingleton<GameController>
     /// <summary>The level the player plays next.</summary>
     public int GetMatch3Level() { return Progress.level; }
     public int GetRandomM3Level() { throw new NotImplementedException("Daily challenges and endless play"); }
-    public void Match3LevelStarted() { throw new NotImplementedException(Finish); }
+    /// <summary>Counts a start of the player's level.</summary>
+    public void Match3LevelStarted() { Progress.attempts++; }
     public void CompleteMatch3Level(int addLevel, int coins, bool noKey) { throw new NotImplementedException(Finish); }
     public void QuitMatch3Level() { throw new NotImplementedException("Daily challenges and endless play"); }
     public int GetCoins() { return Progress.coins; }

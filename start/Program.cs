@@ -61,6 +61,12 @@ public static class Program
             case "level":
                 LevelLoadController.Instance.LoadLevel(int.Parse(w[1]));
                 return true;
+            case "swap":
+                Touch(int.Parse(w[1]), int.Parse(w[2]), Direction(w[3]));
+                return true;
+            case "tap":
+                Touch(int.Parse(w[1]), int.Parse(w[2]), Vector3.zero);
+                return true;
             case "wait":
                 Host.RunUntil(() => false, float.Parse(w[1], CultureInfo.InvariantCulture));
                 return true;
@@ -69,11 +75,38 @@ public static class Program
         }
     }
 
+    private static Vector3 Direction(string dir)
+    {
+        switch (dir.ToLowerInvariant())
+        {
+            case "up": return Vector3.up;
+            case "down": return Vector3.down;
+            case "left": return Vector3.left;
+            case "right": return Vector3.right;
+            default: throw new FormatException(dir);
+        }
+    }
+
+    /// <summary>A finger on the slot at x, y, dragged one slot along dir (or not at all), then lifted.</summary>
+    private static void Touch(int x, int y, Vector3 dir)
+    {
+        var slot = FieldAssistant.Instance.GetSlot(x, y);
+        if (!slot) throw new FormatException("no slot");
+        var from = slot.transform.position;
+        Input.Press(FieldCamera.WorldToScreenPoint(from));
+        Host.RunFrames(1);
+        Input.Move(FieldCamera.WorldToScreenPoint(from + dir * FieldAssistant.Instance.slotOffset));
+        Host.RunFrames(1);
+        Input.Release();
+        Host.RunFrames(1);
+    }
+
     /// <summary>Runs frames until the board is idle, or the cap of game time passes.</summary>
     private static void Settle()
     {
+        int idle = 0;
         Host.RunFrames(30);
-        Host.RunUntil(() => !SessionAssistant.Instance.isPlaying || SessionAssistant.Instance.CanIWait(), Cap);
+        Host.RunUntil(() => (idle = !SessionAssistant.Instance.isPlaying || SessionAssistant.Instance.CanIWait() ? idle + 1 : 0) > 30, Cap);
     }
 
     private static void Print()
@@ -89,9 +122,8 @@ public static class Program
         var hud = HUDController.Instance;
         sb.Append(hud.LevelLabel).Append(" | ");
         sb.Append(hud.TimeLimitMode ? "time " + hud.TimeLeft.ToString("F1", CultureInfo.InvariantCulture) : "moves " + hud.MovesCount);
-        var logic = SessionAssistant.logic;
-        if (logic && logic.Collecting != null)
-            sb.Append(" | goals ").Append(string.Join(", ", logic.Collecting.Select(c => c.id + ":" + c.collected + "/" + c.need)));
+        if (hud.Goals.Count > 0)
+            sb.Append(" | goals ").Append(string.Join(", ", hud.Goals.Select(g => g.Key + ":" + g.Value.Key + "/" + g.Value.Value)));
         sb.AppendLine();
         var open = UnityEngine.Object.FindObjectsOfType<UIBaseWindow>().Where(wnd => wnd.CurrentState == WindowState.Opened).Select(wnd => wnd.name);
         sb.Append("windows: ").AppendLine(string.Join(", ", open));

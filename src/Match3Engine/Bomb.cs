@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -41,9 +42,74 @@ namespace Match3Engine
             return map;
         }
 
+        private int _birth;
+
         private void Awake()
         {
             _chip = GetComponent<Chip>();
+        }
+
+        public override void OnPoolExit()
+        {
+            base.OnPoolExit();
+            _chip.powerup = Chip.PowerupType.Bomb;
+            _chip.PlayAnimation("Appear");
+            Energy = 1;
+            Charge = 0;
+            ExplosionMix = BoostManager.ExplosionMixType.None;
+            _birth = MonoSingleton<SessionAssistant>.Instance.EventCount;
+            MonoSingleton<FieldAssistant>.Instance.allBombs.Add(this);
+        }
+
+        public override void OnPoolEnter()
+        {
+            base.OnPoolEnter();
+            StopAllCoroutines();
+            matching = false;
+            MonoSingleton<FieldAssistant>.Instance.allBombs.Remove(this);
+        }
+
+        private void OnDestroy()
+        {
+            if (MonoSingleton<FieldAssistant>.HasInstance)
+                MonoSingleton<FieldAssistant>.Instance.allBombs.Remove(this);
+        }
+
+        /// <summary>
+        /// The blast: its own cell at once, the cells of its radius (or of its mix) one after another by
+        /// distance. A bomb is not set off in the event that made it.
+        /// </summary>
+        private IEnumerator DestroyChipFunction()
+        {
+            if (_birth == MonoSingleton<SessionAssistant>.Instance.EventCount || !_chip.parentSlot)
+            {
+                _chip.destroing = false;
+                yield break;
+            }
+            matching = true;
+            int r = Mathf.Clamp(Radius, 0, 4);
+            _chip.PlayAnimation("Destroy");
+            MonoSingleton<AudioAssistant>.Instance.Shot(Constants.BombCrushSounds[r]);
+            MonoSingleton<PoolManager>.Instance.BombCrushEffect_Pools[r].GetObject().Spawn(null, transform.position);
+            MonoSingleton<PoolManager>.Instance.BombBlotEffect_Pools[r].GetObject().Spawn(null, transform.position);
+
+            var slot = _chip.parentSlot.slot;
+            var slots = new List<BoostManager.SlotDistance>();
+            if (ExplosionMix == BoostManager.ExplosionMixType.None)
+                BoostManager.GetExplosionMapForBomb(slot.x, slot.y, Radius, slots);
+            else
+                BoostManager.GetExplosionMapForMix(ExplosionMix, slot.x, slot.y, slots);
+            _chip.ParentRemove();
+            slot.ProcessExplode();
+            foreach (var s in slots)
+                if (s.slot != slot)
+                    s.slot.Invoke("ProcessExplode", 0.05f * s.distance);
+            MonoSingleton<AnimationAssistant>.Instance.Explode(transform.position, Radius + 1, 15f, 0.2f);
+            SessionAssistant.logic.CollectEnergy(Energy, this);
+
+            yield return new WaitForSeconds(0.35f);
+            matching = false;
+            Despawn();
         }
 
         public override Chip GetChip()

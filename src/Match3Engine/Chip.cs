@@ -63,7 +63,7 @@ namespace Match3Engine
         /// <summary>A chip on the board that may make a run: not locked from matching, not being destroyed, and of a colour.</summary>
         public bool IsMatcheble()
         {
-            return !lockMatch && !destroing && id >= 0 && parentSlot;
+            return !lockMatch && !destroing && !move && id >= 0 && parentSlot;
         }
 
         /// <summary>Plays the hint until the board changes.</summary>
@@ -81,10 +81,40 @@ namespace Match3Engine
                 yield return null;
             }
         }
-        public void DestroyChip() { throw new NotImplementedException("Playing moves"); }
-        public void ClearChip() { throw new NotImplementedException("Playing moves"); }
-        public void ProcessMatchIn() { throw new NotImplementedException("Playing moves"); }
-        public void ActivatePowerup() { throw new NotImplementedException("Playing moves"); }
+        /// <summary>Destroys the chip through its behaviour's DestroyChipFunction, which may refuse.</summary>
+        public void DestroyChip()
+        {
+            if (destroing)
+                return;
+            destroing = true;
+            SendMessage("DestroyChipFunction", null, SendMessageOptions.DontRequireReceiver);
+        }
+
+        /// <summary>Clears the chip past its locks, through ClearChipFunction where its behaviour has one.</summary>
+        public void ClearChip()
+        {
+            if (destroing)
+                return;
+            destroing = true;
+            var behaviour = GetComponent<ChipBehaviour>();
+            var clear = behaviour.GetType().GetMethod("ClearChipFunction", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            SendMessage(clear != null ? "ClearChipFunction" : "DestroyChipFunction", null, SendMessageOptions.DontRequireReceiver);
+        }
+
+        /// <summary>Matches the chip where it stands.</summary>
+        public void ProcessMatchIn()
+        {
+            DestroyChip();
+        }
+
+        /// <summary>Sets a special off where it stands.</summary>
+        public void ActivatePowerup()
+        {
+            if (powerup == PowerupType.Rainbow)
+                GetComponent<Rainbow>().DestroyLikeBomb();
+            else
+                DestroyChip();
+        }
         /// <summary>Detaches the chip from its slot; a slot that already holds another chip keeps it.</summary>
         public void ParentRemove()
         {
@@ -92,7 +122,6 @@ namespace Match3Engine
                 return;
             if (parentSlot.chip == this)
                 parentSlot.chip = null;
-            prevSlot = parentSlot.slot;
             parentSlot = null;
         }
 

@@ -136,7 +136,17 @@ namespace Match3Engine
                 f.chips[slot.x, slot.y] = id;
                 slot.SetChip(GetNewBerry(slot.x, slot.y, slot.transform.position, id));
             }
+            foreach (var slot in allSlots)
+                if (!allSlots.Exists(s => s.x == slot.x && s.y > slot.y))
+                    slot.gameObject.AddComponent<SlotGenerator>().slot = slot;
+            SlotGravity.Reshading();
             MonoSingleton<FieldCamera>.Instance.ShowField();
+        }
+
+        private void Update()
+        {
+            if (_slots != null)
+                SlotGravity.Step();
         }
 
         private int NewChipIdWithoutMatch(int x, int y)
@@ -285,18 +295,77 @@ namespace Match3Engine
         public Chip GetNewShovel(int x, int y, Vector3 pos) { throw new NotImplementedException("Board items and creatures react to play"); }
         public Chip GetNewLizard(int x, int y, Vector3 pos, int color) { throw new NotImplementedException("Level modes"); }
         public Bubble GetNewBubble(int x, int y, Vector3 pos) { throw new NotImplementedException("Board items and creatures react to play"); }
-        public Chip GetNewBombByRadius(int x, int y, Vector3 pos, int radius) { throw new NotImplementedException("Playing moves"); }
-        public Chip GetNewRainbow(int x, int y, Vector3 pos, int id) { throw new NotImplementedException("Playing moves"); }
+        /// <summary>A bomb; its id is 21 + its radius.</summary>
+        public Chip GetNewBombByRadius(int x, int y, Vector3 pos, int id)
+        {
+            var chip = NewChip("Bomb", id, pos);
+            chip.GetComponent<Bomb>().Radius = id - 21;
+            return chip;
+        }
 
-        public bool CanMakeSwap(int x1, int y1, int x2, int y2, bool powerup) { throw new NotImplementedException("Playing moves"); }
-        public bool IsChipFree(Slot slot, bool forShuffle) { throw new NotImplementedException("Playing moves"); }
-        public bool IsRainbowCanSwap(Slot slot) { throw new NotImplementedException("Playing moves"); }
+        public Chip GetNewRainbow(int x, int y, Vector3 pos, int id)
+        {
+            return NewChip("Rainbow", id, pos);
+        }
+
+        /// <summary>
+        /// Whether the chips of two neighbouring slots may swap: both there, free to swap and not being
+        /// destroyed, no wall between and neither slot locked. A swap of specials needs no match.
+        /// </summary>
+        public bool CanMakeSwap(int x1, int y1, int x2, int y2, bool powerup)
+        {
+            var a = GetSlot(x1, y1);
+            var b = GetSlot(x2, y2);
+            if (!a || !b || Mathf.Abs(x1 - x2) + Mathf.Abs(y1 - y2) != 1)
+                return false;
+            if (x1 != x2 ? field.wallsV[Mathf.Min(x1, x2), y1] : field.wallsH[x1, Mathf.Min(y1, y2)])
+                return false;
+            foreach (var s in new[] { a, b })
+            {
+                var chip = s.GetChip();
+                if (!chip || chip.lockSwap || chip.destroing || chip.move || chip.swapping || s.waitChip || IsSlotLocked(s))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>Whether the chip of the slot can be moved: it may swap with one of its neighbours.</summary>
+        public bool IsChipFree(Slot slot, bool forShuffle)
+        {
+            foreach (var side in Utils.straightSides)
+                if (slot[side] && CanMakeSwap(slot.x, slot.y, slot[side].x, slot[side].y, true))
+                    return true;
+            return false;
+        }
+
+        /// <summary>Whether a rainbow here has a partner to fire at: a neighbour it may swap with that holds a coloured chip.</summary>
+        public bool IsRainbowCanSwap(Slot slot)
+        {
+            foreach (var side in Utils.straightSides)
+                if (slot[side] && CanMakeSwap(slot.x, slot.y, slot[side].x, slot[side].y, true) && slot[side].GetChip().id >= 0 && !slot[side].GetChip().bonus)
+                    return true;
+            return false;
+        }
         public bool IsSlotLocked(Slot slot, bool withoutTransporters = false)
         {
             return MonoSingleton<SessionAssistant>.Instance.IsSlotLocked(slot, withoutTransporters);
         }
-        public bool CanSetChip(Slot slot, bool a = false, bool b = false) { throw new NotImplementedException("Playing moves"); }
-        public bool CanReplaceChip(Slot slot, bool a, bool b) { throw new NotImplementedException("Playing moves"); }
+        /// <summary>Whether a new chip may be put in the slot in place of its chip.</summary>
+        public bool CanSetChip(Slot slot, bool onlyBerries = false, bool forRainbow = false)
+        {
+            return CanReplaceChip(slot, onlyBerries, forRainbow);
+        }
+
+        /// <summary>
+        /// Whether the slot's chip may be replaced: there is a plain chip, not locked or being destroyed, in an
+        /// unlocked slot; onlyBerries asks for a fruit, forRainbow keeps the rainbow's own id free.
+        /// </summary>
+        public bool CanReplaceChip(Slot slot, bool onlyBerries, bool forRainbow)
+        {
+            var chip = slot ? slot.GetChip() : null;
+            return chip && !chip.lockReplace && !chip.destroing && !chip.move && chip.powerup == Chip.PowerupType.None
+                   && !IsSlotLocked(slot) && !slot.waitChip && (!onlyBerries || chip.chipType == "Berry");
+        }
 
         public void SetLockAndShell(Chip chip, int x, int y, int lockPower, int shellPower) { throw new NotImplementedException("Board items and creatures react to play"); }
 

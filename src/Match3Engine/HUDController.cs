@@ -31,6 +31,11 @@ namespace Match3Engine
         public Dictionary<string, KeyValuePair<int, int>> Tasks { get; private set; }
         public readonly Dictionary<int, int> CollectPanel = new Dictionary<int, int>();
 
+        /// <summary>The goals as shown: collected and needed, by item id.</summary>
+        public readonly Dictionary<int, KeyValuePair<int, int>> Goals = new Dictionary<int, KeyValuePair<int, int>>();
+
+        public void SetGoal(int id, int collected, int need) { Goals[id] = new KeyValuePair<int, int>(collected, need); }
+
         public ProgressPanel ProgressPanel { get { return progressPanel; } }
 
         public EnergyBar GetEnergyBar() { return energyBar; }
@@ -41,6 +46,7 @@ namespace Match3Engine
             ShufflePopupShown = false;
             hiddenEnergyBar = false;
             CollectPanel.Clear();
+            Goals.Clear();
         }
 
         public void SetNoLevelNum() { LevelLabel = ""; }
@@ -62,8 +68,20 @@ namespace Match3Engine
         public void ShowTaskPanel(int levelNum, Dictionary<string, KeyValuePair<int, int>> tasks) { Tasks = tasks; }
 
         public void RefreshBoosterButtons() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
-        public void SetScore(int energy, float fill) { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
-        public void ShowExplosionChainPopup(Vector3 pos, int length) { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        /// <summary>The energy meter: its energy and how full it is, 0 to 1.</summary>
+        public void SetScore(int energy, float fill)
+        {
+            Energy = energy;
+            EnergyFill = fill;
+        }
+
+        public int Energy { get; private set; }
+        public float EnergyFill { get; private set; }
+
+        /// <summary>The length of the last chain of explosions shown.</summary>
+        public int LastExplosionChain { get; private set; }
+
+        public void ShowExplosionChainPopup(Vector3 pos, int length) { LastExplosionChain = length; }
 
         public Vector3? GetCollectPanelSlotPos(UIMainScreen.SlotType slot) { return GetCollectPanelSlotPos((int)slot); }
         public Vector3? GetCollectPanelSlotPos(int slotId) { throw new NotImplementedException("Winning, losing and leaving a level"); }
@@ -80,11 +98,16 @@ namespace Match3Engine
 
         public bool IsX3ScoreActive { get; set; }
 
-        public void PlayFilledAnim() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
-        public void StopFilledAnim() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
-        public void HideRainbow() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
-        public Vector3 GetChipBornPos() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
-        public void PlayRefreshAnim() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        public bool Filled { get; private set; }
+
+        public void PlayFilledAnim() { Filled = true; }
+        public void StopFilledAnim() { Filled = false; }
+        public void HideRainbow() { Filled = false; }
+
+        /// <summary>Where the meter's rainbow starts its flight to the board.</summary>
+        public Vector3 GetChipBornPos() { return bubblesPS.transform.position; }
+
+        public void PlayRefreshAnim() { }
         public void SetX3Score(bool active) { IsX3ScoreActive = active; }
     }
 

@@ -164,7 +164,16 @@ namespace Match3Engine
 
     public static class AppUtils
     {
-        public static void LogToUnityServerWithLevel(string message) { throw new NotImplementedException("Winning, losing and leaving a level"); }
-        public static void EnableScreenSleep(bool enable) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+        /// <summary>Reports a line to the remote log, with the level being played.</summary>
+        public static void LogToUnityServerWithLevel(string message)
+        {
+            RemoteLogging.RemoteLog.Send("[level " + MonoSingleton<LevelLoadController>.Instance.LoadedLevelNum + "] " + message);
+        }
+
+        /// <summary>Lets the screen sleep, or keeps it awake while a level plays.</summary>
+        public static void EnableScreenSleep(bool enable)
+        {
+            Screen.sleepTimeout = enable ? SleepTimeout.SystemSetting : SleepTimeout.NeverSleep;
+        }
     }
 }

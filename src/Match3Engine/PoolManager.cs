@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DG.Tweening;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -223,6 +224,16 @@ namespace Match3Engine
     /// <summary>Flies its object to a point and calls back at the end.</summary>
     public class FlyAnimation : MonoBehaviour
     {
-        public float FlyTo(Vector3 target, float scale, float time, Action onDone = null) { throw new NotImplementedException("Playing moves"); }
+        /// <summary>Flies to the target in the given time, ending at the given scale; returns the time.</summary>
+        public float FlyTo(Vector3 target, float scale, float time, Action onDone = null)
+        {
+            transform.DOMove(target, time).OnComplete(() =>
+            {
+                transform.localScale = Vector3.one * scale;
+                if (onDone != null)
+                    onDone();
+            });
+            return time;
+        }
     }
 }

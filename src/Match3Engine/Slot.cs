@@ -35,25 +35,80 @@ namespace Match3Engine
 
         public Chip GetChip() { return SlotForChip.GetChip(); }
         public void SetChip(Chip chip) { SlotForChip.SetChip(chip); }
-        public Block GetBlock() { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public void SetBlock(Block block) { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public Jelly GetJelly() { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public Honey GetHoney() { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public void SetHoney(Honey honey) { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public Lock GetLock() { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public void SetLock(Lock l) { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public Snail GetSnail() { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public void SetSnail(Snail snail) { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public Portal GetPortal() { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public Obstacle GetObstacle() { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public Transporter GetTransporter() { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public Collector GetCollector() { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public ColorBottle GetColorBottle() { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public void SetColorBottle(ColorBottle bottle) { throw new System.NotImplementedException("Board items and creatures react to play"); }
-        public void ProcessMatch(bool a = true, bool b = true, SessionAssistant.Solution solution = null) { throw new System.NotImplementedException("Playing moves"); }
-        public void ProcessExplode() { throw new System.NotImplementedException("Playing moves"); }
-        public void ProcessClear() { throw new System.NotImplementedException("Playing moves"); }
-        public bool ProcessBooster(BoosterType booster) { throw new System.NotImplementedException("Playing moves"); }
+        private Block _block;
+        private Honey _honey;
+        private Lock _lock;
+        private Snail _snail;
+        private ColorBottle _colorBottle;
+
+        public Block GetBlock() { return _block ? _block : null; }
+        public void SetBlock(Block block) { _block = block; }
+        public Honey GetHoney() { return _honey ? _honey : null; }
+        public void SetHoney(Honey honey) { _honey = honey; }
+        public Lock GetLock() { return _lock ? _lock : null; }
+        public void SetLock(Lock l) { _lock = l; }
+        public Snail GetSnail() { return _snail ? _snail : null; }
+        public void SetSnail(Snail snail) { _snail = snail; }
+        public ColorBottle GetColorBottle() { return _colorBottle ? _colorBottle : null; }
+        public void SetColorBottle(ColorBottle bottle) { _colorBottle = bottle; }
+
+        /// <summary>The items laid on the cell that are not handed over: they sit on the slot's object.</summary>
+        public Jelly GetJelly() { return GetComponentInChildren<Jelly>(); }
+        public Portal GetPortal() { return GetComponentInChildren<Portal>(); }
+        public Obstacle GetObstacle() { return GetComponentInChildren<Obstacle>(); }
+        public Collector GetCollector() { return GetComponentInChildren<Collector>(); }
+        public Transporter GetTransporter() { return GetComponentInChildren<Transporter>(); }
+
+        /// <summary>A match in this slot: its chip is destroyed and, with matchNear, the slots beside are told.</summary>
+        public void ProcessMatch(bool matchIn = true, bool matchNear = true, SessionAssistant.Solution solution = null)
+        {
+            var chip = GetChip();
+            int id = chip ? chip.id : solution != null ? solution.id : -1;
+            if (matchIn && chip)
+                chip.DestroyChip();
+            if (!matchNear)
+                return;
+            foreach (var side in Utils.straightSides)
+                if (this[side])
+                    this[side].ProcessMatchNear(id);
+        }
+
+        /// <summary>A match happened beside this slot.</summary>
+        public void ProcessMatchNear(int id)
+        {
+            var chip = GetChip();
+            if (chip && chip.onMatchNear != null)
+                chip.onMatchNear(id);
+        }
+
+        /// <summary>An explosion reaches this slot: its chip is destroyed, a special set off.</summary>
+        public void ProcessExplode()
+        {
+            var chip = GetChip();
+            if (!chip)
+                return;
+            if (chip.powerup != Chip.PowerupType.None)
+                chip.isExplodeAnotherBomb = true;
+            chip.DestroyChip();
+        }
+
+        /// <summary>A clear sweeps this slot: its chip is cleared past its locks.</summary>
+        public void ProcessClear()
+        {
+            var chip = GetChip();
+            if (chip)
+                chip.ClearChip();
+        }
+
+        /// <summary>A booster hits this slot; true when it took effect.</summary>
+        public bool ProcessBooster(BoosterType booster)
+        {
+            var chip = GetChip();
+            if (!chip || chip.destroing)
+                return false;
+            chip.ClearChip();
+            return true;
+        }
     }
 
     public enum Side { Null, Top, Bottom, Left, Right }

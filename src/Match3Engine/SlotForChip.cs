@@ -13,10 +13,17 @@ namespace Match3Engine
         /// <summary>Binds the chip to this slot, and unbinds it from the slot it was in. The chip is not moved.</summary>
         public void SetChip(Chip c)
         {
-            if (c && c.parentSlot && c.parentSlot != this && c.parentSlot.chip == c)
-                c.parentSlot.chip = null;
+            if (c && c.parentSlot && c.parentSlot != this)
+            {
+                if (c.parentSlot.chip == c)
+                    c.parentSlot.chip = null;
+                c.prevSlot = c.parentSlot.slot;
+            }
             if (chip && chip != c && chip.parentSlot == this)
+            {
                 chip.parentSlot = null;
+                chip.prevSlot = slot;
+            }
             chip = c;
             if (c)
                 c.parentSlot = this;

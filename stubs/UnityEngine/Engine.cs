@@ -173,6 +173,13 @@ namespace UnityEngine
     {
         public static int width = 1080;
         public static int height = 1920;
+        public static int sleepTimeout = SleepTimeout.SystemSetting;
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
     }
 
     // ---- art: state only, nothing is drawn ----

@@ -38,6 +38,7 @@ namespace Assets.Scripts.Core
         public int coins;
         public int stars;
         public int keys;
+        public int attempts;
         public bool InfM3LevelCompleted;
         public string userName = "Player";
         public List<BoosterStock> boosters = new List<BoosterStock>();
