@@ -40,11 +40,32 @@ public class GameController : MonoSingleton<GameController>
     public int GetRandomM3Level() { throw new NotImplementedException("Daily challenges and endless play"); }
     /// <summary>Counts a start of the player's level.</summary>
     public void Match3LevelStarted() { Progress.attempts++; }
-    public void CompleteMatch3Level(int addLevel, int coins, bool noKey) { throw new NotImplementedException(Finish); }
+    /// <summary>A won level: the player goes on by addLevel levels, takes the coins and, unless noKey, a key.</summary>
+    public void CompleteMatch3Level(int addLevel, int coins, bool noKey)
+    {
+        Progress.level += addLevel;
+        Progress.coins += coins;
+        if (!noKey)
+            Progress.keys++;
+    }
+
+    /// <summary>Pays coins; false, and nothing paid, when the player has too few.</summary>
+    public bool SpendCoins(int coins)
+    {
+        if (Progress.coins < coins)
+            return false;
+        Progress.coins -= coins;
+        return true;
+    }
     public void QuitMatch3Level() { throw new NotImplementedException("Daily challenges and endless play"); }
     public int GetCoins() { return Progress.coins; }
     public int GetStars() { return Progress.stars; }
-    public bool IsUserReadyForTournaments() { throw new NotImplementedException(Finish); }
+    /// <summary>Tournaments open at the level the tournament settings give, unless they are off.</summary>
+    public bool IsUserReadyForTournaments()
+    {
+        var settings = ResourceManager.GetTournamentSettings();
+        return !settings.disableTournaments && Progress.level >= settings.minM3LevelForTournaments;
+    }
 
     /// <summary>A booster is locked until the player reaches the level the game settings open it at.</summary>
     public bool IsBoosterLocked(BoosterType type)

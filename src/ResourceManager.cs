@@ -49,6 +49,9 @@ public class GameSettings
 {
     public int playableLevelsLimit;
 
+    /// <summary>The photos of the journal, unlocked fragment by fragment on photo levels.</summary>
+    public List<string> journalPhotos = new List<string>();
+
     /// <summary>The level each booster opens at.</summary>
     public List<BoosterUnlock> boosterUnlockLevels = new List<BoosterUnlock>();
 }

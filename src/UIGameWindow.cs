@@ -24,7 +24,9 @@ public class UIGameWindow : UIBaseWindow
         Stars = game.GetStars();
         Level = game.GetMatch3Level();
     }
-    public void SetAddedTPointsCount(int points) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+    public int AddedTPoints { get; private set; }
+
+    public void SetAddedTPointsCount(int points) { AddedTPoints = points; }
     public void HideBottomElements() { throw new NotImplementedException("Mail, reward and special-offer popups"); }
     public void ShowBottomElements() { throw new NotImplementedException("Mail, reward and special-offer popups"); }
 }

@@ -10,6 +10,16 @@ public class UIPopupWindow : UIBaseWindow
         _callback = callback;
         OpenWindow();
     }
+
+    /// <summary>A popup closed without an answer reports Declined to its caller, once.</summary>
+    public override void CloseWindow()
+    {
+        var callback = _callback;
+        _callback = null;
+        base.CloseWindow();
+        if (callback != null)
+            callback(new PopupCallbackParameters { CallbackType = PopupCallbackType.Declined });
+    }
 }
 
 public enum PopupCallbackType

@@ -67,12 +67,26 @@ public static class Program
             case "tap":
                 Touch(int.Parse(w[1]), int.Parse(w[2]), Vector3.zero);
                 return true;
+            case "click":
+                Click(w);
+                return true;
             case "wait":
                 Host.RunUntil(() => false, float.Parse(w[1], CultureInfo.InvariantCulture));
                 return true;
             default:
                 return false;
         }
+    }
+
+    /// <summary>Presses a window's button: calls the method the button is bound to, with its arguments.</summary>
+    private static void Click(string[] w)
+    {
+        var window = UIMainController.Instance.GetWindow(w[1]);
+        if (!window) throw new FormatException("no window");
+        var method = window.GetType().GetMethods().FirstOrDefault(m => m.Name == w[2] && m.GetParameters().Length == w.Length - 3);
+        if (method == null) throw new FormatException("no button");
+        var args = method.GetParameters().Select((p, k) => Convert.ChangeType(w[3 + k], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+        method.Invoke(window, args);
     }
 
     private static Vector3 Direction(string dir)

@@ -6,6 +6,11 @@ namespace Match3Client
     [Serializable]
     public class M3TournamentsClient
     {
-        public void PostScore(int points, Action onDone) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+        /// <summary>Posts the player's points to the tournament server; onDone runs when it answers.</summary>
+        public void PostScore(int points, Action onDone)
+        {
+            var player = MonoSingleton<Assets.Scripts.Core.StorageController>.Instance.Progress.userName;
+            Tournaments.TournamentServer.PostScore(player, points, ok => { if (onDone != null) onDone(); });
+        }
     }
 }

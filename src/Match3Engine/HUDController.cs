@@ -84,7 +84,8 @@ namespace Match3Engine
         public void ShowExplosionChainPopup(Vector3 pos, int length) { LastExplosionChain = length; }
 
         public Vector3? GetCollectPanelSlotPos(UIMainScreen.SlotType slot) { return GetCollectPanelSlotPos((int)slot); }
-        public Vector3? GetCollectPanelSlotPos(int slotId) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+        /// <summary>Where the collect panel's slot is, for items flying to it.</summary>
+        public Vector3? GetCollectPanelSlotPos(int slotId) { return progressPanel.GetSlot(slotId).endPointForAnim.position; }
         public void SetCollectPanelSlotData(int slotId, int value) { CollectPanel[slotId] = value; }
         public void SetCollectPanelSlotData(int slotId, int value, int need) { CollectPanel[slotId] = value; }
         public void AddSlotToCollectPanel(int slotId) { CollectPanel[slotId] = 0; }
@@ -117,8 +118,26 @@ namespace Match3Engine
         public ParticleSystem particle;
         public RectTransform movesCountRoot;
 
-        public ProgressSlot GetSlot(int slotId) { throw new NotImplementedException("Winning, losing and leaving a level"); }
-        public void SetMovesCount(int count) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+        private readonly Dictionary<int, ProgressSlot> _slots = new Dictionary<int, ProgressSlot>();
+
+        public int MovesCount { get; private set; }
+
+        /// <summary>The panel's slot of an item kind, made on first use.</summary>
+        public ProgressSlot GetSlot(int slotId)
+        {
+            ProgressSlot slot;
+            if (!_slots.TryGetValue(slotId, out slot) || !slot)
+            {
+                var go = new GameObject("Slot " + slotId);
+                go.transform.SetParent(transform, false);
+                slot = go.AddComponent<ProgressSlot>();
+                slot.endPointForAnim = (RectTransform)go.transform;
+                _slots[slotId] = slot;
+            }
+            return slot;
+        }
+
+        public void SetMovesCount(int count) { MovesCount = count; }
     }
 
     public class ProgressSlot : MonoBehaviour

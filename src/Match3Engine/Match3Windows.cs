@@ -28,15 +28,57 @@ namespace Match3Engine
     {
         [SerializeField] public FlyingAnimController AnimController;
 
-        public void ShowWinText(float duration, Action<bool> isShowing) { throw new NotImplementedException("Winning, losing and leaving a level"); }
-        public void PlayTournamentPointsAnim(int points, Vector3 startPos, FlyingElementAnimType type) { throw new NotImplementedException("Winning, losing and leaving a level"); }
-        public void ProcessX3TPoints(int points, float delay) { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        public bool WinTextShown { get; private set; }
+        public int TournamentPoints { get; private set; }
+
+        /// <summary>Shows the win text for its duration, telling the caller when it shows and when it is gone.</summary>
+        public void ShowWinText(float duration, Action<bool> isShowing)
+        {
+            StartCoroutine(WinTextRoutine(duration, isShowing));
+        }
+
+        private System.Collections.IEnumerator WinTextRoutine(float duration, Action<bool> isShowing)
+        {
+            WinTextShown = true;
+            isShowing(true);
+            yield return new WaitForSeconds(duration);
+            WinTextShown = false;
+            isShowing(false);
+        }
+
+        /// <summary>Tournament points fly to the counter, which adds them.</summary>
+        public void PlayTournamentPointsAnim(int points, Vector3 startPos, FlyingElementAnimType type)
+        {
+            TournamentPoints += points;
+        }
+
+        /// <summary>The x3 bonus of the energy meter's rainbow: the points are counted twice more.</summary>
+        public void ProcessX3TPoints(int points, float delay)
+        {
+            TournamentPoints += 2 * points;
+        }
     }
 
     /// <summary>Flies reward items along the HUD.</summary>
     public class FlyingAnimController : MonoBehaviour
     {
-        public void PlayCoinsAnimation(UIFlyingAnimParams animParams) { throw new NotImplementedException("Winning, losing and leaving a level"); }
+        /// <summary>One item lands every delay step, each reported with the running total; the callback ends the flight.</summary>
+        public void PlayCoinsAnimation(UIFlyingAnimParams animParams)
+        {
+            StartCoroutine(CoinsRoutine(animParams));
+        }
+
+        private System.Collections.IEnumerator CoinsRoutine(UIFlyingAnimParams p)
+        {
+            for (int i = 1; i <= p.totalRewardCount; i++)
+            {
+                yield return new WaitForSeconds(p.delayStep);
+                if (p.endFlyingItem != null)
+                    p.endFlyingItem(i);
+            }
+            if (p.callback != null)
+                p.callback();
+        }
     }
 
     /// <summary>The root of the popups shown over the board.</summary>

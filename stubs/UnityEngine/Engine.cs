@@ -169,6 +169,20 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The platform's leaderboards: no service here, so each score reported is recorded and accepted.</summary>
+    public static class Social
+    {
+        public static readonly List<KeyValuePair<string, long>> Reported = new List<KeyValuePair<string, long>>();
+
+        static Social() { Host.ResetHandlers += () => Reported.Clear(); }
+
+        public static void ReportScore(long score, string board, Action<bool> callback)
+        {
+            Reported.Add(new KeyValuePair<string, long>(board, score));
+            callback?.Invoke(true);
+        }
+    }
+
     public static class Screen
     {
         public static int width = 1080;

@@ -39,6 +39,9 @@ namespace Assets.Scripts.Core
         public int stars;
         public int keys;
         public int attempts;
+        public int levelsWon;
+        public int boostersUsed;
+        public List<string> unlockedPhotos = new List<string>();
         public bool InfM3LevelCompleted;
         public string userName = "Player";
         public List<BoosterStock> boosters = new List<BoosterStock>();
@@ -54,7 +57,16 @@ namespace Assets.Scripts.Core
     /// <summary>The player's achievements: levels won and boosters used.</summary>
     public class Achievements : MonoSingleton<Achievements>
     {
-        public void LevelComleted(int level) { throw new System.NotImplementedException("Winning, losing and leaving a level"); }
-        public void TrackUseBooster(BoosterType booster) { throw new System.NotImplementedException("Boosters, the energy meter and extra goods"); }
+        private PlayerProgress Progress { get { return MonoSingleton<StorageController>.Instance.Progress; } }
+
+        public void LevelComleted(int level)
+        {
+            Progress.levelsWon++;
+        }
+
+        public void TrackUseBooster(BoosterType booster)
+        {
+            Progress.boostersUsed++;
+        }
     }
 }

@@ -2,21 +2,73 @@ using Match3Engine;
 
 namespace Assets.Scripts.Match3.Stage1
 {
-    /// <summary>Out of moves: the goals left, with extra moves to buy or giving up.</summary>
-    public class UIOutOfMovesWindow : UIBaseWindow
+    /// <summary>
+    /// A level lost: the goals left, with more moves or time to buy with coins, or giving up back to the garden.
+    /// </summary>
+    public abstract class UILevelFailWindow : UIBaseWindow
     {
-        public void SetData(CollectItem[] collecting, int fails) { throw new System.NotImplementedException("Winning, losing and leaving a level"); }
+        public int price = 900;
+
+        public CollectItem[] Collecting { get; private set; }
+        public int FailsCount { get; private set; }
+
+        public void SetData(CollectItem[] collecting, int fails)
+        {
+            Collecting = collecting;
+            FailsCount = fails;
+        }
+
+        protected abstract Goods Extra();
+
+        /// <summary>The buy button: the extra goods go on the board and play goes on; with too few coins nothing happens.</summary>
+        public void OnContinueButtonClick()
+        {
+            if (!MonoSingleton<GameController>.Instance.SpendCoins(price))
+                return;
+            CloseWindow();
+            SessionAssistant.logic.ApplyGoods(Extra());
+        }
+
+        /// <summary>The give-up button: back to the garden.</summary>
+        public void OnGiveUpButtonClick()
+        {
+            CloseWindow();
+            MonoSingleton<LevelLoadController>.Instance.EndMatch3Game();
+        }
     }
 
-    /// <summary>Time is up: the goals left, with extra time to buy or giving up.</summary>
-    public class UITimeUpWindow : UIBaseWindow
+    /// <summary>Out of moves.</summary>
+    public class UIOutOfMovesWindow : UILevelFailWindow
     {
-        public void SetData(CollectItem[] collecting, int fails) { throw new System.NotImplementedException("Winning, losing and leaving a level"); }
+        public int extraMoves = 5;
+
+        protected override Goods Extra() { return new ExtraMoves { Count = extraMoves }; }
     }
 
-    /// <summary>The level is won: its reward.</summary>
+    /// <summary>Time is up.</summary>
+    public class UITimeUpWindow : UILevelFailWindow
+    {
+        public float extraTime = 15f;
+
+        protected override Goods Extra() { return new ExtraTime { Count = extraTime }; }
+    }
+
+    /// <summary>The level is won: its reward; continuing goes back to the garden.</summary>
     public class UILevelCompleteWindow : UIBaseWindow
     {
-        public void SetData(LevelFinishData data, int finishedLevel) { throw new System.NotImplementedException("Winning, losing and leaving a level"); }
+        public LevelFinishData Data { get; private set; }
+        public int FinishedLevel { get; private set; }
+
+        public void SetData(LevelFinishData data, int finishedLevel)
+        {
+            Data = data;
+            FinishedLevel = finishedLevel;
+        }
+
+        public void OnContinueButtonClick()
+        {
+            CloseWindow();
+            MonoSingleton<LevelLoadController>.Instance.EndMatch3Game();
+        }
     }
 }

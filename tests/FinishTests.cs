@@ -1,0 +1,133 @@
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Core;
+using Assets.Scripts.Match3.Stage1;
+using Match3Engine;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class FinishTests : GameTest
+    {
+        /// <summary>Plays a move that matches: of the goal id when one is given, else any.</summary>
+        private static void PlayMove(int goal = -1)
+        {
+            var move = SessionAssistant.Instance.FindMoves()
+                .Where(m => m.solution != null && (goal < 0 || m.solution.id == goal))
+                .OrderByDescending(m => m.potencial).First();
+            var dir = move.toX > move.fromX ? Vector3.right : Vector3.up;
+            Touch(move.fromX, move.fromY, dir);
+            Settle();
+        }
+
+        private static T Window<T>(string name) where T : UIBaseWindow
+        {
+            return UIMainController.Instance.GetWindow<T>(name);
+        }
+
+        private static bool IsOpen(string name)
+        {
+            return UIMainController.Instance.GetWindow(name).CurrentState == WindowState.Opened;
+        }
+
+        [Fact]
+        public void WinningGivesTheRewardAndTheNextLevelAndSavesThePlayer()
+        {
+            LevelLoadController.Instance.StartMatch3Game();
+            Settle();
+            var goals = SessionAssistant.logic.Collecting;
+            var last = goals.First(g => SessionAssistant.Instance.FindMoves().Any(m => m.solution != null && m.solution.id == g.id));
+            foreach (var g in goals)
+                g.collected = g == last ? g.need - 1 : g.need;
+            PlayMove(last.id);
+            int movesLeft = SessionAssistant.Instance.MovesCount;
+
+            Assert.True(Host.RunUntil(() => IsOpen("ShareMotivationPopup"), 30f));
+            Assert.Empty(FieldAssistant.Instance.allSlots);
+            Window<UIPopupWindow>("ShareMotivationPopup").CloseWindow();
+            Assert.True(IsOpen("LevelComplete"));
+
+            var data = Window<UILevelCompleteWindow>("LevelComplete").Data;
+            Assert.Equal(1, data.levelNum);
+            Assert.Equal(50 + movesLeft, data.coins);
+            Assert.Equal(1, Window<UILevelCompleteWindow>("LevelComplete").FinishedLevel);
+            Assert.Equal(2, GameController.Instance.GetMatch3Level());
+            Assert.Equal(data.coins, GameController.Instance.GetCoins());
+
+            var saved = File.ReadAllText(StorageController.Instance.filePath);
+            Assert.Contains("<level>2</level>", saved);
+            Assert.Contains("<coins>" + data.coins + "</coins>", saved);
+            Assert.Contains(Analytics.AnalyticsService.Sent, e => e.name == "m3_level_complete");
+
+            Window<UILevelCompleteWindow>("LevelComplete").OnContinueButtonClick();
+            Assert.False(GameController.Instance.isMatch3Mode);
+            var garden = Window<UIGameWindow>("GameUI");
+            Assert.True(garden.HUDShown);
+            Assert.Equal(2, garden.Level);
+            Assert.Equal(data.coins, garden.Coins);
+        }
+
+        [Fact]
+        public void SavedPlayerIsReadBackAtTheStart()
+        {
+            StorageController.Instance.Progress.level = 7;
+            StorageController.Instance.SaveAll(true);
+            Host.Reset();
+            Assert.Equal(7, GameController.Instance.GetMatch3Level());
+        }
+
+        [Fact]
+        public void RunningOutOfMovesOffersMoreAndContinuing()
+        {
+            LevelLoadController.Instance.StartMatch3Game();
+            Settle();
+            SessionAssistant.Instance.MovesCount = 1;
+            PlayMove();
+            Assert.True(Host.RunUntil(() => IsOpen("OutOfMoves"), 10f));
+
+            var window = Window<UIOutOfMovesWindow>("OutOfMoves");
+            Assert.Same(SessionAssistant.logic.Collecting, window.Collecting);
+            Assert.Equal(1, window.FailsCount);
+            Assert.False(SessionAssistant.Instance.IsPlaying);
+
+            window.OnContinueButtonClick();
+            Assert.True(IsOpen("OutOfMoves"));
+
+            StorageController.Instance.Progress.coins = 1000;
+            window.OnContinueButtonClick();
+            Assert.False(IsOpen("OutOfMoves"));
+            Assert.Equal(100, GameController.Instance.GetCoins());
+            Assert.Equal(5, SessionAssistant.Instance.MovesCount);
+            Assert.True(SessionAssistant.Instance.IsPlaying);
+            PlayMove();
+            Assert.Equal(4, SessionAssistant.Instance.MovesCount);
+        }
+
+        [Fact]
+        public void TimedLevelRunningOutOfTimeOpensTimeUp()
+        {
+            LevelLoadController.Instance.LoadLevel(2);
+            Settle();
+            Assert.True(HUDController.Instance.TimeLimitMode);
+            PlayMove();
+            SessionAssistant.logic.TimeLeft = 2;
+            Assert.True(Host.RunUntil(() => IsOpen("TimeUp"), 10f));
+            Assert.False(SessionAssistant.Instance.IsPlaying);
+        }
+
+        [Fact]
+        public void GivingUpGoesBackToTheGarden()
+        {
+            LevelLoadController.Instance.StartMatch3Game();
+            Settle();
+            SessionAssistant.Instance.MovesCount = 1;
+            PlayMove();
+            Assert.True(Host.RunUntil(() => IsOpen("OutOfMoves"), 10f));
+            Window<UIOutOfMovesWindow>("OutOfMoves").OnGiveUpButtonClick();
+            Assert.False(GameController.Instance.isMatch3Mode);
+            Assert.Empty(FieldAssistant.Instance.allSlots);
+            Assert.Equal(1, GameController.Instance.GetMatch3Level());
+        }
+    }
+}
