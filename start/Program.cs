@@ -67,6 +67,9 @@ public static class Program
             case "tap":
                 Touch(int.Parse(w[1]), int.Parse(w[2]), Vector3.zero);
                 return true;
+            case "bot":
+                RunBot(w.Length > 1 && w[1] != "all" ? int.Parse(w[1]) : 0, w.Contains("all"));
+                return true;
             case "click":
                 Click(w);
                 return true;
@@ -76,6 +79,25 @@ public static class Program
             default:
                 return false;
         }
+    }
+
+    /// <summary>
+    /// Puts the bot in the scene as the editor would, with its loops and whether it goes on through all the
+    /// levels, starts it the Unity way (Invoke "Work") and runs frames until it is done.
+    /// </summary>
+    public static Bot RunBot(int loops, bool allLevels, float cap = 600f)
+    {
+        if (!SessionAssistant.logic)
+            LevelLoadController.Instance.LoadLevel(GameController.Instance.GetMatch3Level());
+        LevelStat.Instance.LoadCurrent();
+        var bot = Host.CreateSceneObject<Bot>();
+        bot.Loops = loops;
+        bot.AllLevels = allLevels;
+        bot.Invoke("Work", 0);
+        int idle = 0;
+        Host.RunUntil(() => (idle = !bot.IsInvoking() && !SessionAssistant.Instance.isPlaying ? idle + 1 : 0) > 60, cap);
+        UnityEngine.Object.Destroy(bot.gameObject);
+        return bot;
     }
 
     /// <summary>Presses a window's button: calls the method the button is bound to, with its arguments.</summary>

@@ -87,3 +87,27 @@ namespace Game.Tests
         }
     }
 }
+
+namespace Game.Tests
+{
+    using Match3Engine;
+
+    public class BotTests : GameTest
+    {
+        [Fact]
+        public void BotWinsTheFirstLevelAndRecordsItsGoals()
+        {
+            LevelLoadController.Instance.LoadLevel(1);
+            var bot = Program.RunBot(0, false, 300f);
+
+            LevelStat.Instance.RemoveDataForLevel(1);
+            LevelStat.Instance.LoadCurrent();
+            var record = Assert.Single(LevelStat.Instance.GetDataForLevel(1));
+            Assert.Equal(200, record.movesLimit);
+            Assert.InRange(record.moves, 1, 199);
+            Assert.Equal(new[] { 0, 3 }, System.Array.ConvertAll(record.collectData, c => c.id));
+            Assert.All(record.collectData, c => Assert.True(c.collected >= c.need));
+            Assert.Empty(FieldAssistant.Instance.allSlots);
+        }
+    }
+}
