@@ -52,6 +52,9 @@ public class GameSettings
     /// <summary>The photos of the journal, unlocked fragment by fragment on photo levels.</summary>
     public List<string> journalPhotos = new List<string>();
 
+    /// <summary>The boosters a new player starts with.</summary>
+    public List<Assets.Scripts.Core.BoosterStock> startBoosters = new List<Assets.Scripts.Core.BoosterStock>();
+
     /// <summary>The level each booster opens at.</summary>
     public List<BoosterUnlock> boosterUnlockLevels = new List<BoosterUnlock>();
 }

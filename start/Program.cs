@@ -70,6 +70,13 @@ public static class Program
             case "bot":
                 RunBot(w.Length > 1 && w[1] != "all" ? int.Parse(w[1]) : 0, w.Contains("all"));
                 return true;
+            case "booster":
+                var type = (BoosterType)Enum.Parse(typeof(BoosterType), w[1], true);
+                if (type == BoosterType.Hammer || type == BoosterType.Swap)
+                    HUDController.Instance.OnBoosterButtonClick(type);
+                else
+                    GameController.Instance.SelectBooster(type);
+                return true;
             case "click":
                 Click(w);
                 return true;
@@ -160,6 +167,9 @@ public static class Program
         sb.Append(hud.TimeLimitMode ? "time " + hud.TimeLeft.ToString("F1", CultureInfo.InvariantCulture) : "moves " + hud.MovesCount);
         if (hud.Goals.Count > 0)
             sb.Append(" | goals ").Append(string.Join(", ", hud.Goals.Select(g => g.Key + ":" + g.Value.Key + "/" + g.Value.Value)));
+        if (hud.BoosterButtons.Count > 0)
+            sb.Append(" | boosters ").Append(string.Join(", ", hud.BoosterButtons.Select(b => b.Key + ":" + (b.Value < 0 ? "locked" : b.Value.ToString()))));
+        sb.Append(" | energy ").Append(hud.Energy);
         sb.AppendLine();
         var open = UnityEngine.Object.FindObjectsOfType<UIBaseWindow>().Where(wnd => wnd.CurrentState == WindowState.Opened).Select(wnd => wnd.name);
         sb.Append("windows: ").AppendLine(string.Join(", ", open));

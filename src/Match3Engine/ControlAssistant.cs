@@ -55,8 +55,7 @@ namespace Match3Engine
             {
                 _pressed = SlotAt(Pointer());
                 _dragged = false;
-                var game = MonoSingleton<GameController>.Instance;
-                _swapLocked |= game.IsBoosterSelected(BoosterType.Hammer) || game.IsBoosterSelected(BoosterType.Swap);
+                _swapLocked |= MonoSingleton<GameController>.Instance.IsBoosterSelected(BoosterType.Hammer);
                 if (_pressed && OnPressStartSlot != null)
                     OnPressStartSlot(_pressed);
             }

@@ -369,9 +369,45 @@ namespace Match3Engine
 
         public void SetLockAndShell(Chip chip, int x, int y, int lockPower, int shellPower) { throw new NotImplementedException("Board items and creatures react to play"); }
 
-        public Slot GetRandomSlotToReplaceChip() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
-        public void ReplaceRandomChipToPowerup(int level, Predicate<Slot> filter) { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
-        public void ReplaceRandomChipToRainbow(Predicate<Slot> filter) { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
-        public void AddPowerupWithDelay(int x, int y, int level, float delay = 0f) { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        public Slot GetRandomSlotToReplaceChip()
+        {
+            return GetRandomSlot(null, s => CanReplaceChip(s, true, false));
+        }
+
+        /// <summary>A random slot that passes the filter gets a bomb of the level (1 to 5, radius 0 to 4) in place of its chip.</summary>
+        public void ReplaceRandomChipToPowerup(int level, Predicate<Slot> filter)
+        {
+            var slot = GetRandomSlot(null, s => filter(s));
+            if (slot)
+                ReplaceChip(slot, GetNewBombByRadius(slot.x, slot.y, slot.transform.position, 20 + level));
+        }
+
+        public void ReplaceRandomChipToRainbow(Predicate<Slot> filter)
+        {
+            var slot = GetRandomSlot(null, s => filter(s));
+            if (slot)
+                ReplaceChip(slot, GetNewRainbow(slot.x, slot.y, slot.transform.position, 0));
+        }
+
+        private static void ReplaceChip(Slot slot, Chip chip)
+        {
+            if (slot.GetChip())
+                slot.GetChip().HideChip();
+            slot.SetChip(chip);
+        }
+
+        /// <summary>After the delay, the chip at x, y turns into a bomb of the level.</summary>
+        public void AddPowerupWithDelay(int x, int y, int level, float delay = 0f)
+        {
+            StartCoroutine(AddPowerupRoutine(x, y, level, delay));
+        }
+
+        private System.Collections.IEnumerator AddPowerupRoutine(int x, int y, int level, float delay)
+        {
+            yield return new WaitForSeconds(delay);
+            var slot = GetSlot(x, y);
+            if (CanReplaceChip(slot, false, false))
+                ReplaceChip(slot, GetNewBombByRadius(x, y, slot.transform.position, 20 + level));
+        }
     }
 }

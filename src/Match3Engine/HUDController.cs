@@ -67,7 +67,40 @@ namespace Match3Engine
         public void LockUpdateProgress(bool locked) { ProgressLocked = locked; }
         public void ShowTaskPanel(int levelNum, Dictionary<string, KeyValuePair<int, int>> tasks) { Tasks = tasks; }
 
-        public void RefreshBoosterButtons() { throw new NotImplementedException("Boosters, the energy meter and extra goods"); }
+        /// <summary>The booster buttons as shown: how many of each the player has, -1 for a locked one.</summary>
+        public readonly Dictionary<BoosterType, int> BoosterButtons = new Dictionary<BoosterType, int>();
+
+        private static readonly BoosterType[] InLevelBoosters = { BoosterType.Hammer, BoosterType.Swap };
+
+        public void RefreshBoosterButtons()
+        {
+            var game = MonoSingleton<GameController>.Instance;
+            foreach (var type in InLevelBoosters)
+                BoosterButtons[type] = game.IsBoosterLocked(type) ? -1 : game.GetBoosterCount(type);
+            var swap = SessionAssistant.logic ? SessionAssistant.logic.GetComponent<BoosterSwap>() : null;
+            if (swap && !game.IsBoosterSelected(BoosterType.Swap))
+                swap.enabled = false;
+        }
+
+        /// <summary>
+        /// A booster button of the HUD: an open booster the player has is chosen (the swap booster is armed), and
+        /// chosen again it is let go.
+        /// </summary>
+        public void OnBoosterButtonClick(BoosterType type)
+        {
+            var game = MonoSingleton<GameController>.Instance;
+            if (game.IsBoosterLocked(type) || game.GetBoosterCount(type) <= 0)
+                return;
+            if (game.IsBoosterSelected(type))
+                game.DeselectBooster(type);
+            else
+                game.SelectBooster(type);
+            if (type == BoosterType.Swap && SessionAssistant.logic)
+                SessionAssistant.logic.GetComponent<BoosterSwap>().enabled = game.IsBoosterSelected(type);
+            if (type == BoosterType.Hammer && !game.IsBoosterSelected(type))
+                MonoSingleton<ControlAssistant>.Instance.UnlockSwap();
+            RefreshBoosterButtons();
+        }
         /// <summary>The energy meter: its energy and how full it is, 0 to 1.</summary>
         public void SetScore(int energy, float fill)
         {

@@ -111,6 +111,7 @@ namespace Match3Engine
         public Vector2 scale;
         public float opacity;
 
+        /// <summary>Pushes the mask's values to what draws it; nothing is drawn here.</summary>
         public void ApplyParams() { }
     }
 

@@ -93,7 +93,7 @@ namespace DG.Tweening
             tw.apply = t =>
             {
                 if (target is UnityEngine.Object o && !o) { tw.killed = true; return; }
-                setter(lerp(from, end, t));
+                setter(t >= 1f ? end : lerp(from, end, t));
             };
             _tweens.Add(tw);
             return tw;

@@ -21,6 +21,9 @@ namespace Assets.Scripts.Core
             if (File.Exists(filePath))
                 using (var stream = File.OpenRead(filePath))
                     Progress = (PlayerProgress)new XmlSerializer(typeof(PlayerProgress)).Deserialize(stream);
+            else
+                foreach (var stock in ResourceManager.GetGameSettings().startBoosters)
+                    Progress.boosters.Add(new BoosterStock { type = stock.type, count = stock.count });
         }
 
         public void SaveAll(bool force)
