@@ -22,8 +22,10 @@ public class AssetBundlesLoader : MonoSingleton<AssetBundlesLoader>
         return Resources.Load<T>(bundle + "/" + folder + "/" + name);
     }
 
+    /// <summary>The tutorials' settings file; with none, no level has a tutorial.</summary>
     public FUESettings GetFUESettings(string bundle, string assetName)
     {
-        return Resources.Load<FUESettings>(assetName);
+        var asset = Resources.Load<TextAsset>(assetName);
+        return asset ? new LevelLoaderXML(new System.IO.MemoryStream(asset.bytes)).Load<FUESettings>() : ScriptableObject.CreateInstance<FUESettings>();
     }
 }
