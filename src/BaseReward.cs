@@ -1,3 +1,6 @@
+using System;
+using Assets.Scripts.Core;
+
 public enum RewardType
 {
     Coins,
@@ -17,9 +20,23 @@ public abstract class BaseReward
     public string reqName;
     public string additionalName;
 
+    protected static PlayerProgress Progress { get { return MonoSingleton<StorageController>.Instance.Progress; } }
+
+    /// <summary>The reward of the type: coins, a booster (reqName names it), or an item of the garden (reqName).</summary>
     public static BaseReward CreateRewardByType(RewardType type, int amount, string reqName = null, string additionalName = null)
     {
-        throw new System.NotImplementedException("Mail, reward and special-offer popups");
+        BaseReward reward;
+        switch (type)
+        {
+            case RewardType.Coins: reward = new CoinsReward(); break;
+            case RewardType.Booster: reward = new BoosterReward(); break;
+            default: reward = new ItemReward(); break;
+        }
+        reward.type = type;
+        reward.amount = amount;
+        reward.reqName = reqName;
+        reward.additionalName = additionalName;
+        return reward;
     }
 
     public RewardType GetRewardType()
@@ -27,15 +44,14 @@ public abstract class BaseReward
         return type;
     }
 
+    /// <summary>The view of the reward's item, under RewardPrefabs.</summary>
     public virtual string GetUIPrefabName()
     {
-        throw new System.NotImplementedException("Mail, reward and special-offer popups");
+        return "Reward" + type;
     }
 
-    public virtual void DoPostAction()
-    {
-        throw new System.NotImplementedException("Mail, reward and special-offer popups");
-    }
+    /// <summary>What follows the reward: the player is given it.</summary>
+    public abstract void DoPostAction();
 }
 
 public class CoinsReward : BaseReward
@@ -44,8 +60,26 @@ public class CoinsReward : BaseReward
     {
         return amount;
     }
+
+    public override void DoPostAction()
+    {
+        Progress.coins += amount;
+    }
 }
 
 public class BoosterReward : BaseReward
 {
+    public override void DoPostAction()
+    {
+        MonoSingleton<GameController>.Instance.AddBooster((BoosterType)Enum.Parse(typeof(BoosterType), reqName), amount);
+    }
+}
+
+/// <summary>An item of the garden: a dress, an animal, a pet's skin, or a building's progress or look.</summary>
+public class ItemReward : BaseReward
+{
+    public override void DoPostAction()
+    {
+        Progress.items.Add(reqName);
+    }
 }

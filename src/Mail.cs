@@ -10,12 +10,22 @@ public class Mail
     public List<BaseReward> Rewards = new List<BaseReward>();
 }
 
-public class CoinsMailReward : BaseReward
+public class CoinsMailReward : CoinsReward
 {
-    public int Coins;
+    public int Coins { get { return amount; } set { amount = value; } }
 }
 
 public class BoosterMailReward : BaseReward
 {
     public BoosterType Type;
+
+    public override string GetUIPrefabName()
+    {
+        return "RewardBooster";
+    }
+
+    public override void DoPostAction()
+    {
+        MonoSingleton<GameController>.Instance.AddBooster(Type, amount);
+    }
 }

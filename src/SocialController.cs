@@ -9,7 +9,23 @@ public class SocialController : MonoSingleton<SocialController>
 {
     /// <summary>Sharing goes through the social network, which logs the player in when it has to.</summary>
     public bool IsShareAvailable(SocialShareType type) { return true; }
-    public void ShareWithLogin(SocialShareType type, string id) { throw new System.NotImplementedException("Mail, reward and special-offer popups"); }
+    /// <summary>Shares, logging the player in first when needed; a post shared is told to the open windows.</summary>
+    public void ShareWithLogin(SocialShareType type, string id)
+    {
+        if (Facebook.Unity.FB.IsLoggedIn)
+            Share(type, id);
+        else
+            Facebook.Unity.FB.LogIn(ok => { if (ok) Share(type, id); });
+    }
+
+    private void Share(SocialShareType type, string id)
+    {
+        Facebook.Unity.FB.ShareLink(type + ":" + id, ok =>
+        {
+            if (ok)
+                UIMainController.Instance.SendUIEvent(new UIEventsArgs { eventType = UIEventType.SocialPostShared });
+        });
+    }
 }
 
 public static class SocialServices

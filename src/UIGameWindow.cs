@@ -27,20 +27,37 @@ public class UIGameWindow : UIBaseWindow
     public int AddedTPoints { get; private set; }
 
     public void SetAddedTPointsCount(int points) { AddedTPoints = points; }
-    public void HideBottomElements() { throw new NotImplementedException("Mail, reward and special-offer popups"); }
-    public void ShowBottomElements() { throw new NotImplementedException("Mail, reward and special-offer popups"); }
+    public bool BottomElementsShown { get; private set; } = true;
+
+    public void HideBottomElements() { BottomElementsShown = false; }
+    public void ShowBottomElements() { BottomElementsShown = true; }
 }
 
-/// <summary>Flies reward icons from a point to their counter on the HUD.</summary>
+/// <summary>Flies reward icons from a point to their counter on the HUD, then calls back; killed, it stops with no call.</summary>
 public class UIRewardAnimation : MonoBehaviour
 {
+    public float duration = 1f;
+
+    public bool Playing { get; private set; }
+
     public void PlayRewardAnimation(BaseReward reward, RectTransform startPoint, Action onComplete, bool isBooster)
     {
-        throw new NotImplementedException("Mail, reward and special-offer popups");
+        KillRewardAnimation();
+        StartCoroutine(Fly(onComplete));
+    }
+
+    private System.Collections.IEnumerator Fly(Action onComplete)
+    {
+        Playing = true;
+        yield return new WaitForSeconds(duration);
+        Playing = false;
+        if (onComplete != null)
+            onComplete();
     }
 
     public void KillRewardAnimation()
     {
-        throw new NotImplementedException("Mail, reward and special-offer popups");
+        StopAllCoroutines();
+        Playing = false;
     }
 }

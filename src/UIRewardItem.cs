@@ -1,10 +1,16 @@
+using TMPro;
 using UnityEngine;
 
 /// <summary>Shows a reward's icon and amount.</summary>
 public class UIRewardItem : MonoBehaviour
 {
+    public TMP_Text amountText;
+
+    public BaseReward Reward { get; private set; }
+
     public void SetReward(BaseReward reward, bool showAmount = true)
     {
-        throw new System.NotImplementedException("Mail, reward and special-offer popups");
+        Reward = reward;
+        amountText.text = showAmount ? reward.amount.ToString() : string.Empty;
     }
 }

@@ -77,6 +77,23 @@ public static class Program
                 else
                     GameController.Instance.SelectBooster(type);
                 return true;
+            case "mail":
+                OpenMail("MailPopup", null, w.Skip(1).ToArray());
+                return true;
+            case "boostermail":
+                OpenMail("BoosterRewardPopup", null, w.Skip(1).ToArray());
+                return true;
+            case "chapter":
+                OpenMail("ChapterRewardPopup", w[1], w.Skip(2).ToArray());
+                return true;
+            case "offer":
+                var offer = new SpecialOffer { productId = "coins_pack" };
+                offer.RewardsList.rewards.Add(BaseReward.CreateRewardByType(RewardType.Coins, int.Parse(w[1])));
+                var texts = ScriptableObject.CreateInstance<SpecialOfferSO>();
+                texts.titleKey = "coins_pack_title";
+                texts.descriptionKey = "coins_pack_description";
+                UIMainController.Instance.GetWindow<UICoinsPackSpecialOffer>("CoinsPackSpecialOffer").OpenWindow(offer, texts);
+                return true;
             case "click":
                 Click(w);
                 return true;
@@ -105,6 +122,31 @@ public static class Program
         Host.RunUntil(() => (idle = !bot.IsInvoking() && !SessionAssistant.Instance.isPlaying ? idle + 1 : 0) > 60, cap);
         UnityEngine.Object.Destroy(bot.gameObject);
         return bot;
+    }
+
+    /// <summary>
+    /// Opens a mail popup as the garden does, with the rewards given as "coins N" or a booster and its count;
+    /// the player is given them once the mail is accepted.
+    /// </summary>
+    private static void OpenMail(string window, string chapter, string[] rewards)
+    {
+        var mail = new Mail { UISpriteName = "welcome", TitleTextKey = "welcome_title", MailTextKey = "welcome", ButtonTextKey = "welcome_button" };
+        for (int k = 0; k + 1 < rewards.Length; k += 2)
+        {
+            int n = int.Parse(rewards[k + 1]);
+            if (rewards[k] == "coins")
+                mail.Rewards.Add(new CoinsMailReward { Coins = n });
+            else
+                mail.Rewards.Add(new BoosterMailReward { Type = (BoosterType)Enum.Parse(typeof(BoosterType), rewards[k], true), amount = n });
+        }
+        var popup = UIMainController.Instance.GetWindow<UIBaseMailPopup>(window);
+        if (chapter != null)
+            ((UIChapterRewardPopup)popup).SetData(chapter);
+        popup.OpenMailPopup(mail, answer =>
+        {
+            if (answer.CallbackType == PopupCallbackType.Accepted)
+                mail.Rewards.ForEach(r => r.DoPostAction());
+        });
     }
 
     /// <summary>Presses a window's button: calls the method the button is bound to, with its arguments.</summary>
@@ -169,7 +211,7 @@ public static class Program
             sb.Append(" | goals ").Append(string.Join(", ", hud.Goals.Select(g => g.Key + ":" + g.Value.Key + "/" + g.Value.Value)));
         if (hud.BoosterButtons.Count > 0)
             sb.Append(" | boosters ").Append(string.Join(", ", hud.BoosterButtons.Select(b => b.Key + ":" + (b.Value < 0 ? "locked" : b.Value.ToString()))));
-        sb.Append(" | energy ").Append(hud.Energy);
+        sb.Append(" | energy ").Append(hud.Energy).Append(" | coins ").Append(GameController.Instance.GetCoins());
         sb.AppendLine();
         var open = UnityEngine.Object.FindObjectsOfType<UIBaseWindow>().Where(wnd => wnd.CurrentState == WindowState.Opened).Select(wnd => wnd.name);
         sb.Append("windows: ").AppendLine(string.Join(", ", open));

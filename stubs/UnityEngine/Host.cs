@@ -440,6 +440,7 @@ namespace UnityEngine
         {
             var go = new GameObject(name, false);
             var lengths = new Dictionary<string, int>();
+            var values = new List<string[]>();
             var comps = new List<Component>();
             foreach (var raw in lines)
             {
@@ -448,7 +449,8 @@ namespace UnityEngine
                 if (line.Contains("="))
                 {
                     var parts = line.Split('=');
-                    lengths[parts[0].Trim()] = int.Parse(parts[1].Trim());
+                    if (parts[0].Contains("[")) values.Add(new[] { parts[0].Trim(), parts[1].Trim() });
+                    else lengths[parts[0].Trim()] = int.Parse(parts[1].Trim());
                     continue;
                 }
                 var type = FindType(line);
@@ -456,7 +458,19 @@ namespace UnityEngine
                 comps.Add(type == typeof(Transform) || type == typeof(RectTransform) ? go.transform : go.GetComponent(type) ?? go.AddComponent(type));
             }
             foreach (var c in comps) Wire(c, go, lengths);
+            foreach (var v in values) SetViewValue(comps, v[0], v[1]);
             return go;
+        }
+
+        /// <summary>A value the editor set on an element of an array: "Type.field[i].member = value".</summary>
+        private static void SetViewValue(List<Component> comps, string path, string value)
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(path, @"^(\w+)\.(\w+)\[(\d+)\]\.(\w+)$");
+            var comp = comps.First(c => c.GetType().Name == m.Groups[1].Value);
+            var arr = (IList)SerializedFields(comp.GetType()).First(f => f.Name == m.Groups[2].Value).GetValue(comp);
+            var item = arr[int.Parse(m.Groups[3].Value)];
+            var member = item.GetType().GetField(m.Groups[4].Value);
+            member.SetValue(item, member.FieldType.IsEnum ? Enum.Parse(member.FieldType, value) : Convert.ChangeType(value, member.FieldType, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         internal static Type FindType(string name)
@@ -549,6 +563,13 @@ namespace UnityEngine
                 var nl = (IList)Activator.CreateInstance(v.GetType());
                 foreach (var x in list) nl.Add(Remap(x, map));
                 return nl;
+            }
+            var t = v.GetType();
+            if (t.IsClass && !(v is Object) && !(v is string) && t.IsDefined(typeof(SerializableAttribute), false))
+            {
+                var copy = Activator.CreateInstance(t, true);
+                foreach (var f in SerializedFields(t)) f.SetValue(copy, Remap(f.GetValue(v), map));
+                return copy;
             }
             return v;
         }

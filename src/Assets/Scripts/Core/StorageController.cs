@@ -45,6 +45,7 @@ namespace Assets.Scripts.Core
         public int levelsWon;
         public int boostersUsed;
         public List<string> unlockedPhotos = new List<string>();
+        public List<string> items = new List<string>();
         public bool InfM3LevelCompleted;
         public string userName = "Player";
         public List<BoosterStock> boosters = new List<BoosterStock>();
