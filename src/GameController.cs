@@ -37,7 +37,8 @@ public class GameController : MonoSingleton<GameController>
 
     /// <summary>The level the player plays next.</summary>
     public int GetMatch3Level() { return Progress.level; }
-    public int GetRandomM3Level() { throw new NotImplementedException("Daily challenges and endless play"); }
+    /// <summary>A level for endless play: any of the playable levels.</summary>
+    public int GetRandomM3Level() { return UnityEngine.Random.Range(1, ResourceManager.GetGameSettings().playableLevelsLimit + 1); }
     /// <summary>Counts a start of the player's level.</summary>
     public void Match3LevelStarted() { Progress.attempts++; }
     /// <summary>A won level: the player goes on by addLevel levels, takes the coins and, unless noKey, a key.</summary>
@@ -57,7 +58,23 @@ public class GameController : MonoSingleton<GameController>
         Progress.coins -= coins;
         return true;
     }
-    public void QuitMatch3Level() { throw new NotImplementedException("Daily challenges and endless play"); }
+    /// <summary>
+    /// A level of a challenge is won: the sequence goes on with its next level, and after its last the player
+    /// is back in the garden with the challenge's map.
+    /// </summary>
+    public void QuitMatch3Level()
+    {
+        var llc = MonoSingleton<LevelLoadController>.Instance;
+        if (llc.IsSequenceModeSequence() && !llc.IsSequenceComplete())
+        {
+            llc.LoadNextLevelFromSequence();
+            return;
+        }
+        llc.EndMatch3Game();
+        var map = UIMainController.Instance.GetWindow<UIChallengesProgressPopup>("ChallengeProgressPopup");
+        map.SetData(DailyChallenges.GetCurrentPlayingChallenge(), true);
+        map.OpenWindow();
+    }
     public int GetCoins() { return Progress.coins; }
     public int GetStars() { return Progress.stars; }
     /// <summary>Tournaments open at the level the tournament settings give, unless they are off.</summary>

@@ -10,7 +10,12 @@ public class SceneLoader : MonoSingleton<SceneLoader>
         ActiveScene = to;
     }
 
-    public void TryStartMatch3() { throw new System.NotImplementedException("Daily challenges and endless play"); }
+    /// <summary>Goes over to the match-3 scene, unless it plays already.</summary>
+    public void TryStartMatch3()
+    {
+        if (ActiveScene != "Match3Scene")
+            MonoSingleton<Match3Engine.LevelLoadController>.Instance.StartMatch3Game();
+    }
 }
 
 /// <summary>The garden's location assets, hidden while the match-3 mode plays.</summary>

@@ -94,6 +94,11 @@ public static class Program
                 texts.descriptionKey = "coins_pack_description";
                 UIMainController.Instance.GetWindow<UICoinsPackSpecialOffer>("CoinsPackSpecialOffer").OpenWindow(offer, texts);
                 return true;
+            case "challenges":
+                var map = UIMainController.Instance.GetWindow<UIChallengesProgressPopup>("ChallengeProgressPopup");
+                map.SetData(GameController.Instance.DailyChallenges.GetCurrentPlayingChallenge());
+                map.OpenWindow();
+                return true;
             case "click":
                 Click(w);
                 return true;

@@ -89,7 +89,21 @@ namespace Match3Engine
     /// <summary>The tasks of a level of a sequence, shown before it starts.</summary>
     public class UIMatch3TaskAdvancedWindow : UIBaseWindow
     {
-        public void OpenWindowSequence() { throw new NotImplementedException("Daily challenges and endless play"); }
+        public System.Collections.Generic.Dictionary<string, System.Collections.Generic.KeyValuePair<int, int>> Tasks { get; private set; }
+
+        /// <summary>Shows the tasks of the sequence's level and starts it.</summary>
+        public void OpenWindowSequence()
+        {
+            var llc = MonoSingleton<LevelLoadController>.Instance;
+            Tasks = llc.GetLevelTasks(llc.LoadedLevelNum);
+            OpenWindow();
+            llc.LoadCurrLevel();
+        }
+
+        public void OnPlayButtonClick()
+        {
+            CloseWindow();
+        }
     }
 
     /// <summary>The animation a tutorial plays over the board.</summary>

@@ -153,7 +153,7 @@ namespace UnityEngine
             }
             if (file != null && (type == typeof(TextAsset) || type == typeof(Object)))
                 return new TextAsset(File.ReadAllBytes(file)) { name = name };
-            if (file != null || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type == typeof(TextAsset) || type.IsAbstract)
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type == typeof(TextAsset) || type.IsAbstract)
                 return null;
             var asset = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type, true);
             asset.name = name;

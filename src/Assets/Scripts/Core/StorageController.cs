@@ -46,6 +46,10 @@ namespace Assets.Scripts.Core
         public int boostersUsed;
         public List<string> unlockedPhotos = new List<string>();
         public List<string> items = new List<string>();
+        public DailyChallengeState challengeState;
+        public int challengePassed;
+        public int challengeFails;
+        public long challengeEndTicks;
         public bool InfM3LevelCompleted;
         public string userName = "Player";
         public List<BoosterStock> boosters = new List<BoosterStock>();

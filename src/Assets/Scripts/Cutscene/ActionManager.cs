@@ -10,5 +10,13 @@ namespace Assets.Scripts.Cutscene
         {
             Paused = pause;
         }
+
+        /// <summary>The garden's actions played, by name.</summary>
+        public readonly System.Collections.Generic.List<string> Played = new System.Collections.Generic.List<string>();
+
+        public void PlayAction(string action)
+        {
+            Played.Add(action);
+        }
     }
 }

@@ -8,6 +8,14 @@ namespace Match3Engine.UI.EventQueueController
     {
         public bool IsActive = true;
 
-        public void TryDequeueCurrentWindow() { throw new NotImplementedException("Daily challenges and endless play"); }
+        /// <summary>The windows waiting their turn, by name.</summary>
+        public readonly System.Collections.Generic.Queue<string> Windows = new System.Collections.Generic.Queue<string>();
+
+        /// <summary>The window at the head of the queue has been dealt with: the next one may come.</summary>
+        public void TryDequeueCurrentWindow()
+        {
+            if (Windows.Count > 0)
+                Windows.Dequeue();
+        }
     }
 }

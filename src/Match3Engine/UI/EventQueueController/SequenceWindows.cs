@@ -1,14 +1,37 @@
 namespace Match3Engine.UI.EventQueueController
 {
-    /// <summary>A sequence level is out of moves: retry the sequence or give up.</summary>
-    public class UISeqLevelOutOfMovesWindow : UIBaseWindow
+    /// <summary>A level of a sequence is lost: retry the sequence from its first level to win, or give up.</summary>
+    public abstract class UISeqLevelFailWindow : UIBaseWindow
     {
-        public void SetData(int levelId, CollectItem[] collecting, int fails) { throw new System.NotImplementedException("Daily challenges and endless play"); }
+        public int LevelId { get; private set; }
+        public CollectItem[] Collecting { get; private set; }
+        public int FailsCount { get; private set; }
+
+        public void SetData(int levelId, CollectItem[] collecting, int fails)
+        {
+            LevelId = levelId;
+            Collecting = collecting;
+            FailsCount = fails;
+        }
+
+        public void OnRetryButtonClick()
+        {
+            CloseWindow();
+            MonoSingleton<LevelLoadController>.Instance.RestartLevelSequence();
+        }
+
+        public void OnGiveUpButtonClick()
+        {
+            CloseWindow();
+            MonoSingleton<LevelLoadController>.Instance.EndMatch3Game();
+        }
     }
 
-    /// <summary>A sequence level's time is up: retry the sequence or give up.</summary>
-    public class UISeqLevelTimeUpWindow : UIBaseWindow
+    public class UISeqLevelOutOfMovesWindow : UISeqLevelFailWindow
     {
-        public void SetData(int levelId, CollectItem[] collecting, int fails) { throw new System.NotImplementedException("Daily challenges and endless play"); }
+    }
+
+    public class UISeqLevelTimeUpWindow : UISeqLevelFailWindow
+    {
     }
 }

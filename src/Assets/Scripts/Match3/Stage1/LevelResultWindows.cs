@@ -65,10 +65,15 @@ namespace Assets.Scripts.Match3.Stage1
             FinishedLevel = finishedLevel;
         }
 
+        /// <summary>Back to the garden; in endless play, on to another level.</summary>
         public void OnContinueButtonClick()
         {
             CloseWindow();
-            MonoSingleton<LevelLoadController>.Instance.EndMatch3Game();
+            var llc = MonoSingleton<LevelLoadController>.Instance;
+            if (llc.SequenceMode == LevelSequenceMod.InfinityMode)
+                llc.LoadNextLevelFromSequence();
+            else
+                llc.EndMatch3Game();
         }
     }
 }

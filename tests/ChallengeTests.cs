@@ -1,0 +1,117 @@
+using System.Linq;
+using Assets.Scripts.Core;
+using Match3Engine;
+using Match3Engine.UI.EventQueueController;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ChallengeTests : GameTest
+    {
+        private static UIChallengesProgressPopup OpenMap()
+        {
+            var map = UIMainController.Instance.GetWindow<UIChallengesProgressPopup>("ChallengeProgressPopup");
+            map.SetData(GameController.Instance.DailyChallenges.GetCurrentPlayingChallenge());
+            map.OpenWindow();
+            Host.RunFrames(2);
+            return map;
+        }
+
+        private static void WinLevel()
+        {
+            foreach (var g in SessionAssistant.logic.Collecting)
+                g.collected = g.need;
+            SessionAssistant.logic.CheckComplete();
+        }
+
+        [Fact]
+        public void MapShowsTheChallengeWithItsPassedLevelsAndTime()
+        {
+            StorageController.Instance.Progress.challengePassed = 2;
+            var map = OpenMap();
+
+            Assert.Equal(5, map.circlesRoot.childCount);
+            Assert.Equal(4, map.tracksRoot.childCount);
+            var circles = Enumerable.Range(0, 5).Select(i => map.circlesRoot.GetChild(i).GetComponent<UIChallengesProgressElement>()).ToArray();
+            Assert.Equal(new[] { true, true, false, false, false }, circles.Select(c => c.Passed));
+            Assert.Equal("3", circles[2].textElement.text);
+            Assert.NotNull(circles[2].Reward);
+            Assert.Equal(3, circles[2].LevelNum);
+            Assert.Null(circles[0].Reward);
+            Assert.Equal("1d 00:00:00", map.timerText.text);
+            Assert.Equal("Spring challenge", map.titleText.text);
+            Assert.True(map.playButton.activeSelf);
+        }
+
+        [Fact]
+        public void PlayStartsTheFirstUnplayedLevelAndAWinReportsAndOpensTheNext()
+        {
+            StorageController.Instance.Progress.challengePassed = 1;
+            var map = OpenMap();
+            map.OpenStartMatch3Window();
+            Settle();
+
+            var llc = LevelLoadController.Instance;
+            Assert.Equal(LevelSequenceMod.DailyChallangeMode, llc.SequenceMode);
+            Assert.Equal(2, llc.LoadedLevelNum);
+            Assert.Equal("2/5", HUDController.Instance.LevelLabel);
+            Assert.Equal(DailyChallengeState.Progress, StorageController.Instance.Progress.challengeState);
+            Assert.True(GameController.Instance.DailyChallenges.GetCurrentPlayingChallenge().GetSecondsLeft() > 0);
+
+            WinLevel();
+            Assert.True(Host.RunUntil(() => llc.CurrSequenceNum == 3 && SessionAssistant.logic && !SessionAssistant.logic.IsFinished, 30f));
+            Assert.Equal(2, StorageController.Instance.Progress.challengePassed);
+            Assert.Equal(1, llc.LoadedLevelNum);
+            Assert.Equal("3/5", HUDController.Instance.LevelLabel);
+        }
+
+        [Fact]
+        public void LosingAChallengeLevelOpensItsOwnWindow()
+        {
+            var map = OpenMap();
+            map.OpenStartMatch3Window();
+            Settle();
+            SessionAssistant.Instance.MovesCount = 0;
+            Assert.True(Host.RunUntil(() => UIMainController.Instance.GetWindow("SeqLevelOutOfMoves").CurrentState == WindowState.Opened, 10f));
+            var window = UIMainController.Instance.GetWindow<UISeqLevelOutOfMovesWindow>("SeqLevelOutOfMoves");
+            Assert.Equal(1, window.LevelId);
+            Assert.Equal(1, StorageController.Instance.Progress.challengeFails);
+
+            window.OnRetryButtonClick();
+            Settle();
+            Assert.True(SessionAssistant.Instance.IsPlaying);
+            Assert.Equal(1, LevelLoadController.Instance.CurrSequenceNum);
+        }
+
+        [Fact]
+        public void ExpiredChallengeShowsNoPlayButton()
+        {
+            StorageController.Instance.Progress.challengeEndTicks = System.DateTime.UtcNow.AddSeconds(-5).Ticks;
+            var map = OpenMap();
+            Assert.Equal("---", map.timerText.text);
+            Assert.False(map.playButton.activeSelf);
+            Assert.Equal(DailyChallengeState.Expired, StorageController.Instance.Progress.challengeState);
+        }
+
+        [Fact]
+        public void EndlessPlayLoadsAnotherLevelAfterAWin()
+        {
+            var llc = LevelLoadController.Instance;
+            llc.SetLevelSequence(LevelSequenceMod.InfinityMode, new[] { 1 }, 0);
+            llc.StartMatch3Game();
+            Settle();
+            Assert.Equal("Endless", HUDController.Instance.LevelLabel);
+
+            WinLevel();
+            Assert.True(Host.RunUntil(() => UIMainController.Instance.GetWindow("ShareMotivationPopup").CurrentState == WindowState.Opened, 30f));
+            UIMainController.Instance.GetWindow("ShareMotivationPopup").CloseWindow();
+            Assert.True(StorageController.Instance.Progress.InfM3LevelCompleted);
+            UIMainController.Instance.GetWindow<Assets.Scripts.Match3.Stage1.UILevelCompleteWindow>("LevelComplete").OnContinueButtonClick();
+            Settle();
+            Assert.True(GameController.Instance.isMatch3Mode);
+            Assert.True(SessionAssistant.Instance.IsPlaying);
+            Assert.NotEmpty(FieldAssistant.Instance.allSlots);
+        }
+    }
+}
