@@ -33,8 +33,16 @@ namespace Match3Engine
 
         public List<SpriteGroup> groups = new List<SpriteGroup>();
 
-        public SpriteGroup GetSpriteGroup(string name) { throw new NotImplementedException("Board items and creatures react to play"); }
-        public SpriteGroup GetSpriteGroup(int index) { throw new NotImplementedException("Board items and creatures react to play"); }
+        /// <summary>The group of the name; a blank one-frame group where the art has none.</summary>
+        public SpriteGroup GetSpriteGroup(string name)
+        {
+            return groups.Find(g => g.name == name) ?? new SpriteGroup { name = name, sprites = new[] { new Sprite { name = name } } };
+        }
+
+        public SpriteGroup GetSpriteGroup(int index)
+        {
+            return index >= 0 && index < groups.Count ? groups[index] : GetSpriteGroup(index.ToString());
+        }
     }
 
     /// <summary>A picture drawn only over the marked cells of a grid.</summary>

@@ -136,6 +136,14 @@ namespace Match3Engine
                 f.chips[slot.x, slot.y] = id;
                 slot.SetChip(GetNewBerry(slot.x, slot.y, slot.transform.position, id));
             }
+            var portals = new List<Portal>();
+            foreach (var slot in allSlots)
+                PlaceItems(slot, data.lines[f.height - 1 - slot.y].cells[slot.x], portals);
+            foreach (var input in portals.Where(p => p.isInput))
+            {
+                input.Connected = portals.First(p => p.id == -input.id);
+                input.Connected.Connected = input;
+            }
             foreach (var slot in allSlots)
                 if (!allSlots.Exists(s => s.x == slot.x && s.y > slot.y))
                     slot.gameObject.AddComponent<SlotGenerator>().slot = slot;
@@ -147,6 +155,117 @@ namespace Match3Engine
         {
             if (_slots != null)
                 SlotGravity.Step();
+        }
+
+        /// <summary>An item of the board made from its view Items/&lt;view&gt;, laid on the slot.</summary>
+        private T NewItem<T>(string view, Slot slot) where T : Component
+        {
+            var item = Instantiate(Resources.Load<GameObject>("Items/" + view), slot.transform, false).GetComponent<T>();
+            item.transform.position = slot.transform.position;
+            return item;
+        }
+
+        private T NewBlock<T>(string view, Slot slot, int level) where T : Block
+        {
+            var block = NewItem<T>(view, slot);
+            block.slot = slot;
+            block.level = level;
+            field.blocks[slot.x, slot.y] = level;
+            slot.SetBlock(block);
+            return block;
+        }
+
+        /// <summary>Lays on the slot what its cell holds: chips that are creatures, blocks, layers, portals and markers.</summary>
+        private void PlaceItems(Slot slot, Match3Level.CellData cell, List<Portal> portals)
+        {
+            int x = slot.x, y = slot.y;
+            if (cell.empty || cell.cat > 0 || !string.IsNullOrEmpty(cell.mud))
+            {
+                var old = slot.GetChip();
+                var chip = cell.empty ? NewChip("Empty", -1, slot.transform.position)
+                    : cell.cat > 0 ? NewChip("Cat", -1, slot.transform.position) : NewChip("Ground", 12, slot.transform.position);
+                old.HideChip();
+                slot.SetChip(chip);
+                if (cell.cat > 0)
+                {
+                    var cat = chip.GetComponent<Cat>();
+                    cat.behType = cell.cat;
+                    cat.Initialize();
+                }
+                else if (!cell.empty)
+                {
+                    var ground = chip.GetComponent<Ground>();
+                    ground.LockPower = cell.mud.Count(char.IsDigit) > 0 ? int.Parse(new string(cell.mud.Where(char.IsDigit).ToArray())) : 0;
+                    ground.Jewels = cell.mud.Contains("coins") ? 1 : 0;
+                    ground.Initialize();
+                }
+            }
+            if (cell.jelly > 0)
+            {
+                var jelly = NewItem<Jelly>("Jelly", slot);
+                jelly.slot = slot;
+                jelly.level = cell.jelly;
+                field.jellies[x, y] = cell.jelly;
+                jelly.Initialize();
+            }
+            if (cell.block > 0)
+                NewBlock<Block>("Block", slot, cell.block).Initialize();
+            if (cell.stone > 0)
+                NewBlock<Stone>("Stone", slot, cell.stone).Initialize();
+            if (cell.colorBlock > 0)
+            {
+                var block = NewBlock<ColorBlock>("ColorBlock", slot, cell.colorBlock);
+                block.color = cell.color;
+                block.Initialize();
+            }
+            if (cell.gardenBox > 0)
+                NewBlock<GardenBox>("GardenBox", slot, cell.gardenBox).Initialize();
+            if (cell.fruitbox > 0)
+                NewBlock<Fruitbox>("Fruitbox", slot, cell.fruitbox).Initialize();
+            if (cell.bottle > 0)
+                NewBlock<Bottle>("Bottle", slot, cell.bottle).Initialize();
+            if (cell.bubbleBottle)
+            {
+                var bottle = NewItem<BubbleBottle>("BubbleBottle", slot);
+                bottle.SetSlot(slot);
+                bottle.Initialize();
+            }
+            if (cell.yogurt > 0)
+            {
+                var honey = NewItem<Honey>("Honey", slot);
+                honey.slot = slot;
+                slot.SetHoney(honey);
+                honey.OnPoolExit();
+                honey.SetLockPower(cell.yogurt - 1);
+                honey.Initialize();
+            }
+            if (cell.lockPower > 0 || cell.shell > 0 || cell.soil > 0)
+                SetLockAndShell(slot.GetChip(), x, y, cell.lockPower, cell.shell);
+            if (cell.soil > 0)
+            {
+                var soil = NewItem<Soil>("Soil", slot);
+                soil.SetPower(cell.soil);
+                soil.SetChip(slot.GetChip());
+                slot.GetChip().shell = soil;
+            }
+            if (cell.portal != 0)
+            {
+                var portal = NewItem<Portal>("Portal", slot);
+                portal.slot = slot;
+                portal.id = cell.portal;
+                portal.Initialize();
+                portals.Add(portal);
+            }
+            if (cell.obstacle)
+                NewItem<Obstacle>("Obstacle", slot).slot = slot;
+            if (cell.collector)
+                NewItem<Collector>("Collector", slot).slot = slot;
+            if (cell.snail)
+            {
+                var snail = NewItem<Snail>("Snail", slot);
+                snail.SetSlot(slot);
+                snail.Initialize(cell);
+            }
         }
 
         private int NewChipIdWithoutMatch(int x, int y)
@@ -290,11 +409,11 @@ namespace Match3Engine
             return chip;
         }
 
-        public Chip GetNewNut(int x, int y, Vector3 pos) { throw new NotImplementedException("Board items and creatures react to play"); }
-        public Chip GetNewJuice(int x, int y, Vector3 pos) { throw new NotImplementedException("Level modes"); }
-        public Chip GetNewShovel(int x, int y, Vector3 pos) { throw new NotImplementedException("Board items and creatures react to play"); }
-        public Chip GetNewLizard(int x, int y, Vector3 pos, int color) { throw new NotImplementedException("Level modes"); }
-        public Bubble GetNewBubble(int x, int y, Vector3 pos) { throw new NotImplementedException("Board items and creatures react to play"); }
+        public Chip GetNewNut(int x, int y, Vector3 pos) { return NewChip("Nut", (int)ChipSet.ChipId.ChipIdXmas_Nut, pos); }
+        public Chip GetNewJuice(int x, int y, Vector3 pos) { return NewChip("Juice", (int)CollectItemId.Jam, pos); }
+        public Chip GetNewShovel(int x, int y, Vector3 pos) { return NewChip("Shovel", 7, pos); }
+        public Chip GetNewLizard(int x, int y, Vector3 pos, int color) { return NewChip("Lizard", color, pos); }
+        public Bubble GetNewBubble(int x, int y, Vector3 pos) { return NewChip("Bubble", -1, pos).GetComponent<Bubble>(); }
         /// <summary>A bomb; its id is 21 + its radius.</summary>
         public Chip GetNewBombByRadius(int x, int y, Vector3 pos, int id)
         {
@@ -367,7 +486,27 @@ namespace Match3Engine
                    && !IsSlotLocked(slot) && !slot.waitChip && (!onlyBerries || chip.chipType == "Berry");
         }
 
-        public void SetLockAndShell(Chip chip, int x, int y, int lockPower, int shellPower) { throw new NotImplementedException("Board items and creatures react to play"); }
+        /// <summary>Puts a chain of the power on the slot at x, y, and a shell of the power on its chip.</summary>
+        public void SetLockAndShell(Chip chip, int x, int y, int lockPower, int shellPower)
+        {
+            var slot = GetSlot(x, y);
+            if (lockPower > 0)
+            {
+                var chain = NewItem<Lock>("Lock", slot);
+                chain.slot = slot;
+                chain.power = lockPower;
+                field.lockchip[x, y] = lockPower;
+                slot.SetLock(chain);
+                chain.Initialize();
+            }
+            if (shellPower > 0)
+            {
+                var shell = NewItem<Shell>("Shell", slot);
+                shell.SetPower(shellPower);
+                shell.SetChip(chip);
+                chip.shell = shell;
+            }
+        }
 
         public Slot GetRandomSlotToReplaceChip()
         {

@@ -59,54 +59,95 @@ namespace Match3Engine
         public Collector GetCollector() { return GetComponentInChildren<Collector>(); }
         public Transporter GetTransporter() { return GetComponentInChildren<Transporter>(); }
 
-        /// <summary>A match in this slot: its chip is destroyed and, with matchNear, the slots beside are told.</summary>
+        /// <summary>
+        /// A match in this slot: the chain, block or shell over the chip takes it instead, jelly under the chip
+        /// cracks, else the chip is destroyed; with matchNear the slots beside are told.
+        /// </summary>
         public void ProcessMatch(bool matchIn = true, bool matchNear = true, SessionAssistant.Solution solution = null)
         {
             var chip = GetChip();
             int id = chip ? chip.id : solution != null ? solution.id : -1;
-            if (matchIn && chip)
-                chip.DestroyChip();
+            if (matchIn)
+            {
+                bool taken = GetLock() ? GetLock().ProcessMatchIn() : GetBlock() ? GetBlock().ProcessMatchIn() : chip && chip.shell && chip.shell.ProcessMatchIn();
+                if (GetJelly())
+                    GetJelly().ProcessMatchIn();
+                if (!taken && chip)
+                    chip.DestroyChip();
+            }
             if (!matchNear)
                 return;
             foreach (var side in Utils.straightSides)
                 if (this[side])
-                    this[side].ProcessMatchNear(id);
+                    this[side].ProcessMatchNear(id, solution);
         }
 
-        /// <summary>A match happened beside this slot.</summary>
-        public void ProcessMatchNear(int id)
+        /// <summary>A match happened beside this slot: its items and its chip are told.</summary>
+        public void ProcessMatchNear(int id, SessionAssistant.Solution solution = null)
         {
+            var block = GetBlock();
+            if (block is BasketPart && solution != null)
+                ((BasketPart)block).MatchNear(solution);
+            else if (block)
+                block.ProcessMatchNear(id);
+            if (GetHoney())
+                GetHoney().ProcessMatchNear(id);
+            if (GetLock())
+                GetLock().ProcessMatchNear(id);
             var chip = GetChip();
+            if (chip && chip.shell)
+                chip.shell.ProcessMatchNear(id);
             if (chip && chip.onMatchNear != null)
                 chip.onMatchNear(id);
         }
 
-        /// <summary>An explosion reaches this slot: its chip is destroyed, a special set off.</summary>
+        /// <summary>
+        /// An explosion reaches this slot: a snail, a chain, honey, a block or a shell takes it; jelly under the
+        /// chip cracks; else the chip is destroyed and a special set off.
+        /// </summary>
         public void ProcessExplode()
         {
+            if (GetSnail() && GetSnail().ProcessExplodeIn())
+                return;
             var chip = GetChip();
-            if (!chip)
+            bool taken = GetLock() ? GetLock().ProcessExplodeIn() : GetHoney() ? GetHoney().ProcessExplodeIn()
+                : GetBlock() ? GetBlock().ProcessExplodeIn() : chip && chip.shell && chip.shell.ProcessExplodeIn();
+            if (GetJelly())
+                taken |= GetJelly().ProcessExplodeIn();
+            if (taken || !chip)
                 return;
             if (chip.powerup != Chip.PowerupType.None)
                 chip.isExplodeAnotherBomb = true;
             chip.DestroyChip();
         }
 
-        /// <summary>A clear sweeps this slot: its chip is cleared past its locks.</summary>
+        /// <summary>A clear sweeps this slot: every layer goes and its chip is cleared past its locks.</summary>
         public void ProcessClear()
         {
+            if (GetLock())
+                GetLock().ProcessClear();
+            if (GetHoney())
+                GetHoney().ProcessClear();
+            if (GetBlock())
+                GetBlock().ProcessClear();
+            if (GetJelly())
+                GetJelly().ProcessClear();
             var chip = GetChip();
-            if (chip)
+            if (chip && chip.shell)
+                chip.shell.ProcessClear();
+            else if (chip && !GetBlock() && !GetLock() && !GetHoney())
                 chip.ClearChip();
         }
 
-        /// <summary>A booster hits this slot; true when it took effect.</summary>
+        /// <summary>A booster hits this slot: a snail takes it, else it hits as an explosion does; true when it took effect.</summary>
         public bool ProcessBooster(BoosterType booster)
         {
+            if (GetSnail() && GetSnail().ProcessBooster(booster))
+                return true;
             var chip = GetChip();
-            if (!chip || chip.destroing)
+            if (!GetLock() && !GetHoney() && !GetBlock() && !GetJelly() && (!chip || chip.destroing))
                 return false;
-            chip.ClearChip();
+            ProcessExplode();
             return true;
         }
     }

@@ -12,6 +12,29 @@ namespace Match3Level
         /// <summary>A wall on the right side, or above.</summary>
         [XmlAttribute] public bool wallRight;
         [XmlAttribute] public bool wallTop;
+
+        /// <summary>What lies on the cell, each by its level or power (0 for none).</summary>
+        [XmlAttribute] public int block;
+        [XmlAttribute] public int stone;
+        [XmlAttribute] public int colorBlock;
+        /// <summary>The colour of a colour block.</summary>
+        [XmlAttribute] public int color;
+        [XmlAttribute] public int gardenBox;
+        [XmlAttribute] public int fruitbox;
+        [XmlAttribute] public int bottle;
+        [XmlAttribute] public bool bubbleBottle;
+        [XmlAttribute] public int jelly;
+        [XmlAttribute] public int lockPower;
+        [XmlAttribute] public int shell;
+        [XmlAttribute] public int soil;
+        /// <summary>A portal: -n is the input of pair n, n its output.</summary>
+        [XmlAttribute] public int portal;
+        [XmlAttribute] public bool obstacle;
+        [XmlAttribute] public bool collector;
+        /// <summary>Chips that are creatures or items: an empty cell, a cat of that kind, a snail.</summary>
+        [XmlAttribute] public bool empty;
+        [XmlAttribute] public int cat;
+        [XmlAttribute] public bool snail;
         [XmlAttribute] public int yogurt;
         [XmlAttribute] public string mud;
         [XmlAttribute] public int afterIdleDelay;

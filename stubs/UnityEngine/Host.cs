@@ -355,7 +355,7 @@ namespace UnityEngine
         /// child carrying the component, a blank asset, an empty array or list (or one of the length a view
         /// file gives), a new serializable class.
         /// </summary>
-        public static void Wire(object target, GameObject owner, Dictionary<string, int> lengths = null, int depth = 0)
+        public static void Wire(object target, GameObject owner, Dictionary<string, string> lengths = null, int depth = 0)
         {
             if (depth > 3) return;
             foreach (var f in SerializedFields(target.GetType()))
@@ -363,27 +363,38 @@ namespace UnityEngine
                 var ft = f.FieldType;
                 var val = f.GetValue(target);
                 if (val is Object uo ? (bool)uo : val != null) continue;
-                int len = 0;
-                bool named = lengths != null && lengths.TryGetValue(target.GetType().Name + "." + f.Name, out len);
+                string spec = null;
+                bool named = lengths != null && lengths.TryGetValue(target.GetType().Name + "." + f.Name, out spec);
                 if (!named && !EditorSet(f)) continue;
+                // "N" gives the length of an array; "N Type" also puts that component on each blank part.
+                var words = (spec ?? "0").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                int len = int.Parse(words[0]);
+                var extra = words.Length > 1 ? FindType(words[1]) : null;
                 if (ft.IsArray)
                 {
                     var arr = Array.CreateInstance(ft.GetElementType(), len);
-                    for (int i = 0; i < len; i++) arr.SetValue(Blank(ft.GetElementType(), owner, f.Name + i, depth), i);
+                    for (int i = 0; i < len; i++) arr.SetValue(WithPart(Blank(ft.GetElementType(), owner, f.Name + i, depth), extra), i);
                     f.SetValue(target, arr);
                 }
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                 {
                     var list = (IList)Activator.CreateInstance(ft);
-                    for (int i = 0; i < len; i++) list.Add(Blank(ft.GetGenericArguments()[0], owner, f.Name + i, depth));
+                    for (int i = 0; i < len; i++) list.Add(WithPart(Blank(ft.GetGenericArguments()[0], owner, f.Name + i, depth), extra));
                     f.SetValue(target, list);
                 }
                 else
                 {
-                    var v = Blank(ft, owner, f.Name, depth);
+                    var v = WithPart(Blank(ft, owner, f.Name, depth), extra);
                     if (v != null) f.SetValue(target, v);
                 }
             }
+        }
+
+        private static object WithPart(object blank, Type part)
+        {
+            var go = blank is GameObject g ? g : (blank as Component)?.gameObject;
+            if (part != null && go != null && go.GetComponent(part) == null) go.AddComponent(part);
+            return blank;
         }
 
         private static object Blank(Type ft, GameObject owner, string name, int depth)
@@ -439,7 +450,7 @@ namespace UnityEngine
         internal static GameObject FromView(string name, string[] lines)
         {
             var go = new GameObject(name, false);
-            var lengths = new Dictionary<string, int>();
+            var lengths = new Dictionary<string, string>();
             var values = new List<string[]>();
             var comps = new List<Component>();
             foreach (var raw in lines)
@@ -450,7 +461,7 @@ namespace UnityEngine
                 {
                     var parts = line.Split('=');
                     if (parts[0].Contains("[")) values.Add(new[] { parts[0].Trim(), parts[1].Trim() });
-                    else lengths[parts[0].Trim()] = int.Parse(parts[1].Trim());
+                    else lengths[parts[0].Trim()] = parts[1].Trim();
                     continue;
                 }
                 var type = FindType(line);
