@@ -229,7 +229,9 @@ public static class Program
         if (!slot) return "  ";
         var chip = slot.GetChip();
         string c = !chip ? "." : chip.powerup == Chip.PowerupType.Rainbow ? "R" : chip.powerup == Chip.PowerupType.Bomb ? "B"
-            : chip.chipType == "Berry" ? chip.id.ToString() : chip.chipType.Substring(0, 1);
-        return c + " ";
+            : chip.chipType == "Berry" ? chip.id.ToString() : chip.GetComponent<ChipBehaviour>().GetType().Name.Substring(0, 1);
+        string layer = slot.GetSnail() ? "@" : slot.GetLock() ? "L" : slot.GetHoney() ? "h" : slot.GetBlock() ? "#" : chip && chip.shell ? "s"
+            : slot.GetJelly() ? "j" : slot.GetPortal() ? "o" : " ";
+        return c + layer;
     }
 }

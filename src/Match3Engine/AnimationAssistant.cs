@@ -146,6 +146,12 @@ namespace Match3Engine
             item.DOMove(turn, time * (1 - outPart)).OnComplete(() => item.DOMove(target, time * outPart));
             return time;
         }
-        public float CollectElemFlyTo(Transform item, Vector3 target, Vector3 offset, float a, float b, float c, float d, bool e = true, float f = 1f) { throw new NotImplementedException("Board items and creatures react to play"); }
+        /// <summary>An element thrown from a box flies out along the offset and onto its target; returns the flight's time.</summary>
+        public float CollectElemFlyTo(Transform item, Vector3 target, Vector3 offset, float delay, float outTime, float flyTime, float scale, bool punch = true, float speed = 1f)
+        {
+            var turn = item.position + offset;
+            item.DOMove(turn, outTime).SetDelay(delay).OnComplete(() => item.DOMove(target, flyTime));
+            return delay + outTime + flyTime;
+        }
     }
 }

@@ -416,18 +416,18 @@ namespace Match3Engine
 		}
 
         /// <summary>
-        /// Keeps allBubbles in step with the pool state.
+        /// Keeps allBubbles in step with the pool state: a bubble on the board is listed.
         /// </summary>
         public override void OnPoolEnter()
         {
             base.OnPoolEnter();
-            FieldAssistant.Instance.allBubbles.Add(this);
+            FieldAssistant.Instance.allBubbles.Remove(this);
         }
 
         public override void OnPoolExit()
         {
             base.OnPoolExit();
-            FieldAssistant.Instance.allBubbles.Remove(this);
+            FieldAssistant.Instance.allBubbles.Add(this);
         }
 	}
 }

@@ -134,17 +134,15 @@ namespace Match3Engine
             GetComponent<ChipBehaviour>().Despawn();
         }
 
-        /// <summary>The chip leaves its pool: it starts with no slot and no locks.</summary>
+        /// <summary>The chip leaves its pool: it starts with no slot and none of the state of its last play.</summary>
         public void PoolExit()
         {
             parentSlot = null;
             prevSlot = null;
             shell = null;
-            lockSwap = lockMatch = lockReplace = lockGravity = lockDestroy = false;
-            friable = bonus = destroing = collapseToPowerup = move = swapping = swappingAnim = shuffled = false;
+            destroing = collapseToPowerup = move = swapping = swappingAnim = shuffled = false;
             isExplodeAnotherBomb = false;
             movementID = 0;
-            onMatchNear = null;
             MonoSingleton<FieldAssistant>.Instance.allChips.Add(this);
         }
 

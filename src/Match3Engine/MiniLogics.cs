@@ -8,10 +8,24 @@ namespace Match3Engine
         public override void Initialize(FieldData fd) { throw new System.NotImplementedException("Level modes"); }
     }
 
-    /// <summary>The honey of a level: cleared honey counts to its goal.</summary>
+    /// <summary>The honey of a level: the goal is all of it, each cleared honey counts, and the mode is complete when none is left.</summary>
     public class HoneyMiniLogic : LevelMiniLogic
     {
-        public override void Initialize(FieldData fd) { throw new System.NotImplementedException("Level modes"); }
+        public override void Initialize(FieldData fd)
+        {
+            base.Initialize(fd);
+            var goal = System.Array.Find(SessionAssistant.logic.Collecting, g => g.id == (int)CollectItemId.Honey);
+            if (goal != null)
+            {
+                goal.need = MonoSingleton<FieldAssistant>.Instance.GetCachedItemsCount(typeof(Honey));
+                MonoSingleton<HUDController>.Instance.SetGoal(goal.id, goal.collected, goal.need);
+            }
+        }
+
+        public override bool IsComplete
+        {
+            get { return !MonoSingleton<FieldAssistant>.Instance.HasCachedItems(typeof(Honey)); }
+        }
     }
 
     /// <summary>The jam of a level: jars are born until the goal's total, and count on reaching a collector.</summary>

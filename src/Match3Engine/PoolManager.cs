@@ -221,6 +221,14 @@ namespace Match3Engine
         void SetColor(int color);
     }
 
+    /// <summary>Paints its effect in the colour of a chip.</summary>
+    public class EffectPainter : MonoBehaviour, IPainter
+    {
+        public int Color { get; private set; }
+
+        public void SetColor(int color) { Color = color; }
+    }
+
     /// <summary>Flies its object to a point and calls back at the end.</summary>
     public class FlyAnimation : MonoBehaviour
     {

@@ -97,8 +97,10 @@ namespace Match3Engine
             var chip = GetChip();
             if (chip && chip.shell)
                 chip.shell.ProcessMatchNear(id);
-            if (chip && chip.onMatchNear != null)
+            else if (chip && chip.onMatchNear != null)
                 chip.onMatchNear(id);
+            else if (chip && chip.friable && !GetLock() && !GetBlock() && !GetHoney())
+                chip.DestroyChip();
         }
 
         /// <summary>

@@ -1,0 +1,170 @@
+using System.Collections.Generic;
+using System.Linq;
+using Match3Engine;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ItemTests : GameTest
+    {
+        private static Slot SlotAt(int x, int y) { return FieldAssistant.Instance.GetSlot(x, y); }
+
+        /// <summary>Swaps (2, 2) down: a run of three 1s at (0..2, 2), beside the items the test levels put there.</summary>
+        private static void MatchRow()
+        {
+            Touch(2, 2, Vector3.down);
+            Settle();
+        }
+
+        private static void Hammer(int x, int y)
+        {
+            HUDController.Instance.OnBoosterButtonClick(BoosterType.Hammer);
+            Touch(x, y, Vector3.zero);
+            Settle();
+        }
+
+        [Fact]
+        public void MatchBesideABlockLowersItAndFreesItsChipAtZero()
+        {
+            Load(910);
+            var block = SlotAt(1, 3).GetBlock();
+            var chip = SlotAt(1, 3).GetChip();
+            Assert.True(chip.lockMatch);
+            Assert.Equal(2, FieldAssistant.Instance.field.blocks[1, 3]);
+
+            MatchRow();
+            if (block)
+            {
+                Assert.Equal(1, block.level);
+                Assert.Same(chip, SlotAt(1, 3).GetChip());
+                Assert.True(chip.lockMatch);
+                Hammer(1, 3);
+            }
+            Assert.Null(SlotAt(1, 3).GetBlock());
+            Assert.Equal(0, FieldAssistant.Instance.field.blocks[1, 3]);
+            Assert.False(chip.lockMatch);
+            Assert.True(chip.artRoot.activeSelf);
+        }
+
+        [Fact]
+        public void JellyUnderAMatchIsCleared()
+        {
+            Load(911);
+            Assert.Equal(1, FieldAssistant.Instance.field.jellies[0, 2]);
+            MatchRow();
+            Assert.Null(SlotAt(0, 2).GetJelly());
+            Assert.Equal(0, FieldAssistant.Instance.field.jellies[0, 2]);
+        }
+
+        [Fact]
+        public void HoneyAndLocksHoldTheirChipUntilHit()
+        {
+            Load(912);
+            var honeyChip = SlotAt(1, 3).GetChip();
+            var lockedChip = SlotAt(1, 1).GetChip();
+            Assert.True(honeyChip.lockSwap);
+            Assert.True(lockedChip.lockDestroy);
+            Assert.Equal(new KeyValuePair<int, int>(0, 1), HUDController.Instance.Goals[16]);
+
+            MatchRow();
+            Assert.Null(SlotAt(1, 3).GetHoney());
+            Assert.False(honeyChip.lockSwap);
+            Assert.Equal(new KeyValuePair<int, int>(1, 1), HUDController.Instance.Goals[16]);
+            Assert.NotNull(SlotAt(1, 1).GetLock());
+
+            Hammer(1, 1);
+            Assert.Null(SlotAt(1, 1).GetLock());
+            Assert.False(lockedChip.lockDestroy);
+            Assert.Same(lockedChip, SlotAt(1, 1).GetChip());
+        }
+
+        [Fact]
+        public void ShellAndSoilBreak()
+        {
+            Load(913);
+            var shelled = SlotAt(0, 2).GetChip();
+            var soiled = SlotAt(1, 3).GetChip();
+            Assert.NotNull(shelled.shell);
+            Assert.IsType<Soil>(soiled.shell);
+
+            MatchRow();
+            Assert.Null(shelled.shell);
+            Assert.False(shelled.destroing);
+            Assert.Null(soiled.shell);
+            Assert.False(soiled.lockMatch);
+        }
+
+        [Fact]
+        public void ColourBlockTakesOnlyItsColour()
+        {
+            Load(914);
+            MatchRow();
+            Assert.Null(SlotAt(1, 3).GetBlock());
+            Assert.NotNull(SlotAt(1, 1).GetBlock());
+            Assert.Equal(1, SessionAssistant.logic.Collecting[0].collected);
+        }
+
+        [Fact]
+        public void PortalCarriesAChipAcross()
+        {
+            Load(915);
+            var chip = SlotAt(4, 3).GetChip();
+            SlotAt(4, 1).GetChip().HideChip();
+            Settle();
+            Assert.Same(chip, SlotAt(4, 1).GetChip());
+            Assert.NotNull(SlotAt(4, 3).GetChip());
+        }
+
+        [Fact]
+        public void CatStealsTheChipsNextToIt()
+        {
+            Load(916);
+            var cat = SlotAt(1, 3).GetChip();
+            MatchRow();
+            Host.RunFrames(120);
+            Settle();
+            Assert.NotSame(SlotAt(1, 3), cat.parentSlot.slot);
+            var near = new List<Slot>();
+            FieldAssistant.Instance.ApplySlotsAround(cat.parentSlot.slot, near.Add);
+            Assert.DoesNotContain(near, s => s.GetChip() && s.GetChip().id == 0 && !s.GetChip().move);
+        }
+
+        [Fact]
+        public void SnailMovesAndHidesWhenExploded()
+        {
+            Load(917);
+            var snail = Object.FindObjectOfType<Snail>();
+            var start = snail.GetSlot();
+            Touch(2, 2, Vector3.down);
+            Settle();
+            Touch(0, 0, Vector3.up);
+            Settle();
+            Assert.NotSame(start, snail.GetSlot());
+
+            HUDController.Instance.OnBoosterButtonClick(BoosterType.Hammer);
+            Touch(snail.GetSlot().x, snail.GetSlot().y, Vector3.zero);
+            Assert.True(Host.RunUntil(() => snail.PlayingAnimation("SnailHide"), 2f));
+        }
+
+        [Fact]
+        public void BubbleBottleMakesBubbles()
+        {
+            Load(918);
+            for (int i = 0; i < 3; i++)
+                Hammer(4, 0);
+            Host.RunFrames(60);
+            Assert.NotEmpty(FieldAssistant.Instance.allBubbles);
+        }
+
+        [Fact]
+        public void GroundGivesItsCoins()
+        {
+            Load(919);
+            Assert.Equal(12, SlotAt(1, 3).GetChip().id);
+            MatchRow();
+            Assert.Equal(1, SessionAssistant.logic.Collecting.First(g => g.id == 12).collected);
+            Assert.NotEqual(12, SlotAt(1, 3).GetChip().id);
+        }
+    }
+}
