@@ -166,5 +166,18 @@ namespace Game.Tests
             Assert.Equal(1, SessionAssistant.logic.Collecting.First(g => g.id == 12).collected);
             Assert.NotEqual(12, SlotAt(1, 3).GetChip().id);
         }
+
+        [Fact]
+        public void FruitBasketFillsFromMatchedFruit()
+        {
+            Load(920);
+            Assert.IsType<BasketPart>(SlotAt(2, 3).GetBlock());
+            Assert.IsType<BasketPart>(SlotAt(3, 4).GetBlock());
+            MatchRow();
+            Host.RunFrames(60);
+            Assert.Equal(1, SessionAssistant.logic.Collecting.First(g => g.id == 53).collected);
+            Assert.Null(SlotAt(2, 3).GetBlock());
+            Assert.Null(SlotAt(3, 4).GetBlock());
+        }
     }
 }

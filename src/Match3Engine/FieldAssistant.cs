@@ -179,6 +179,9 @@ namespace Match3Engine
         private void PlaceItems(Slot slot, Match3Level.CellData cell, List<Portal> portals)
         {
             int x = slot.x, y = slot.y;
+            var border = NewItem<FieldBorder>("FieldBorder", slot);
+            border.slot = slot;
+            border.Initialize();
             if (cell.empty || cell.cat > 0 || !string.IsNullOrEmpty(cell.mud))
             {
                 var old = slot.GetChip();
@@ -224,6 +227,24 @@ namespace Match3Engine
                 NewBlock<Fruitbox>("Fruitbox", slot, cell.fruitbox).Initialize();
             if (cell.bottle > 0)
                 NewBlock<Bottle>("Bottle", slot, cell.bottle).Initialize();
+            if (!string.IsNullOrEmpty(cell.multiBlock))
+            {
+                var block = NewBlock<MultiBlock>("MultiBlock", slot, Math.Max(1, cell.block));
+                var size = cell.multiBlock.Split('x');
+                block.width = int.Parse(size[0]);
+                block.height = int.Parse(size[1]);
+                block.Initialize();
+            }
+            if (cell.basket > 0)
+            {
+                var basket = NewItem<FruitsBasket>("FruitsBasket", slot);
+                basket.id = (int)CollectItemId.Basket;
+                var parts = new[] { slot, GetSlot(x + 1, y), GetSlot(x, y + 1), GetSlot(x + 1, y + 1) }
+                    .Select(s => NewBlock<BasketPart>("BasketPart", s, 1)).ToArray();
+                foreach (var part in parts)
+                    part.Initialize(basket);
+                basket.Init(cell.basket, cell.basketFruits.Split(',').Select(int.Parse).ToArray(), parts, x, y);
+            }
             if (cell.bubbleBottle)
             {
                 var bottle = NewItem<BubbleBottle>("BubbleBottle", slot);

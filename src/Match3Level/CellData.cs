@@ -23,6 +23,11 @@ namespace Match3Level
         [XmlAttribute] public int fruitbox;
         [XmlAttribute] public int bottle;
         [XmlAttribute] public bool bubbleBottle;
+        /// <summary>A block over several cells, "WxH", from this cell to the right and down.</summary>
+        [XmlAttribute] public string multiBlock;
+        /// <summary>A fruit basket over this cell and the three up and right: how many fruits fill it, and which fruits in turn (-1 picks a goal).</summary>
+        [XmlAttribute] public int basket;
+        [XmlAttribute] public string basketFruits;
         [XmlAttribute] public int jelly;
         [XmlAttribute] public int lockPower;
         [XmlAttribute] public int shell;

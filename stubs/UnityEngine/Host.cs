@@ -366,10 +366,10 @@ namespace UnityEngine
                 string spec = null;
                 bool named = lengths != null && lengths.TryGetValue(target.GetType().Name + "." + f.Name, out spec);
                 if (!named && !EditorSet(f)) continue;
-                // "N" gives the length of an array; "N Type" also puts that component on each blank part.
+                // "N" gives the length of an array; "N Type ..." also puts those components on each blank part.
                 var words = (spec ?? "0").Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 int len = int.Parse(words[0]);
-                var extra = words.Length > 1 ? FindType(words[1]) : null;
+                var extra = words.Skip(1).Select(FindType).ToArray();
                 if (ft.IsArray)
                 {
                     var arr = Array.CreateInstance(ft.GetElementType(), len);
@@ -390,10 +390,11 @@ namespace UnityEngine
             }
         }
 
-        private static object WithPart(object blank, Type part)
+        private static object WithPart(object blank, Type[] parts)
         {
             var go = blank is GameObject g ? g : (blank as Component)?.gameObject;
-            if (part != null && go != null && go.GetComponent(part) == null) go.AddComponent(part);
+            foreach (var part in parts)
+                if (go != null && go.GetComponent(part) == null) go.AddComponent(part);
             return blank;
         }
 
