@@ -48,7 +48,7 @@ namespace Game.Tests
         public void ComplexityIsReadUpToThePlayableLimit()
         {
             Assert.Equal(1, LevelLoadController.Instance.GetLevelСomplexity(1));
-            Assert.Equal(-1, LevelLoadController.Instance.GetLevelСomplexity(15));
+            Assert.Equal(-1, LevelLoadController.Instance.GetLevelСomplexity(23));
         }
 
         [Fact]

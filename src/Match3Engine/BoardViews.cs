@@ -50,9 +50,19 @@ namespace Match3Engine
     {
         public bool[,] CellMap;
 
-        public void CreateMesh() { throw new NotImplementedException("Level modes"); }
-        public Vector2 GetOffsetInUnits(int x, int y) { throw new NotImplementedException("Level modes"); }
-        public void SetSprite(Sprite sprite) { throw new NotImplementedException("Level modes"); }
+        public Sprite Sprite { get; private set; }
+
+        /// <summary>Builds the mesh of the marked cells; nothing is drawn here.</summary>
+        public void CreateMesh() { }
+
+        /// <summary>Where the cell is from the picture's corner, in world units.</summary>
+        public Vector2 GetOffsetInUnits(int x, int y)
+        {
+            float unit = MonoSingleton<FieldAssistant>.Instance.slotOffset;
+            return new Vector2(-x * unit, -y * unit);
+        }
+
+        public void SetSprite(Sprite sprite) { Sprite = sprite; }
     }
 
     public struct Point

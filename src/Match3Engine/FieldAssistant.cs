@@ -134,11 +134,16 @@ namespace Match3Engine
                 var cell = data.lines[f.height - 1 - slot.y].cells[slot.x];
                 int id = cell.chip >= 0 ? cell.chip : NewChipIdWithoutMatch(slot.x, slot.y);
                 f.chips[slot.x, slot.y] = id;
-                slot.SetChip(GetNewBerry(slot.x, slot.y, slot.transform.position, id));
+                var pos = slot.transform.position;
+                slot.SetChip(id == (int)ChipSet.ChipId.ChipIdXmas_Nut ? GetNewNut(slot.x, slot.y, pos)
+                    : id == (int)CollectItemId.Jam ? GetNewJuice(slot.x, slot.y, pos)
+                    : id >= 21 && id <= 25 ? GetNewBombByRadius(slot.x, slot.y, pos, id) : GetNewBerry(slot.x, slot.y, pos, id));
             }
             var portals = new List<Portal>();
             foreach (var slot in allSlots)
                 PlaceItems(slot, data.lines[f.height - 1 - slot.y].cells[slot.x], portals);
+            foreach (var group in allSlots.GroupBy(s => data.lines[f.height - 1 - s.y].cells[s.x].photo).Where(g => g.Key > 0))
+                PlacePhoto(group.ToList());
             foreach (var input in portals.Where(p => p.isInput))
             {
                 input.Connected = portals.First(p => p.id == -input.id);
@@ -281,12 +286,51 @@ namespace Match3Engine
                 NewItem<Obstacle>("Obstacle", slot).slot = slot;
             if (cell.collector)
                 NewItem<Collector>("Collector", slot).slot = slot;
+            if (cell.lizardHole)
+            {
+                var hole = NewItem<LizardHole>("LizardHole", slot);
+                hole.slot = slot;
+                hole.color = cell.lizardColor;
+                hole.Initialize();
+            }
+            if (cell.roller)
+            {
+                var roller = NewBlock<Roller>("Roller", slot, 1);
+                roller.color = cell.color;
+                roller.directionX = cell.rollerDirX;
+                roller.directionY = cell.rollerDirY;
+                roller.charge = cell.rollerCharge;
+                roller.Initialize();
+            }
+            if (cell.colorBottle >= 0)
+            {
+                var bottle = NewBlock<ColorBottle>("ColorBottle", slot, 1);
+                slot.SetColorBottle(bottle);
+                bottle.Initialize();
+                bottle.Initialize(fieldData.colorBottles[cell.colorBottle]);
+            }
             if (cell.snail)
             {
                 var snail = NewItem<Snail>("Snail", slot);
                 snail.SetSlot(slot);
                 snail.Initialize(cell);
             }
+        }
+
+        /// <summary>A photo over the slots, drawn only over them.</summary>
+        private void PlacePhoto(List<Slot> slots)
+        {
+            var photo = NewItem<Photo>("Photo", slots[0]);
+            int minX = slots.Min(s => s.x), minY = slots.Min(s => s.y);
+            int maxX = slots.Max(s => s.x), maxY = slots.Max(s => s.y);
+            photo.Slots = slots;
+            photo.SpriteGrid.CellMap = new bool[maxX - minX + 1, maxY - minY + 1];
+            photo.SetRect(new Point(minX, minY), new Point(maxX, maxY));
+            photo.SetOffset(0, 0);
+            photo.SetSprite(Resources.Load<Sprite>("Photos/" + fieldData.photoFragment.photoId));
+            foreach (var s in slots)
+                field.photo[s.x, s.y] = 1;
+            photo.Initialize();
         }
 
         private int NewChipIdWithoutMatch(int x, int y)
@@ -411,7 +455,7 @@ namespace Match3Engine
         }
 
         /// <summary>A chip made from its view, placed at pos; the caller binds it to a slot.</summary>
-        private Chip NewChip(string view, int id, Vector3 pos)
+        internal Chip NewChip(string view, int id, Vector3 pos)
         {
             var chip = MonoSingleton<PoolManager>.Instance.GetChip(view).GetChip();
             chip.id = id;
@@ -433,7 +477,16 @@ namespace Match3Engine
         public Chip GetNewNut(int x, int y, Vector3 pos) { return NewChip("Nut", (int)ChipSet.ChipId.ChipIdXmas_Nut, pos); }
         public Chip GetNewJuice(int x, int y, Vector3 pos) { return NewChip("Juice", (int)CollectItemId.Jam, pos); }
         public Chip GetNewShovel(int x, int y, Vector3 pos) { return NewChip("Shovel", 7, pos); }
-        public Chip GetNewLizard(int x, int y, Vector3 pos, int color) { return NewChip("Lizard", color, pos); }
+        /// <summary>A lizard born in the slot at x, y, in place of its chip.</summary>
+        public Chip GetNewLizard(int x, int y, Vector3 pos, int color)
+        {
+            var slot = GetSlot(x, y);
+            var chip = NewChip("Lizard", color, pos);
+            if (slot.GetChip())
+                slot.GetChip().HideChip();
+            slot.SetChip(chip);
+            return chip;
+        }
         public Bubble GetNewBubble(int x, int y, Vector3 pos) { return NewChip("Bubble", -1, pos).GetComponent<Bubble>(); }
         /// <summary>A bomb; its id is 21 + its radius.</summary>
         public Chip GetNewBombByRadius(int x, int y, Vector3 pos, int id)

@@ -111,10 +111,29 @@ namespace Match3Engine
     {
     }
 
-    /// <summary>Told when a lizard escapes: the player may push the lizards back and go on.</summary>
+    /// <summary>Told when a lizard escapes: the player may buy to push the lizards back and go on, or give up.</summary>
     public class UILizardRunAwayWindow : UIBaseWindow
     {
-        public void SetData(CollectItem[] collecting) { throw new NotImplementedException("Level modes"); }
+        public int price = 900;
+        public int steps = 3;
+
+        public CollectItem[] Collecting { get; private set; }
+
+        public void SetData(CollectItem[] collecting) { Collecting = collecting; }
+
+        public void OnContinueButtonClick()
+        {
+            if (!MonoSingleton<GameController>.Instance.SpendCoins(price))
+                return;
+            CloseWindow();
+            SessionAssistant.logic.ApplyGoods(new ReturnLizards { Count = steps });
+        }
+
+        public void OnGiveUpButtonClick()
+        {
+            CloseWindow();
+            MonoSingleton<LevelLoadController>.Instance.EndMatch3Game();
+        }
     }
 
     /// <summary>A darkening of the screen with a hole, shown over the board by the swap booster.</summary>

@@ -15,7 +15,8 @@ namespace Match3Engine
             var field = MonoSingleton<FieldAssistant>.Instance;
             var pos = slot.transform.position + Vector3.up * field.slotOffset;
             int id = ChipSet.GetNewChipId();
-            var chip = id == (int)ChipSet.ChipId.ChipIdXmas_Nut ? field.GetNewNut(slot.x, slot.y, pos) : field.GetNewBerry(slot.x, slot.y, pos, id);
+            var chip = id == (int)ChipSet.ChipId.ChipIdXmas_Nut ? field.GetNewNut(slot.x, slot.y, pos)
+                : id == (int)CollectItemId.Jam ? field.GetNewJuice(slot.x, slot.y, pos) : field.GetNewBerry(slot.x, slot.y, pos, id);
             slot.SetChip(chip);
             if (OnChipGenerated != null)
                 OnChipGenerated(this);

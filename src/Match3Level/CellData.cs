@@ -7,7 +7,7 @@ namespace Match3Level
     {
         /// <summary>No slot here.</summary>
         [XmlAttribute] public bool hole;
-        /// <summary>The chip the cell starts with; -1 draws one from the level's fruits.</summary>
+        /// <summary>The chip the cell starts with (a fruit, 6 a nut, 8 a jar, 21 to 25 a bomb); -1 draws one from the level's fruits.</summary>
         [XmlAttribute] public int chip = -1;
         /// <summary>A wall on the right side, or above.</summary>
         [XmlAttribute] public bool wallRight;
@@ -40,6 +40,18 @@ namespace Match3Level
         [XmlAttribute] public bool empty;
         [XmlAttribute] public int cat;
         [XmlAttribute] public bool snail;
+        /// <summary>A lizards' hole, and the colour of its lizards (-1 any).</summary>
+        [XmlAttribute] public bool lizardHole;
+        [XmlAttribute] public int lizardColor = -1;
+        /// <summary>A piece of the photo of that number, hidden under the jelly.</summary>
+        [XmlAttribute] public int photo;
+        /// <summary>A roller of the cell's colour, the line it sweeps and the chips that charge it.</summary>
+        [XmlAttribute] public bool roller;
+        [XmlAttribute] public int rollerDirX;
+        [XmlAttribute] public int rollerDirY = 1;
+        [XmlAttribute] public int rollerCharge = 1;
+        /// <summary>A colour bottle: its index in the level's colour bottles.</summary>
+        [XmlAttribute] public int colorBottle = -1;
         [XmlAttribute] public int yogurt;
         [XmlAttribute] public string mud;
         [XmlAttribute] public int afterIdleDelay;

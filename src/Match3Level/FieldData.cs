@@ -57,6 +57,8 @@ namespace Match3Level
     public class JamData
     {
         [XmlAttribute] public int total;
+        /// <summary>The chance, in percent, that a new chip is a jar while jars are still to come.</summary>
+        [XmlAttribute] public int chance = 20;
     }
 
     public class YogurtData
@@ -81,8 +83,12 @@ namespace Match3Level
         [XmlAttribute] public int squidLevelTarget;
     }
 
+    /// <summary>Corn: every few moves some chips pop into bombs.</summary>
     public class CornSettings
     {
+        [XmlAttribute] public int everyMoves = 3;
+        [XmlAttribute] public int count = 1;
+        [XmlAttribute] public int radius;
     }
 
     public class RollerSettings

@@ -327,6 +327,7 @@ namespace UnityEngine
         private static bool Serialized(FieldInfo f)
         {
             if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), true)) return false;
+            if (f.FieldType.IsArray && f.FieldType.GetArrayRank() > 1) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
