@@ -7,15 +7,6 @@ namespace Game.Tests
 {
     public class BoosterTests : GameTest
     {
-        private static Chip At(int x, int y) { return FieldAssistant.Instance.GetSlot(x, y).GetChip(); }
-
-        private static void PlayAnyMove()
-        {
-            var move = SessionAssistant.Instance.FindMoves().First(m => m.solution != null);
-            Touch(move.fromX, move.fromY, move.toX > move.fromX ? Vector3.right : Vector3.up);
-            Settle();
-        }
-
         [Fact]
         public void ChosenPreLevelBoosterIsPlacedAndChargedOnTheFirstMove()
         {

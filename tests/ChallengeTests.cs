@@ -18,13 +18,6 @@ namespace Game.Tests
             return map;
         }
 
-        private static void WinLevel()
-        {
-            foreach (var g in SessionAssistant.logic.Collecting)
-                g.collected = g.need;
-            SessionAssistant.logic.CheckComplete();
-        }
-
         [Fact]
         public void MapShowsTheChallengeWithItsPassedLevelsAndTime()
         {
@@ -59,7 +52,7 @@ namespace Game.Tests
             Assert.Equal(DailyChallengeState.Progress, StorageController.Instance.Progress.challengeState);
             Assert.True(GameController.Instance.DailyChallenges.GetCurrentPlayingChallenge().GetSecondsLeft() > 0);
 
-            WinLevel();
+            CompleteGoals();
             Assert.True(Host.RunUntil(() => llc.CurrSequenceNum == 3 && SessionAssistant.logic && !SessionAssistant.logic.IsFinished, 30f));
             Assert.Equal(2, StorageController.Instance.Progress.challengePassed);
             Assert.Equal(1, llc.LoadedLevelNum);
@@ -103,7 +96,7 @@ namespace Game.Tests
             Settle();
             Assert.Equal("Endless", HUDController.Instance.LevelLabel);
 
-            WinLevel();
+            CompleteGoals();
             Assert.True(Host.RunUntil(() => UIMainController.Instance.GetWindow("ShareMotivationPopup").CurrentState == WindowState.Opened, 30f));
             UIMainController.Instance.GetWindow("ShareMotivationPopup").CloseWindow();
             Assert.True(StorageController.Instance.Progress.InfM3LevelCompleted);

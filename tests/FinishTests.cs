@@ -10,17 +10,6 @@ namespace Game.Tests
 {
     public class FinishTests : GameTest
     {
-        /// <summary>Plays a move that matches: of the goal id when one is given, else any.</summary>
-        private static void PlayMove(int goal = -1)
-        {
-            var move = SessionAssistant.Instance.FindMoves()
-                .Where(m => m.solution != null && (goal < 0 || m.solution.id == goal))
-                .OrderByDescending(m => m.potencial).First();
-            var dir = move.toX > move.fromX ? Vector3.right : Vector3.up;
-            Touch(move.fromX, move.fromY, dir);
-            Settle();
-        }
-
         private static T Window<T>(string name) where T : UIBaseWindow
         {
             return UIMainController.Instance.GetWindow<T>(name);
@@ -40,7 +29,7 @@ namespace Game.Tests
             var last = goals.First(g => SessionAssistant.Instance.FindMoves().Any(m => m.solution != null && m.solution.id == g.id));
             foreach (var g in goals)
                 g.collected = g == last ? g.need - 1 : g.need;
-            PlayMove(last.id);
+            PlayAnyMove(goal: last.id);
             int movesLeft = SessionAssistant.Instance.MovesCount;
 
             Assert.True(Host.RunUntil(() => IsOpen("ShareMotivationPopup"), 30f));
@@ -83,7 +72,7 @@ namespace Game.Tests
             LevelLoadController.Instance.StartMatch3Game();
             Settle();
             SessionAssistant.Instance.MovesCount = 1;
-            PlayMove();
+            PlayAnyMove();
             Assert.True(Host.RunUntil(() => IsOpen("OutOfMoves"), 10f));
 
             var window = Window<UIOutOfMovesWindow>("OutOfMoves");
@@ -100,7 +89,7 @@ namespace Game.Tests
             Assert.Equal(100, GameController.Instance.GetCoins());
             Assert.Equal(5, SessionAssistant.Instance.MovesCount);
             Assert.True(SessionAssistant.Instance.IsPlaying);
-            PlayMove();
+            PlayAnyMove();
             Assert.Equal(4, SessionAssistant.Instance.MovesCount);
         }
 
@@ -110,7 +99,7 @@ namespace Game.Tests
             LevelLoadController.Instance.LoadLevel(2);
             Settle();
             Assert.True(HUDController.Instance.TimeLimitMode);
-            PlayMove();
+            PlayAnyMove();
             SessionAssistant.logic.TimeLeft = 2;
             Assert.True(Host.RunUntil(() => IsOpen("TimeUp"), 10f));
             Assert.False(SessionAssistant.Instance.IsPlaying);
@@ -122,7 +111,7 @@ namespace Game.Tests
             LevelLoadController.Instance.StartMatch3Game();
             Settle();
             SessionAssistant.Instance.MovesCount = 1;
-            PlayMove();
+            PlayAnyMove();
             Assert.True(Host.RunUntil(() => IsOpen("OutOfMoves"), 10f));
             Window<UIOutOfMovesWindow>("OutOfMoves").OnGiveUpButtonClick();
             Assert.False(GameController.Instance.isMatch3Mode);

@@ -8,15 +8,6 @@ namespace Game.Tests
 {
     public class ItemTests : GameTest
     {
-        private static Slot SlotAt(int x, int y) { return FieldAssistant.Instance.GetSlot(x, y); }
-
-        /// <summary>Swaps (2, 2) down: a run of three 1s at (0..2, 2), beside the items the test levels put there.</summary>
-        private static void MatchRow()
-        {
-            Touch(2, 2, Vector3.down);
-            Settle();
-        }
-
         private static void Hammer(int x, int y)
         {
             HUDController.Instance.OnBoosterButtonClick(BoosterType.Hammer);

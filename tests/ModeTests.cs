@@ -7,23 +7,6 @@ namespace Game.Tests
 {
     public class ModeTests : GameTest
     {
-        private static Slot SlotAt(int x, int y) { return FieldAssistant.Instance.GetSlot(x, y); }
-
-        /// <summary>Plays a move that matches, away from the given column when it can.</summary>
-        private static void PlayAnyMove(int awayFromX = -1)
-        {
-            var moves = SessionAssistant.Instance.FindMoves().Where(m => m.solution != null).ToList();
-            var move = moves.OrderByDescending(m => awayFromX < 0 ? 0 : System.Math.Min(System.Math.Abs(m.fromX - awayFromX), System.Math.Abs(m.toX - awayFromX))).First();
-            Touch(move.fromX, move.fromY, move.toX > move.fromX ? Vector3.right : Vector3.up);
-            Settle();
-        }
-
-        private static void MatchRow()
-        {
-            Touch(2, 2, Vector3.down);
-            Settle();
-        }
-
         private static int Goal(int id) { return SessionAssistant.logic.Collecting.First(g => g.id == id).collected; }
 
         [Fact]

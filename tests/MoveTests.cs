@@ -8,8 +8,6 @@ namespace Game.Tests
 {
     public class MoveTests : GameTest
     {
-        private static Chip At(int x, int y) { return FieldAssistant.Instance.GetSlot(x, y).GetChip(); }
-
         /// <summary>Every chip the board destroys is offered to the level's collect hook; this records their ids.</summary>
         private static List<int> RecordCollected()
         {

@@ -43,6 +43,35 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => (idle = Match3Engine.SessionAssistant.Instance.CanIWait() ? idle + 1 : 0) > 30, 20f));
         }
 
+        protected static Match3Engine.Slot SlotAt(int x, int y) { return Match3Engine.FieldAssistant.Instance.GetSlot(x, y); }
+        protected static Match3Engine.Chip At(int x, int y) { return SlotAt(x, y).GetChip(); }
+
+        /// <summary>Plays a move that matches: of the goal id when one is given, else the one farthest from a column.</summary>
+        protected static void PlayAnyMove(int awayFromX = -1, int goal = -1)
+        {
+            var moves = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(Match3Engine.SessionAssistant.Instance.FindMoves(),
+                m => m.solution != null && (goal < 0 || m.solution.id == goal)));
+            var move = System.Linq.Enumerable.First(System.Linq.Enumerable.OrderByDescending(moves,
+                m => awayFromX < 0 ? 0 : System.Math.Min(System.Math.Abs(m.fromX - awayFromX), System.Math.Abs(m.toX - awayFromX))));
+            Touch(move.fromX, move.fromY, move.toX > move.fromX ? Vector3.right : Vector3.up);
+            Settle();
+        }
+
+        /// <summary>Swaps (2, 2) down: on the small test levels, a run of three 1s at (0..2, 2), beside what they put there.</summary>
+        protected static void MatchRow()
+        {
+            Touch(2, 2, Vector3.down);
+            Settle();
+        }
+
+        /// <summary>Meets every goal of the level being played; the level is then won.</summary>
+        protected static void CompleteGoals()
+        {
+            foreach (var g in Match3Engine.SessionAssistant.logic.Collecting)
+                g.collected = g.need;
+            Match3Engine.SessionAssistant.logic.CheckComplete();
+        }
+
         /// <summary>Loads a level as the bot does and lets it settle.</summary>
         protected static void Load(int level)
         {

@@ -9,13 +9,6 @@ namespace Game.Tests
 {
     public class TutorialTests : GameTest
     {
-        private static void CompleteGoals()
-        {
-            foreach (var g in SessionAssistant.logic.Collecting)
-                g.collected = g.need;
-            SessionAssistant.logic.CheckComplete();
-        }
-
         [Fact]
         public void LevelWithATutorialRunsItsStepsUntilTheLevelIsWon()
         {
@@ -25,9 +18,7 @@ namespace Game.Tests
             Assert.IsType<FUEMoveAction>(FUEController.fueInProgress.action);
             Assert.Equal(WindowState.Opened, UIMainController.Instance.GetWindow("Match3FUEAnimationPopUp").CurrentState);
 
-            var move = SessionAssistant.Instance.FindMoves().First(m => m.solution != null);
-            Touch(move.fromX, move.fromY, move.toX > move.fromX ? Vector3.right : Vector3.up);
-            Settle();
+            PlayAnyMove();
             Assert.IsType<FUEUseEnergyAction>(FUEController.fueInProgress.action);
 
             CompleteGoals();
