@@ -14,10 +14,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static int frameCount { get; private set; }
-        public static float timeScale = 1f;
-        public static float unscaledTime { get { return time; } }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float realtimeSinceStartup { get { return time; } }
 
         internal static void Advance(float dt) { frameCount++; deltaTime = dt; time += dt; }
         internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
@@ -59,11 +55,8 @@ namespace UnityEngine
         public static bool Silent;
         private static void Write(string kind, object message) { if (!Silent) Console.Error.WriteLine(kind + message); }
         public static void Log(object message) { Write("", message); }
-        public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogException(Exception e) { Write("Exception: ", e); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
     }
 
     public class YieldInstruction { }
@@ -238,7 +231,6 @@ namespace UnityEngine
     {
         /// <summary>A blank clip lasts a quarter of a second.</summary>
         public float length = 0.25f;
-        public bool legacy = true;
     }
 
     public class AnimationState
@@ -246,8 +238,6 @@ namespace UnityEngine
         public AnimationClip clip;
         public string name;
         public float length { get { return clip.length; } }
-        public float speed = 1f;
-        public float time;
     }
 
     /// <summary>A clip plays for its length; a name with no clip plays a blank one.</summary>
@@ -268,7 +258,6 @@ namespace UnityEngine
 
         public void AddClip(AnimationClip c, string newName) { _states[newName] = new AnimationState { name = newName, clip = c }; }
         public AnimationClip GetClip(string name) { return _states.TryGetValue(name, out var s) ? s.clip : null; }
-        public int GetClipCount() { return _states.Count; }
 
         public bool Play() { return Play(clip != null ? clip.name : "Default"); }
 
@@ -308,10 +297,6 @@ namespace UnityEngine
         private readonly Dictionary<string, object> _params = new Dictionary<string, object>();
         private float _stateStart;
         public void SetInteger(string name, int value) { _params[name] = value; _stateStart = Time.time; }
-        public int GetInteger(string name) { return _params.TryGetValue(name, out var v) ? (int)v : 0; }
-        public void SetBool(string name, bool value) { _params[name] = value; }
-        public void SetTrigger(string name) { _params[name] = true; _stateStart = Time.time; }
-        public void Play(string stateName) { _stateStart = Time.time; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
@@ -356,20 +341,12 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     /// <summary>A fixed orthographic camera: world units map to screen pixels around the camera's position.</summary>
     public class Camera : Behaviour
     {
         public float orthographicSize = 8f;
-        public bool orthographic = true;
-
-        public static Camera main
-        {
-            get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")) ?? FindObjectOfType<Camera>(); }
-        }
 
         private float PixelsPerUnit { get { return Screen.height / (2f * orthographicSize); } }
 

@@ -540,7 +540,6 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name, false);
             go.SetActive(src.activeSelf);
-            go.tag = src.tag;
             map[src] = go;
             var st = src.transform;
             var rt = (RectTransform)go.transform;
