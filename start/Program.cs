@@ -18,7 +18,7 @@ public static class Program
         int i = Array.IndexOf(args, "--seed");
         if (i >= 0 && i + 1 < args.Length) seed = int.Parse(args[i + 1]);
         Host.Reset(seed);
-        Debug.Silent = Array.IndexOf(args, "--log") < 0;
+        Debug.Silent = Array.IndexOf(args, "--quiet") >= 0;
 
         // The match-3 scene's root objects.
         foreach (var root in new MonoBehaviour[] { LevelLoadController.Instance, UIMainController.Instance, GameController.Instance,
