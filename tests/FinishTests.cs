@@ -66,14 +66,20 @@ namespace Game.Tests
             Assert.Equal(7, GameController.Instance.GetMatch3Level());
         }
 
-        [Fact]
-        public void RunningOutOfMovesOffersMoreAndContinuing()
+        /// <summary>Plays level 1 down to its last move and spends it.</summary>
+        private static void RunOutOfMoves()
         {
             LevelLoadController.Instance.StartMatch3Game();
             Settle();
             SessionAssistant.Instance.MovesCount = 1;
             PlayAnyMove();
             Assert.True(Host.RunUntil(() => IsOpen("OutOfMoves"), 10f));
+        }
+
+        [Fact]
+        public void RunningOutOfMovesOffersMoreAndContinuing()
+        {
+            RunOutOfMoves();
 
             var window = Window<UIOutOfMovesWindow>("OutOfMoves");
             Assert.Same(SessionAssistant.logic.Collecting, window.Collecting);
@@ -108,11 +114,7 @@ namespace Game.Tests
         [Fact]
         public void GivingUpGoesBackToTheGarden()
         {
-            LevelLoadController.Instance.StartMatch3Game();
-            Settle();
-            SessionAssistant.Instance.MovesCount = 1;
-            PlayAnyMove();
-            Assert.True(Host.RunUntil(() => IsOpen("OutOfMoves"), 10f));
+            RunOutOfMoves();
             Window<UIOutOfMovesWindow>("OutOfMoves").OnGiveUpButtonClick();
             Assert.False(GameController.Instance.isMatch3Mode);
             Assert.Empty(FieldAssistant.Instance.allSlots);
