@@ -97,12 +97,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABrokenStoneLetsItsColumnFill()
+        {
+            Load(922);
+            Assert.Null(At(3, 1));
+            Hammer(3, 1);
+            Host.RunFrames(60);
+            Assert.Null(SlotAt(3, 1).GetBlock());
+            Assert.False(At(3, 1).lockGravity);
+        }
+
+        [Fact]
+        public void ABrokenMultiBlockLeavesNoLockedCell()
+        {
+            Load(922);
+            Hammer(1, 3);
+            foreach (var slot in new[] { SlotAt(1, 3), SlotAt(2, 3), SlotAt(1, 2), SlotAt(2, 2) })
+            {
+                Assert.Null(slot.GetBlock());
+                Assert.True(slot.gravity);
+                Assert.False(slot.GetChip().lockMatch);
+            }
+        }
+
+        [Fact]
+        public void AFruitBoxThrowsItsOwnFruit()
+        {
+            Load(923);
+            Hammer(4, 0);
+            Host.RunFrames(120);
+            Settle();
+            Assert.True(FieldAssistant.Instance.allChips.Any(c => c && c.id == 2) || SessionAssistant.logic.Collecting[0].collected > 0);
+        }
+
+        [Fact]
         public void PortalCarriesAChipAcross()
         {
             Load(915);
             var chip = SlotAt(4, 3).GetChip();
-            SlotAt(4, 1).GetChip().HideChip();
-            Settle();
+            Hammer(4, 1);
             Assert.Same(chip, SlotAt(4, 1).GetChip());
             Assert.NotNull(SlotAt(4, 3).GetChip());
         }
@@ -169,6 +202,15 @@ namespace Game.Tests
             Assert.Equal(1, SessionAssistant.logic.Collecting.First(g => g.id == 53).collected);
             Assert.Null(SlotAt(2, 3).GetBlock());
             Assert.Null(SlotAt(3, 4).GetBlock());
+        }
+
+        [Fact]
+        public void RunOfFourBesideABasketCountsInIt()
+        {
+            Load(921);
+            MatchRow();
+            Host.RunFrames(60);
+            Assert.Equal(1, SessionAssistant.logic.Collecting.First(g => g.id == 53).collected);
         }
     }
 }

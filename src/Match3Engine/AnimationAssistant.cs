@@ -95,10 +95,11 @@ namespace Match3Engine
         /// </summary>
         public void CollapseChipsToBomb(int bombKind, int x, int y, List<Chip> bonusChips, List<Chip> matchChips, SessionAssistant.Solution solution)
         {
-            StartCoroutine(CollapseRoutine(Mathf.Min(bombKind, 4), x, y, matchChips));
+            StartCoroutine(CollapseRoutine(Mathf.Min(bombKind, 4), x, y, bonusChips, matchChips, solution));
         }
 
-        private IEnumerator CollapseRoutine(int radius, int x, int y, List<Chip> chips)
+        /// <summary>The bonus chips fly into the bomb; each chip of the run is matched in its slot with the run's solution.</summary>
+        private IEnumerator CollapseRoutine(int radius, int x, int y, List<Chip> bonusChips, List<Chip> chips, SessionAssistant.Solution solution)
         {
             var session = MonoSingleton<SessionAssistant>.Instance;
             var target = MonoSingleton<FieldAssistant>.Instance.GetSlot(x, y);
@@ -106,9 +107,12 @@ namespace Match3Engine
             target.waitChip = true;
             foreach (var chip in chips)
             {
-                chip.collapseToPowerup = true;
-                chip.transform.DOMove(target.transform.position, collapseDuration);
-                chip.parentSlot.slot.ProcessMatch(true, true);
+                if (bonusChips.Contains(chip))
+                {
+                    chip.collapseToPowerup = true;
+                    chip.transform.DOMove(target.transform.position, collapseDuration);
+                }
+                chip.parentSlot.slot.ProcessMatch(true, true, solution);
             }
             yield return new WaitForSeconds(collapseDuration);
             var bomb = MonoSingleton<FieldAssistant>.Instance.GetNewBombByRadius(x, y, target.transform.position, 21 + radius);

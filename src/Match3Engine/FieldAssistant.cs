@@ -132,6 +132,8 @@ namespace Match3Engine
             foreach (var slot in allSlots.OrderBy(s => s.y).ThenBy(s => s.x))
             {
                 var cell = data.lines[f.height - 1 - slot.y].cells[slot.x];
+                if (cell.stone > 0 || cell.bottle > 0 || cell.gardenBox > 0 || cell.fruitbox > 0)
+                    continue;
                 int id = cell.chip >= 0 ? cell.chip : NewChipIdWithoutMatch(slot.x, slot.y);
                 f.chips[slot.x, slot.y] = id;
                 var pos = slot.transform.position;
@@ -216,7 +218,7 @@ namespace Match3Engine
                 field.jellies[x, y] = cell.jelly;
                 jelly.Initialize();
             }
-            if (cell.block > 0)
+            if (cell.block > 0 && string.IsNullOrEmpty(cell.multiBlock))
                 NewBlock<Block>("Block", slot, cell.block).Initialize();
             if (cell.stone > 0)
                 NewBlock<Stone>("Stone", slot, cell.stone).Initialize();
@@ -229,7 +231,11 @@ namespace Match3Engine
             if (cell.gardenBox > 0)
                 NewBlock<GardenBox>("GardenBox", slot, cell.gardenBox).Initialize();
             if (cell.fruitbox > 0)
-                NewBlock<Fruitbox>("Fruitbox", slot, cell.fruitbox).Initialize();
+            {
+                var box = NewBlock<Fruitbox>("Fruitbox", slot, cell.fruitbox);
+                box.id = Math.Max(0, cell.chip);
+                box.Initialize();
+            }
             if (cell.bottle > 0)
                 NewBlock<Bottle>("Bottle", slot, cell.bottle).Initialize();
             if (!string.IsNullOrEmpty(cell.multiBlock))

@@ -25,7 +25,8 @@ namespace Match3Engine
     }
 
     /// <summary>
-    /// Chips fall into emptied slots: straight down where the slot above feeds them, else sideways from above.
+    /// Chips fall into emptied slots: straight down where the slot above feeds them, else sideways from above;
+    /// a portal's output is fed through its input only.
     /// A fallen chip moves to its slot at a fixed speed; while any chip moves the session's gravity counter
     /// holds the board.
     /// </summary>
@@ -48,7 +49,7 @@ namespace Match3Engine
                     if (!slot || !slot.gravity)
                         continue;
                     var above = Above(slot);
-                    _fed[x, y] = slot.GetComponent<SlotGenerator>() || (above && above.gravity && _fed[x, y + 1]);
+                    _fed[x, y] = slot.GetComponent<SlotGenerator>() || (slot.GetPortal() && !slot.GetPortal().isInput) || (above && above.gravity && _fed[x, y + 1]);
                 }
         }
 

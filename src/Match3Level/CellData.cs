@@ -7,7 +7,7 @@ namespace Match3Level
     {
         /// <summary>No slot here.</summary>
         [XmlAttribute] public bool hole;
-        /// <summary>The chip the cell starts with (a fruit, 6 a nut, 8 a jar, 21 to 25 a bomb); -1 draws one from the level's fruits.</summary>
+        /// <summary>The chip the cell starts with (a fruit, 6 a nut, 8 a jar, 21 to 25 a bomb), or the fruit a fruit box throws; -1 draws one from the level's fruits.</summary>
         [XmlAttribute] public int chip = -1;
         /// <summary>A wall on the right side, or above.</summary>
         [XmlAttribute] public bool wallRight;
