@@ -9,6 +9,11 @@ namespace Game.Tests
     {
         private static int Goal(int id) { return SessionAssistant.logic.Collecting.First(g => g.id == id).collected; }
 
+        private static bool IsWon()
+        {
+            return Host.RunUntil(() => new[] { "ShareMotivationPopup", "LevelComplete" }.Any(w => UIMainController.Instance.GetWindow(w).CurrentState == WindowState.Opened), 30f);
+        }
+
         [Fact]
         public void LizardClimbsEachMoveAndOneThatCanEscapeFailsTheLevel()
         {
@@ -83,6 +88,16 @@ namespace Game.Tests
             Host.RunFrames(180);
             Assert.Equal(1, Goal((int)CollectItemId.Energotank));
             Assert.Null(SlotAt(4, 4).GetColorBottle());
+            Assert.True(IsWon());
+        }
+
+        [Fact]
+        public void HoneyLevelIsWonOnceTheLastHoneyGoes()
+        {
+            Load(924);
+            MatchRow();
+            Assert.Equal(1, Goal((int)CollectItemId.Honey));
+            Assert.True(IsWon());
         }
 
         [Fact]

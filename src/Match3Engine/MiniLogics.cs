@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using Match3Level;
 using UnityEngine;
@@ -14,6 +15,14 @@ namespace Match3Engine
         {
             base.Initialize(fd);
             SessionAssistant.logic.OnCollectItem = Pour;
+            StartCoroutine(MainRoutine());
+        }
+
+        /// <summary>The goal is met while the last bottle still stands: the level is checked again once they are gone.</summary>
+        protected override IEnumerator MainRoutine()
+        {
+            yield return new WaitUntil(() => IsComplete);
+            SessionAssistant.logic.CheckComplete();
         }
 
         private bool Pour(CollectItemData data)
@@ -46,6 +55,14 @@ namespace Match3Engine
                 goal.need = MonoSingleton<FieldAssistant>.Instance.GetCachedItemsCount(typeof(Honey));
                 MonoSingleton<HUDController>.Instance.SetGoal(goal.id, goal.collected, goal.need);
             }
+            StartCoroutine(MainRoutine());
+        }
+
+        /// <summary>The last honey counts before it is gone: the level is checked again once none is left.</summary>
+        protected override IEnumerator MainRoutine()
+        {
+            yield return new WaitUntil(() => IsComplete);
+            SessionAssistant.logic.CheckComplete();
         }
 
         public override bool IsComplete
