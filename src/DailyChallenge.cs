@@ -134,11 +134,17 @@ public class DailyChallengesController
             challenge.CurrentState = DailyChallengeState.Expired;
     }
 
-    /// <summary>A level of the challenge is won: it counts, its reward is given, and the last one completes the challenge.</summary>
+    /// <summary>
+    /// A level of the challenge is won: the count goes up to its number in the run and its reward is given, once;
+    /// the last one completes the challenge.
+    /// </summary>
     public void OnLevelFinished()
     {
         var challenge = GetCurrentPlayingChallenge();
-        Progress.challengePassed++;
+        int won = MonoSingleton<Match3Engine.LevelLoadController>.Instance.CurrSequenceNum;
+        if (won <= Progress.challengePassed)
+            return;
+        Progress.challengePassed = won;
         var reward = challenge.GetRewardByLevelNumber(Progress.challengePassed);
         if (reward != null)
             BaseReward.CreateRewardByType(reward.type, reward.amount, reward.reqName, reward.additionalName).DoPostAction();

@@ -99,6 +99,15 @@ public static class Program
                 map.SetData(GameController.Instance.DailyChallenges.GetCurrentPlayingChallenge());
                 map.OpenWindow();
                 return true;
+            case "endless":
+                LevelLoadController.Instance.SetLevelSequence(LevelSequenceMod.InfinityMode, new int[0], 0);
+                LevelLoadController.Instance.StartMatch3Game();
+                return true;
+            case "fue":
+                int fue = int.Parse(w[1]);
+                LevelLoadController.Instance.LoadFUELevel(fue, won => Console.WriteLine("fue " + fue + ": " + (won ? "won" : "lost")));
+                LevelLoadController.Instance.StartMatch3Game();
+                return true;
             case "click":
                 Click(w);
                 return true;

@@ -18,6 +18,26 @@ namespace Game.Tests
             return map;
         }
 
+        /// <summary>Starts the challenge from its map, as its play button does.</summary>
+        private static UIChallengesProgressPopup StartChallenge()
+        {
+            var map = OpenMap();
+            map.OpenStartMatch3Window();
+            Settle();
+            return map;
+        }
+
+        /// <summary>Wins the run's level by play, then waits for its next level or, after the last, the garden.</summary>
+        private static void WinChallengeLevel()
+        {
+            var llc = LevelLoadController.Instance;
+            int next = llc.CurrSequenceNum + 1;
+            WinByPlay();
+            Assert.True(Host.RunUntil(() => llc.CurrSequenceNum == next && SessionAssistant.logic && !SessionAssistant.logic.IsFinished
+                || !GameController.Instance.isMatch3Mode, 60f));
+            Settle();
+        }
+
         [Fact]
         public void MapShowsTheChallengeWithItsPassedLevelsAndTime()
         {
@@ -60,11 +80,37 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LosingAChallengeLevelOpensItsOwnWindow()
+        public void ChallengePlayedToItsEndIsCompletedAndSaved()
         {
-            var map = OpenMap();
-            map.OpenStartMatch3Window();
-            Settle();
+            var map = StartChallenge();
+            for (int i = 0; i < 5; i++)
+                WinChallengeLevel();
+            Assert.Equal(WindowState.Opened, map.CurrentState);
+            Assert.Equal(5, map.circlesRoot.childCount);
+            Assert.Equal(DailyChallengeState.Completed, GameController.Instance.DailyChallenges.GetCurrentPlayingChallenge().CurrentState);
+            var saved = System.IO.File.ReadAllText(StorageController.Instance.filePath);
+            Assert.Contains("<challengeState>Completed</challengeState>", saved);
+            Assert.Contains("<challengePassed>5</challengePassed>", saved);
+        }
+
+        [Fact]
+        public void SecondLevelOfARunClearsItsRunsOfFour()
+        {
+            StartChallenge();
+            WinChallengeLevel();
+            for (int i = 0; i < 5; i++)
+            {
+                PlayAnyMove();
+                Assert.DoesNotContain(FieldAssistant.Instance.allSlotsForChip, s => s.GetChip() && s.MatchAnaliz() != null);
+            }
+        }
+
+        [Fact]
+        public void LosingAChallengeLevelOpensItsOwnWindowAndARetriedLevelCountsOnce()
+        {
+            StartChallenge();
+            WinChallengeLevel();
+            WinChallengeLevel();
             SessionAssistant.Instance.MovesCount = 0;
             Assert.True(Host.RunUntil(() => UIMainController.Instance.GetWindow("SeqLevelOutOfMoves").CurrentState == WindowState.Opened, 10f));
             var window = UIMainController.Instance.GetWindow<UISeqLevelOutOfMovesWindow>("SeqLevelOutOfMoves");
@@ -75,6 +121,9 @@ namespace Game.Tests
             Settle();
             Assert.True(SessionAssistant.Instance.IsPlaying);
             Assert.Equal(1, LevelLoadController.Instance.CurrSequenceNum);
+            WinChallengeLevel();
+            Assert.Equal(2, StorageController.Instance.Progress.challengePassed);
+            Assert.Equal(0, GameController.Instance.GetCoins());
         }
 
         [Fact]
@@ -96,7 +145,7 @@ namespace Game.Tests
             Settle();
             Assert.Equal("Endless", HUDController.Instance.LevelLabel);
 
-            CompleteGoals();
+            WinByPlay();
             Assert.True(Host.RunUntil(() => UIMainController.Instance.GetWindow("ShareMotivationPopup").CurrentState == WindowState.Opened, 30f));
             UIMainController.Instance.GetWindow("ShareMotivationPopup").CloseWindow();
             Assert.True(StorageController.Instance.Progress.InfM3LevelCompleted);

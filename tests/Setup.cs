@@ -64,6 +64,22 @@ namespace Game.Tests
             Settle();
         }
 
+        /// <summary>Plays moves, first those that match a goal still to collect, until the level is won or lost.</summary>
+        protected static void WinByPlay()
+        {
+            var logic = Match3Engine.SessionAssistant.logic;
+            for (int i = 0; i < 100 && !logic.IsFinished && Match3Engine.SessionAssistant.Instance.IsPlaying; i++)
+            {
+                var need = logic.GetNeedCollectList();
+                var moves = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(Match3Engine.SessionAssistant.Instance.FindMoves(), m => m.solution != null));
+                if (moves.Count > 0)
+                    PlayAnyMove(goal: System.Linq.Enumerable.Any(moves, m => need.Contains(m.solution.id)) ? System.Linq.Enumerable.First(moves, m => need.Contains(m.solution.id)).solution.id : -1);
+                else
+                    Settle();
+            }
+            Assert.True(logic.IsFinished);
+        }
+
         /// <summary>Meets every goal of the level being played; the level is then won.</summary>
         protected static void CompleteGoals()
         {

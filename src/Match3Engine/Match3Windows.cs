@@ -97,6 +97,7 @@ namespace Match3Engine
             var llc = MonoSingleton<LevelLoadController>.Instance;
             Tasks = llc.GetLevelTasks(llc.LoadedLevelNum);
             OpenWindow();
+            MonoSingleton<SessionAssistant>.Instance.CanMatchingBombs(true);
             llc.LoadCurrLevel();
         }
 
