@@ -23,6 +23,7 @@ namespace Match3Engine
             if (fueInProgress)
                 fueInProgress.StopAllCoroutines();
             fueInProgress = null;
+            UIMainController.Instance.GetWindow("Match3FUEAnimationPopUp").CloseWindow();
         }
 
         public void StartTutor(string key, FUEMechanic mechanic)

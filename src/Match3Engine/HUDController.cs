@@ -45,6 +45,7 @@ namespace Match3Engine
             LevelLabel = "";
             ShufflePopupShown = false;
             hiddenEnergyBar = false;
+            SetScore(0, 0);
             CollectPanel.Clear();
             Goals.Clear();
         }

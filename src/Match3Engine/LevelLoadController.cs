@@ -92,6 +92,7 @@ namespace Match3Engine
             // The session is shut down before the field is removed and the pools are cleared at
             // the end.
             MonoSingleton<SessionAssistant>.Instance.DeInitialize();
+            FUEController.StopTutor();
 
             match3GameObject.SetActive(false);
 			MonoSingleton<FieldAssistant>.Instance.RemoveFieldImmediately();
