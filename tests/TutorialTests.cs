@@ -73,7 +73,7 @@ namespace Game.Tests
         public void LevelWithoutATutorialStartsNone()
         {
             Load(1);
-            Assert.Null(FUEController.fueInProgress);
+            Assert.True(FUEController.fueInProgress == null);
         }
 
         [Fact]
