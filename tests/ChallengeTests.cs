@@ -91,6 +91,7 @@ namespace Game.Tests
             var saved = System.IO.File.ReadAllText(StorageController.Instance.filePath);
             Assert.Contains("<challengeState>Completed</challengeState>", saved);
             Assert.Contains("<challengePassed>5</challengePassed>", saved);
+            Assert.Equal(5, Analytics.AnalyticsService.Sent.Count(e => e.name == AnalyticsConstants.DTD_EVENT_COMPLETE_CHALLENGE_LEVEL));
         }
 
         [Fact]

@@ -25,11 +25,7 @@ namespace Game.Tests
         {
             LevelLoadController.Instance.StartMatch3Game();
             Settle();
-            var goals = SessionAssistant.logic.Collecting;
-            var last = goals.First(g => SessionAssistant.Instance.FindMoves().Any(m => m.solution != null && m.solution.id == g.id));
-            foreach (var g in goals)
-                g.collected = g == last ? g.need - 1 : g.need;
-            PlayAnyMove(goal: last.id);
+            WinByPlay();
             int movesLeft = SessionAssistant.Instance.MovesCount;
 
             Assert.True(Host.RunUntil(() => IsOpen("ShareMotivationPopup"), 30f));
@@ -47,7 +43,13 @@ namespace Game.Tests
             var saved = File.ReadAllText(StorageController.Instance.filePath);
             Assert.Contains("<level>2</level>", saved);
             Assert.Contains("<coins>" + data.coins + "</coins>", saved);
-            Assert.Contains(Analytics.AnalyticsService.Sent, e => e.name == "m3_level_complete");
+            var sent = Analytics.AnalyticsService.Sent;
+            Assert.Equal(1, Assert.Single(sent, e => e.name == AnalyticsConstants.DTD_EVENT_PLAY_LEVEL).parameters[AnalyticsConstants.DTD_PARAM_LEVEL]);
+            var complete = Assert.Single(sent, e => e.name == AnalyticsConstants.DTD_EVENT_COMPLETE_NORMAL_LEVEL).parameters;
+            Assert.Equal(1, complete[AnalyticsConstants.DTD_PARAM_LEVEL]);
+            Assert.Equal(movesLeft, complete[AnalyticsConstants.DTD_PARAM_MOVES_LEFT]);
+            Assert.Equal(25, complete[AnalyticsConstants.DTD_PARAM_MOVES_LIMIT]);
+            Assert.Equal(data.coins, complete[AnalyticsConstants.DTD_PARAM_COINS]);
 
             Window<UILevelCompleteWindow>("LevelComplete").OnContinueButtonClick();
             Assert.False(GameController.Instance.isMatch3Mode);

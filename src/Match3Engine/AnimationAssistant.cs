@@ -40,7 +40,7 @@ namespace Match3Engine
             b.movementID = session.GetMovementID();
             a.movementID = session.GetMovementID();
 
-            bool played;
+            bool played, spent = false;
             var boosts = MonoSingleton<BoostManager>.Instance;
             if (boosts.CanMixPowerups(a, b))
                 played = boosts.MixPowerups(a, b);
@@ -59,7 +59,10 @@ namespace Match3Engine
                 var solutionA = sb.GetComponent<SlotForChip>().MatchAnaliz();
                 var solutionB = sa.GetComponent<SlotForChip>().MatchAnaliz();
                 bool bomb = a.powerup == Chip.PowerupType.Bomb || b.powerup == Chip.PowerupType.Bomb;
-                played = solutionA != null || solutionB != null || bomb || forceSwap;
+                played = spent = solutionA != null || solutionB != null || bomb || forceSwap;
+                // The move is spent before its matches, so a move that wins the level counts as spent when it is won.
+                if (spent)
+                    session.MovesCount--;
                 if (solutionA != null)
                     session.MatchSolution(solutionA);
                 if (solutionB != null)
@@ -71,10 +74,10 @@ namespace Match3Engine
                         chip.DestroyChip();
             }
 
-            if (played)
-                session.MovesCount--;
-            else
+            if (!played)
                 yield return StartCoroutine(Move(a, b, sb, sa));
+            else if (!spent)
+                session.MovesCount--;
             session.Animate(-1);
         }
 

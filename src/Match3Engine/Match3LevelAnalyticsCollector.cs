@@ -3,36 +3,41 @@ using Analytics;
 
 namespace Match3Engine
 {
-    /// <summary>Sends a level's analytics events: its start, moves, boosters, energy and completion.</summary>
+    /// <summary>
+    /// Sends a level's analytics events under AnalyticsConstants' names: its start, the boosters used, and its
+    /// completion with the moves left, the moves the player had and the coins.
+    /// </summary>
     public class Match3LevelAnalyticsCollector
     {
         private readonly LevelLogic _logic;
+        private int _movesCount;
         private int _movesMade;
         private int _movesLeft;
-        private int _energy;
         private readonly List<BoosterType> _boosters = new List<BoosterType>();
 
         public Match3LevelAnalyticsCollector(LevelLogic logic)
         {
             _logic = logic;
+            _movesCount = logic.MovesCount;
         }
 
         private void Send(string name, Dictionary<string, object> parameters)
         {
-            parameters["level"] = _logic.CurrLevelId;
+            parameters[AnalyticsConstants.DTD_PARAM_LEVEL] = _logic.CurrLevelId;
             AnalyticsService.LogEvent(name, parameters);
         }
 
         public void OnLevelStart()
         {
-            Send("m3_level_start", new Dictionary<string, object>());
+            Send(AnalyticsConstants.DTD_EVENT_PLAY_LEVEL, new Dictionary<string, object>());
         }
 
-        /// <summary>A move is spent, or moves are given.</summary>
+        /// <summary>The moves counter changed: each move spent counts as made.</summary>
         public void OnMoveCountChanged()
         {
-            if (_logic.IsFirstMoveMaked)
-                _movesMade++;
+            if (_logic.MovesCount < _movesCount)
+                _movesMade += _movesCount - _logic.MovesCount;
+            _movesCount = _logic.MovesCount;
         }
 
         /// <summary>Keeps the moves left as the level is won, before they turn into coins.</summary>
@@ -44,25 +49,39 @@ namespace Match3Engine
         public void OnUseBooster(BoosterType booster)
         {
             _boosters.Add(booster);
-            Send("m3_use_booster", new Dictionary<string, object> { { "booster", booster.ToString() } });
-        }
-
-        public void OnEnergyCollected()
-        {
-            _energy++;
-        }
-
-        public void OnLevelComplete(LevelFinishData data)
-        {
-            Send("m3_level_complete", new Dictionary<string, object>
+            Send(AnalyticsConstants.DTD_EVENT_BUY_BOOSTER_ON_LEVEL, new Dictionary<string, object>
             {
-                { "moves", _movesMade }, { "moves_left", _movesLeft }, { "coins", data.coins }, { "energy", _energy }, { "boosters", _boosters.Count }
+                { AnalyticsConstants.DTD_PARAM_BOOSTER_ID, System.Array.IndexOf(AnalyticsConstants.boosterAnalyticsIds, booster) }
             });
         }
 
+        /// <summary>A rainbow of the energy meter: no analytics key counts it.</summary>
+        public void OnEnergyCollected()
+        {
+        }
+
+        /// <summary>A level won from the garden, with its reward.</summary>
+        public void OnLevelComplete(LevelFinishData data)
+        {
+            var parameters = CompletionParameters();
+            parameters[AnalyticsConstants.DTD_PARAM_COINS] = data.coins;
+            Send(AnalyticsConstants.DTD_EVENT_COMPLETE_NORMAL_LEVEL, parameters);
+        }
+
+        /// <summary>A level of a challenge or of endless play won.</summary>
         public void OnLevelComplete()
         {
-            Send("m3_level_complete", new Dictionary<string, object> { { "moves", _movesMade }, { "moves_left", _movesLeft }, { "energy", _energy } });
+            Send(AnalyticsConstants.DTD_EVENT_COMPLETE_CHALLENGE_LEVEL, CompletionParameters());
+        }
+
+        /// <summary>The moves left, the moves the player had (made and left) and the boosters used.</summary>
+        private Dictionary<string, object> CompletionParameters()
+        {
+            return new Dictionary<string, object>
+            {
+                { AnalyticsConstants.DTD_PARAM_MOVES_LEFT, _movesLeft }, { AnalyticsConstants.DTD_PARAM_MOVES_LIMIT, _movesMade + _movesLeft },
+                { AnalyticsConstants.DTD_PARAM_BOOST_USED_IN_LEVEL, _boosters.Count }
+            };
         }
     }
 

@@ -1,5 +1,7 @@
-// Stand-in for the analytics backends: no server here, so each event sent is recorded in memory.
+// Stand-in for the analytics backends: no server here, so each event sent is recorded in memory and written to
+// the game's log.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Analytics
 {
@@ -18,6 +20,7 @@ namespace Analytics
         public static void LogEvent(string name, Dictionary<string, object> parameters)
         {
             Sent.Add(new Event { name = name, parameters = parameters });
+            UnityEngine.Debug.Log("analytics: " + name + " " + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)));
         }
     }
 }
