@@ -2,8 +2,10 @@
 // objects, then reads one command a line from standard input, runs frames after each until the board is idle
 // and prints what the player sees: the board, the HUD and the open windows.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Match3Engine;
 using UnityEngine;
@@ -44,6 +46,11 @@ public static class Program
             {
                 Console.WriteLine("? " + line);
                 continue;
+            }
+            catch (Exception e)
+            {
+                // As Unity does with an exception thrown by a script: it goes to the log and play goes on.
+                Debug.LogException(e is TargetInvocationException ? e.InnerException : e);
             }
             Settle();
             Print();
@@ -121,9 +128,10 @@ public static class Program
 
     /// <summary>
     /// Puts the bot in the scene as the editor would, with its loops and whether it goes on through all the
-    /// levels, starts it the Unity way (Invoke "Work") and runs frames until it is done.
+    /// levels, starts it the Unity way (Invoke "Work") and runs frames until it is done: nothing of it is
+    /// waiting and its moves are spent, or its level is won and left.
     /// </summary>
-    public static Bot RunBot(int loops, bool allLevels, float cap = 600f)
+    public static Bot RunBot(int loops, bool allLevels, float cap = 7200f)
     {
         if (!SessionAssistant.logic)
             LevelLoadController.Instance.LoadLevel(GameController.Instance.GetMatch3Level());
@@ -132,8 +140,7 @@ public static class Program
         bot.Loops = loops;
         bot.AllLevels = allLevels;
         bot.Invoke("Work", 0);
-        int idle = 0;
-        Host.RunUntil(() => (idle = !bot.IsInvoking() && !SessionAssistant.Instance.isPlaying ? idle + 1 : 0) > 60, cap);
+        Host.RunUntil(() => !bot.IsInvoking() && SessionAssistant.Instance.MovesCount <= 0, cap);
         UnityEngine.Object.Destroy(bot.gameObject);
         return bot;
     }
@@ -167,7 +174,7 @@ public static class Program
     private static void Click(string[] w)
     {
         var window = UIMainController.Instance.GetWindow(w[1]);
-        if (!window) throw new FormatException("no window");
+        if (!window || window.CurrentState != WindowState.Opened) throw new FormatException("no open window");
         var method = window.GetType().GetMethods().FirstOrDefault(m => m.Name == w[2] && m.GetParameters().Length == w.Length - 3);
         if (method == null) throw new FormatException("no button");
         var args = method.GetParameters().Select((p, k) => Convert.ChangeType(w[3 + k], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
@@ -232,13 +239,17 @@ public static class Program
         Console.Write(sb.ToString());
     }
 
+    /// <summary>The chips whose first letter is another's: a bubble and a starred berry.</summary>
+    private static readonly Dictionary<string, string> Letters = new Dictionary<string, string> { { "Bubble", "O" }, { "BerryWithStar", "T" } };
+
     /// <summary>A slot as two characters: the chip (its id, or a letter for a special) and a mark for what lies on it.</summary>
     private static string Cell(Slot slot)
     {
         if (!slot) return "  ";
         var chip = slot.GetChip();
+        string kind = chip ? chip.GetComponent<ChipBehaviour>().GetType().Name : null;
         string c = !chip ? "." : chip.powerup == Chip.PowerupType.Rainbow ? "R" : chip.powerup == Chip.PowerupType.Bomb ? "B"
-            : chip.chipType == "Berry" ? chip.id.ToString() : chip.GetComponent<ChipBehaviour>().GetType().Name.Substring(0, 1);
+            : chip.chipType == "Berry" ? chip.id.ToString() : Letters.ContainsKey(kind) ? Letters[kind] : kind.Substring(0, 1);
         string layer = slot.GetSnail() ? "@" : slot.GetLock() ? "L" : slot.GetHoney() ? "h" : slot.GetBlock() ? "#" : chip && chip.shell ? "s"
             : slot.GetJelly() ? "j" : slot.GetPortal() ? "o" : " ";
         return c + layer;

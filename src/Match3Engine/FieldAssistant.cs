@@ -132,7 +132,7 @@ namespace Match3Engine
             foreach (var slot in allSlots.OrderBy(s => s.y).ThenBy(s => s.x))
             {
                 var cell = data.lines[f.height - 1 - slot.y].cells[slot.x];
-                if (cell.stone > 0 || cell.bottle > 0 || cell.gardenBox > 0 || cell.fruitbox > 0)
+                if (cell.stone > 0 || cell.bottle > 0 || cell.bubbleBottle || cell.gardenBox > 0 || cell.fruitbox > 0)
                     continue;
                 int id = cell.chip >= 0 ? cell.chip : NewChipIdWithoutMatch(slot.x, slot.y);
                 f.chips[slot.x, slot.y] = id;
