@@ -20,7 +20,10 @@ public abstract class BaseReward
     public string reqName;
     public string additionalName;
 
-    protected static PlayerProgress Progress { get { return MonoSingleton<StorageController>.Instance.Progress; } }
+    protected static PlayerProgress Progress
+    {
+        get { return MonoSingleton<StorageController>.Instance.Progress; }
+    }
 
     /// <summary>The reward of the type: coins, a booster (reqName names it), or an item of the garden (reqName).</summary>
     public static BaseReward CreateRewardByType(RewardType type, int amount, string reqName = null, string additionalName = null)

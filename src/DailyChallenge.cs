@@ -23,7 +23,10 @@ public class DailyChallenge
     public DailyChallengeSO DCSO;
     public ChallengeData Data;
 
-    private static PlayerProgress Progress { get { return MonoSingleton<StorageController>.Instance.Progress; } }
+    private static PlayerProgress Progress
+    {
+        get { return MonoSingleton<StorageController>.Instance.Progress; }
+    }
 
     public DailyChallengeState CurrentState
     {
@@ -32,9 +35,15 @@ public class DailyChallenge
     }
 
     /// <summary>How many of its levels the player has won.</summary>
-    public int GetCurrentMatch3UnlockCount() { return Progress.challengePassed; }
+    public int GetCurrentMatch3UnlockCount()
+    {
+        return Progress.challengePassed;
+    }
 
-    public int Match3LevelListLength() { return Data.levels.Length; }
+    public int Match3LevelListLength()
+    {
+        return Data.levels.Length;
+    }
 
     /// <summary>Seconds until the end time; the whole duration before the challenge starts; below 0 once it is over.</summary>
     public int GetSecondsLeft()
@@ -45,7 +54,10 @@ public class DailyChallenge
     }
 
     /// <summary>The numbers (from 1) of the levels that carry a reward.</summary>
-    public List<int> GetRewardLevels() { return Data.rewards.Select(r => r.level).ToList(); }
+    public List<int> GetRewardLevels()
+    {
+        return Data.rewards.Select(r => r.level).ToList();
+    }
 
     /// <summary>The challenge's levels; with notPassed, only those still to win.</summary>
     public int[] GetMatch3Levels(bool notPassed)
@@ -61,7 +73,10 @@ public class DailyChallenge
         MonoSingleton<StorageController>.Instance.SaveAll(true);
     }
 
-    public ChallengeRewardData GetRewardByLevelNumber(int levelNum) { return Data.rewards.Find(r => r.level == levelNum); }
+    public ChallengeRewardData GetRewardByLevelNumber(int levelNum)
+    {
+        return Data.rewards.Find(r => r.level == levelNum);
+    }
 }
 
 /// <summary>A challenge's view: the names of its pieces, its map, colours and texts.</summary>
@@ -110,7 +125,10 @@ public class DailyChallengesController
 {
     private DailyChallenge _challenge;
 
-    private static PlayerProgress Progress { get { return MonoSingleton<StorageController>.Instance.Progress; } }
+    private static PlayerProgress Progress
+    {
+        get { return MonoSingleton<StorageController>.Instance.Progress; }
+    }
 
     /// <summary>The challenge the player plays, or null when there is none to play.</summary>
     public DailyChallenge GetCurrentPlayingChallenge()

@@ -13,8 +13,6 @@ using UnityEngine;
 /// </summary>
 public class GameController : MonoSingleton<GameController>
 {
-    private const string Finish = "Winning, losing and leaving a level";
-
     [NonSerialized] public bool isMatch3Mode;
 
     public CharactersController Characters = new CharactersController();
@@ -31,16 +29,34 @@ public class GameController : MonoSingleton<GameController>
 
     private readonly HashSet<BoosterType> _selectedBoosters = new HashSet<BoosterType>();
 
-    private PlayerProgress Progress { get { return MonoSingleton<StorageController>.Instance.Progress; } }
+    private PlayerProgress Progress
+    {
+        get { return MonoSingleton<StorageController>.Instance.Progress; }
+    }
 
-    public Camera GetMainCamera() { return mainCamera; }
+    public Camera GetMainCamera()
+    {
+        return mainCamera;
+    }
 
     /// <summary>The level the player plays next.</summary>
-    public int GetMatch3Level() { return Progress.level; }
+    public int GetMatch3Level()
+    {
+        return Progress.level;
+    }
+
     /// <summary>A level for endless play: any of the playable levels.</summary>
-    public int GetRandomM3Level() { return UnityEngine.Random.Range(1, ResourceManager.GetGameSettings().playableLevelsLimit + 1); }
+    public int GetRandomM3Level()
+    {
+        return UnityEngine.Random.Range(1, ResourceManager.GetGameSettings().playableLevelsLimit + 1);
+    }
+
     /// <summary>Counts a start of the player's level.</summary>
-    public void Match3LevelStarted() { Progress.attempts++; }
+    public void Match3LevelStarted()
+    {
+        Progress.attempts++;
+    }
+
     /// <summary>A won level: the player goes on by addLevel levels, takes the coins and, unless noKey, a key.</summary>
     public void CompleteMatch3Level(int addLevel, int coins, bool noKey)
     {
@@ -75,8 +91,17 @@ public class GameController : MonoSingleton<GameController>
         map.SetData(DailyChallenges.GetCurrentPlayingChallenge(), true);
         map.OpenWindow();
     }
-    public int GetCoins() { return Progress.coins; }
-    public int GetStars() { return Progress.stars; }
+
+    public int GetCoins()
+    {
+        return Progress.coins;
+    }
+
+    public int GetStars()
+    {
+        return Progress.stars;
+    }
+
     /// <summary>Tournaments open at the level the tournament settings give, unless they are off.</summary>
     public bool IsUserReadyForTournaments()
     {
@@ -97,13 +122,26 @@ public class GameController : MonoSingleton<GameController>
         return stock != null ? stock.count : 0;
     }
 
-    public bool IsBoosterSelected(BoosterType type) { return _selectedBoosters.Contains(type); }
+    public bool IsBoosterSelected(BoosterType type)
+    {
+        return _selectedBoosters.Contains(type);
+    }
 
     /// <summary>Chooses a pre-level booster, as the booster buttons do.</summary>
-    public void SelectBooster(BoosterType type) { _selectedBoosters.Add(type); }
+    public void SelectBooster(BoosterType type)
+    {
+        _selectedBoosters.Add(type);
+    }
 
-    public void DeselectBooster(BoosterType type) { _selectedBoosters.Remove(type); }
-    public void ClearSelectedBoosters() { _selectedBoosters.Clear(); }
+    public void DeselectBooster(BoosterType type)
+    {
+        _selectedBoosters.Remove(type);
+    }
+
+    public void ClearSelectedBoosters()
+    {
+        _selectedBoosters.Clear();
+    }
 
     /// <summary>Takes one booster from the stock; false when there is none.</summary>
     public bool UseBooster(BoosterType type)
@@ -129,17 +167,24 @@ public class CharactersController
 {
     public bool Enabled = true;
 
-    public void DisableCharacters(bool immediately) { Enabled = false; }
-    public void EnableCharacters(bool immediately) { Enabled = true; }
+    public void DisableCharacters(bool immediately)
+    {
+        Enabled = false;
+    }
+
+    public void EnableCharacters(bool immediately)
+    {
+        Enabled = true;
+    }
 }
 
 /// <summary>The garden's location bundles.</summary>
 [Serializable]
 public class LocationsController
 {
-    public bool Loaded = true;
-
-    public void UnloadAllLocationBundles() { Loaded = false; }
+    public void UnloadAllLocationBundles()
+    {
+    }
 }
 
 /// <summary>A/B tests that swap a level's file for another.</summary>
@@ -147,5 +192,8 @@ public class LocationsController
 public class ABTests
 {
     /// <summary>No A/B test runs here: every level plays its own file.</summary>
-    public ABLevelData GetABLevelData(int levelNum) { return null; }
+    public ABLevelData GetABLevelData(int levelNum)
+    {
+        return null;
+    }
 }

@@ -12,7 +12,11 @@ public class Mail
 
 public class CoinsMailReward : CoinsReward
 {
-    public int Coins { get { return amount; } set { amount = value; } }
+    public int Coins
+    {
+        get { return amount; }
+        set { amount = value; }
+    }
 }
 
 public class BoosterMailReward : BaseReward

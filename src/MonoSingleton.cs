@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One live component of T. Instance finds it in the scene or, when there is none, creates it as the scene
-/// holds it; Init runs once, when an instance is first taken.
+/// One live component of T. Instance finds it in the scene or, when there is none, puts one on a new object;
+/// Init runs once, when an instance is first taken.
 /// </summary>
 public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
 {
@@ -14,7 +14,7 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
         {
             if (!_instance)
             {
-                _instance = FindObjectOfType<T>() ?? Host.CreateSceneObject<T>();
+                _instance = FindObjectOfType<T>() ?? new GameObject(typeof(T).Name).AddComponent<T>();
                 _instance.Init();
             }
             return _instance;

@@ -18,9 +18,20 @@ public static class ResourceManager
         return Resources.Load<T>(folder + "/" + name);
     }
 
-    public static GeneralSettings GetGeneralSettings() { return GetSettings<GeneralSettings>(); }
-    public static GameSettings GetGameSettings() { return GetSettings<GameSettings>(); }
-    public static TournamentSettings GetTournamentSettings() { return GetSettings<TournamentSettings>(); }
+    public static GeneralSettings GetGeneralSettings()
+    {
+        return GetSettings<GeneralSettings>();
+    }
+
+    public static GameSettings GetGameSettings()
+    {
+        return GetSettings<GameSettings>();
+    }
+
+    public static TournamentSettings GetTournamentSettings()
+    {
+        return GetSettings<TournamentSettings>();
+    }
 
     /// <summary>The settings file Settings/&lt;type name&gt;, read once.</summary>
     private static T GetSettings<T>() where T : new()

@@ -8,7 +8,11 @@ public enum SocialShareType
 public class SocialController : MonoSingleton<SocialController>
 {
     /// <summary>Sharing goes through the social network, which logs the player in when it has to.</summary>
-    public bool IsShareAvailable(SocialShareType type) { return true; }
+    public bool IsShareAvailable(SocialShareType type)
+    {
+        return true;
+    }
+
     /// <summary>Shares, logging the player in first when needed; a post shared is told to the open windows.</summary>
     public void ShareWithLogin(SocialShareType type, string id)
     {

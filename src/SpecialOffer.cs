@@ -37,8 +37,15 @@ public class SpecialOfferSO : ScriptableObject
     public string titleKey;
     public string descriptionKey;
 
-    public string GetLocalizedTitleText() { return Language.Get(titleKey, "Offers"); }
-    public string GetLocalizedDescriptionText() { return Language.Get(descriptionKey, "Offers"); }
+    public string GetLocalizedTitleText()
+    {
+        return Language.Get(titleKey, "Offers");
+    }
+
+    public string GetLocalizedDescriptionText()
+    {
+        return Language.Get(descriptionKey, "Offers");
+    }
 }
 
 /// <summary>The player's special offers.</summary>
@@ -47,7 +54,10 @@ public class SpecialOffersController
 {
     public bool WindowOpen { get; private set; }
 
-    public void ReportSpecialOfferWindowStateChange(bool opened) { WindowOpen = opened; }
+    public void ReportSpecialOfferWindowStateChange(bool opened)
+    {
+        WindowOpen = opened;
+    }
 }
 
 /// <summary>An offer window.</summary>

@@ -15,8 +15,15 @@ public class UIChallengesProgressElement : MonoBehaviour
     public int LevelNum { get; private set; }
     public GameObject Reward { get; private set; }
 
-    public void UpdateElement(bool passed) { Passed = passed; }
-    public void SetLevelNum(int num) { LevelNum = num; }
+    public void UpdateElement(bool passed)
+    {
+        Passed = passed;
+    }
+
+    public void SetLevelNum(int num)
+    {
+        LevelNum = num;
+    }
 
     /// <summary>Shows the reward of the level, made from its view, or hides it.</summary>
     public void SetRewardToggle(bool on, GameObject rewardPrefab = null)
@@ -40,8 +47,15 @@ public class UITrackElement : MonoBehaviour
         PassedSprite = passedSprite;
     }
 
-    public void FlipTrack(Vector3 scale) { track.transform.localScale = scale; }
-    public Transform TrackTr() { return track.transform; }
+    public void FlipTrack(Vector3 scale)
+    {
+        track.transform.localScale = scale;
+    }
+
+    public Transform TrackTr()
+    {
+        return track.transform;
+    }
 }
 
 /// <summary>The player's figure on the challenge map: it stands on a circle, walks to the next, and idles about.</summary>
@@ -49,8 +63,15 @@ public class ShtickControl : MonoBehaviour
 {
     public bool AIPlaying { get; private set; }
 
-    public RectTransform GetRectTr() { return (RectTransform)transform; }
-    public void MoveShtickImmediately(Vector2 pos) { GetRectTr().anchoredPosition = pos; }
+    public RectTransform GetRectTr()
+    {
+        return (RectTransform)transform;
+    }
+
+    public void MoveShtickImmediately(Vector2 pos)
+    {
+        GetRectTr().anchoredPosition = pos;
+    }
 
     public void MoveShtick(Vector2 pos, float duration)
     {
@@ -59,8 +80,15 @@ public class ShtickControl : MonoBehaviour
         DOTween.To(() => t, x => { t = x; GetRectTr().anchoredPosition = Vector2.Lerp(from, pos, x); }, 1f, duration);
     }
 
-    public void PlayShtickAI() { AIPlaying = true; }
-    public void StopShtickAI() { AIPlaying = false; }
+    public void PlayShtickAI()
+    {
+        AIPlaying = true;
+    }
+
+    public void StopShtickAI()
+    {
+        AIPlaying = false;
+    }
 }
 
 /// <summary>A two-colour gradient behind a view.</summary>
@@ -78,7 +106,10 @@ public class UIM3TournamentPanel : MonoBehaviour
     public int Points { get; private set; }
     public int Level { get; private set; }
 
-    public void ShowPanel(bool show, bool animate) { tGroup.alpha = show ? 1 : 0; }
+    public void ShowPanel(bool show, bool animate)
+    {
+        tGroup.alpha = show ? 1 : 0;
+    }
 
     public void SetData(LevelFinishData data, int level)
     {

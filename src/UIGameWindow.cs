@@ -7,11 +7,21 @@ public class UIGameWindow : UIBaseWindow
     [SerializeField] public UIRewardAnimation RewardAnimation;
 
     public bool HUDShown { get; private set; }
-    public bool IconsShown { get; private set; }
 
-    public void HideHUD() { HUDShown = false; }
-    public void ShowHUD() { HUDShown = true; }
-    public void ShowHideIcons(bool show) { IconsShown = show; }
+    public void HideHUD()
+    {
+        HUDShown = false;
+    }
+
+    public void ShowHUD()
+    {
+        HUDShown = true;
+    }
+
+    public void ShowHideIcons(bool show)
+    {
+    }
+
     public int Coins { get; private set; }
     public int Stars { get; private set; }
     public int Level { get; private set; }
@@ -24,13 +34,22 @@ public class UIGameWindow : UIBaseWindow
         Stars = game.GetStars();
         Level = game.GetMatch3Level();
     }
-    public int AddedTPoints { get; private set; }
 
-    public void SetAddedTPointsCount(int points) { AddedTPoints = points; }
+    public void SetAddedTPointsCount(int points)
+    {
+    }
+
     public bool BottomElementsShown { get; private set; } = true;
 
-    public void HideBottomElements() { BottomElementsShown = false; }
-    public void ShowBottomElements() { BottomElementsShown = true; }
+    public void HideBottomElements()
+    {
+        BottomElementsShown = false;
+    }
+
+    public void ShowBottomElements()
+    {
+        BottomElementsShown = true;
+    }
 }
 
 /// <summary>Flies reward icons from a point to their counter on the HUD, then calls back; killed, it stops with no call.</summary>

@@ -14,6 +14,10 @@ public static class Program
 {
     private const float Cap = 30f;
 
+    /// <summary>The objects the match-3 scene holds; the game's singletons find them there.</summary>
+    public static readonly Type[] SceneRoots = { typeof(LevelLoadController), typeof(UIMainController), typeof(GameController),
+        typeof(SessionAssistant), typeof(FieldAssistant), typeof(FieldCamera), typeof(ControlAssistant), typeof(HUDController) };
+
     public static int Main(string[] args)
     {
         int seed = 1;
@@ -22,10 +26,9 @@ public static class Program
         Host.Reset(seed);
         Debug.Silent = Array.IndexOf(args, "--quiet") >= 0;
 
-        // The match-3 scene's root objects.
-        foreach (var root in new MonoBehaviour[] { LevelLoadController.Instance, UIMainController.Instance, GameController.Instance,
-                     SessionAssistant.Instance, FieldAssistant.Instance, FieldCamera.Instance, ControlAssistant.Instance, HUDController.Instance })
-            root.name = root.GetType().Name;
+        // The match-3 scene's root objects, as the editor left them.
+        foreach (var root in SceneRoots)
+            Host.CreateSceneObject(root);
         Host.RunFrames(1);
 
         string line;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Match3Engine;
 using UnityEngine;
 using Xunit;
@@ -48,12 +49,9 @@ namespace Game.Tests
             var items = popup.GetComponentsInChildren<UIRewardItem>();
             Assert.Equal(2, items.Length);
             var placements = new[] { BoosterType.Hammer, BoosterType.Swap };
+            var parents = popup.transform.Cast<Transform>().Where(t => t.name == "parent").ToList();
             foreach (var item in items)
-            {
-                int index = System.Array.IndexOf(placements, ((BoosterMailReward)item.Reward).Type);
-                Assert.Equal("parent", item.transform.parent.name);
-                Assert.Equal(index, item.transform.parent.GetSiblingIndex() - popup.transform.Find("parent").GetSiblingIndex());
-            }
+                Assert.Equal(System.Array.IndexOf(placements, ((BoosterMailReward)item.Reward).Type), parents.IndexOf(item.transform.parent));
             Assert.Equal("2", System.Array.Find(items, i => ((BoosterMailReward)i.Reward).Type == BoosterType.Swap).amountText.text);
             Assert.False(popup.goCost.activeSelf);
         }

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Each test starts from an empty scene, as the program does, with its files in a folder of its own.</summary>
+    /// <summary>Each test starts from the match-3 scene as the program sets it up, with its files in a folder of its own.</summary>
     public abstract class GameTest : System.IDisposable
     {
         protected readonly string Dir;
@@ -21,6 +21,8 @@ namespace Game.Tests
             Dir = Path.Combine(Path.GetTempPath(), "m3test_" + System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
             Directory.SetCurrentDirectory(Dir);
+            foreach (var root in Program.SceneRoots)
+                Host.CreateSceneObject(root);
         }
 
         /// <summary>A finger on the slot at x, y dragged one slot along dir (or not at all), then lifted, as the start does.</summary>

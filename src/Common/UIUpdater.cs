@@ -23,6 +23,9 @@ namespace Common
             }
         }
 
-        public void StopUpdater() { StopAllCoroutines(); }
+        public void StopUpdater()
+        {
+            StopAllCoroutines();
+        }
     }
 }

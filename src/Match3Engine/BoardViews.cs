@@ -9,7 +9,9 @@ namespace Match3Engine
     {
         public readonly Dictionary<Side, bool> Env = new Dictionary<Side, bool>();
 
-        public void UpdateState(bool force = false) { }
+        public void UpdateState(bool force = false)
+        {
+        }
     }
 
     /// <summary>The chain drawn over a locked item: it shows the power left and cracks on a hit.</summary>
@@ -17,8 +19,15 @@ namespace Match3Engine
     {
         public int Power { get; private set; }
 
-        public void SetPower(int power) { Power = power; }
-        public void Crush() { Power = Math.Max(0, Power - 1); }
+        public void SetPower(int power)
+        {
+            Power = power;
+        }
+
+        public void Crush()
+        {
+            Power = Math.Max(0, Power - 1);
+        }
     }
 
     /// <summary>Named groups of sprites: the frames of an animation, or the looks of a colour.</summary>
@@ -53,7 +62,9 @@ namespace Match3Engine
         public Sprite Sprite { get; private set; }
 
         /// <summary>Builds the mesh of the marked cells; nothing is drawn here.</summary>
-        public void CreateMesh() { }
+        public void CreateMesh()
+        {
+        }
 
         /// <summary>Where the cell is from the picture's corner, in world units.</summary>
         public Vector2 GetOffsetInUnits(int x, int y)
@@ -62,7 +73,10 @@ namespace Match3Engine
             return new Vector2(-x * unit, -y * unit);
         }
 
-        public void SetSprite(Sprite sprite) { Sprite = sprite; }
+        public void SetSprite(Sprite sprite)
+        {
+            Sprite = sprite;
+        }
     }
 
     public struct Point

@@ -44,9 +44,20 @@ namespace Match3Engine
                 MonoSingleton<FieldAssistant>.Instance.allChips.Remove(this);
         }
 
-        public bool HasAnimatoion { get { return _animation; } }
-        public bool AnimationIsPlaying { get { return _animation && _animation.isPlaying; } }
-        public Animation GetAnimation() { return _animation; }
+        public bool HasAnimatoion
+        {
+            get { return _animation; }
+        }
+
+        public bool AnimationIsPlaying
+        {
+            get { return _animation && _animation.isPlaying; }
+        }
+
+        public Animation GetAnimation()
+        {
+            return _animation;
+        }
 
         public void PlayAnimation(string name, bool loop = false)
         {

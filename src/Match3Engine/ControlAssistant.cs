@@ -19,11 +19,21 @@ namespace Match3Engine
         private bool _dragged;
         private bool _swapLocked;
 
-        public void LockInput() { InputLocked = true; }
-        public void UnlockInput() { InputLocked = false; }
+        public void LockInput()
+        {
+            InputLocked = true;
+        }
+
+        public void UnlockInput()
+        {
+            InputLocked = false;
+        }
 
         /// <summary>Lets presses swap again once a booster that took the press is done.</summary>
-        public void UnlockSwap() { _swapLocked = false; }
+        public void UnlockSwap()
+        {
+            _swapLocked = false;
+        }
 
         private Vector3 Pointer()
         {

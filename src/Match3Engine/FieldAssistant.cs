@@ -28,8 +28,15 @@ namespace Match3Engine
 
         private readonly Dictionary<Type, List<MonoBehaviour>> _cache = new Dictionary<Type, List<MonoBehaviour>>();
 
-        public int FieldWidth { get { return this.field != null ? this.field.width : 0; } }
-        public int FieldHeight { get { return this.field != null ? this.field.height : 0; } }
+        public int FieldWidth
+        {
+            get { return this.field != null ? this.field.width : 0; }
+        }
+
+        public int FieldHeight
+        {
+            get { return this.field != null ? this.field.height : 0; }
+        }
 
         public void CacheItem(MonoBehaviour item)
         {
@@ -480,9 +487,21 @@ namespace Match3Engine
             return chip;
         }
 
-        public Chip GetNewNut(int x, int y, Vector3 pos) { return NewChip("Nut", (int)ChipSet.ChipId.ChipIdXmas_Nut, pos); }
-        public Chip GetNewJuice(int x, int y, Vector3 pos) { return NewChip("Juice", (int)CollectItemId.Jam, pos); }
-        public Chip GetNewShovel(int x, int y, Vector3 pos) { return NewChip("Shovel", 7, pos); }
+        public Chip GetNewNut(int x, int y, Vector3 pos)
+        {
+            return NewChip("Nut", (int)ChipSet.ChipId.ChipIdXmas_Nut, pos);
+        }
+
+        public Chip GetNewJuice(int x, int y, Vector3 pos)
+        {
+            return NewChip("Juice", (int)CollectItemId.Jam, pos);
+        }
+
+        public Chip GetNewShovel(int x, int y, Vector3 pos)
+        {
+            return NewChip("Shovel", 7, pos);
+        }
+
         /// <summary>A lizard born in the slot at x, y, in place of its chip.</summary>
         public Chip GetNewLizard(int x, int y, Vector3 pos, int color)
         {
@@ -493,7 +512,12 @@ namespace Match3Engine
             slot.SetChip(chip);
             return chip;
         }
-        public Bubble GetNewBubble(int x, int y, Vector3 pos) { return NewChip("Bubble", -1, pos).GetComponent<Bubble>(); }
+
+        public Bubble GetNewBubble(int x, int y, Vector3 pos)
+        {
+            return NewChip("Bubble", -1, pos).GetComponent<Bubble>();
+        }
+
         /// <summary>A bomb; its id is 21 + its radius.</summary>
         public Chip GetNewBombByRadius(int x, int y, Vector3 pos, int id)
         {

@@ -13,8 +13,15 @@ namespace Match3Engine
         private bool _shown;
         private float _moveEnd;
 
-        public bool IsFieldHided { get { return !_shown && !IsFieldMoving(); } }
-        public bool IsFieldShown { get { return _shown && !IsFieldMoving(); } }
+        public bool IsFieldHided
+        {
+            get { return !_shown && !IsFieldMoving(); }
+        }
+
+        public bool IsFieldShown
+        {
+            get { return _shown && !IsFieldMoving(); }
+        }
 
         protected override void Init()
         {

@@ -23,22 +23,27 @@ namespace Match3Engine
         public int MovesCount { get; private set; }
         public float TimeLeft { get; private set; }
         public bool TimeLimitMode { get; private set; }
-        public bool Visible { get; private set; }
         public bool ShufflePopupShown { get; private set; }
-        public bool PauseButtonEnabled { get; private set; }
-        public bool FinishButtonShown { get; private set; }
-        public bool ProgressLocked { get; private set; }
         public Dictionary<string, KeyValuePair<int, int>> Tasks { get; private set; }
         public readonly Dictionary<int, int> CollectPanel = new Dictionary<int, int>();
 
         /// <summary>The goals as shown: collected and needed, by item id.</summary>
         public readonly Dictionary<int, KeyValuePair<int, int>> Goals = new Dictionary<int, KeyValuePair<int, int>>();
 
-        public void SetGoal(int id, int collected, int need) { Goals[id] = new KeyValuePair<int, int>(collected, need); }
+        public void SetGoal(int id, int collected, int need)
+        {
+            Goals[id] = new KeyValuePair<int, int>(collected, need);
+        }
 
-        public ProgressPanel ProgressPanel { get { return progressPanel; } }
+        public ProgressPanel ProgressPanel
+        {
+            get { return progressPanel; }
+        }
 
-        public EnergyBar GetEnergyBar() { return energyBar; }
+        public EnergyBar GetEnergyBar()
+        {
+            return energyBar;
+        }
 
         public void ResetToInitialState()
         {
@@ -50,23 +55,84 @@ namespace Match3Engine
             Goals.Clear();
         }
 
-        public void SetNoLevelNum() { LevelLabel = ""; }
-        public void SetLevelNum(int num) { LevelLabel = "Level " + num; }
-        public void SetSeqLevelNum(int seqNum, int seqLength) { LevelLabel = seqNum + "/" + seqLength; }
-        public void SetInfLevelNum() { LevelLabel = "Endless"; }
-        public void SetMovesCount(int count) { MovesCount = count; }
-        public void SetTimeLeft(float time) { TimeLeft = time; }
-        public void SetTimeLimitMode(bool timed) { TimeLimitMode = timed; }
-        public void HideAlice(bool hide) { }
-        public void HideInventory() { }
-        public void ShowHUD() { Visible = true; }
-        public void ShowShufflePopup() { ShufflePopupShown = true; }
-        public void HideShufflePopup() { ShufflePopupShown = false; }
-        public void HideEnergyBar() { hiddenEnergyBar = true; }
-        public void EnablePauseButton() { PauseButtonEnabled = true; }
-        public void RefreshFinishButtonStatus(bool show) { FinishButtonShown = show; }
-        public void LockUpdateProgress(bool locked) { ProgressLocked = locked; }
-        public void ShowTaskPanel(int levelNum, Dictionary<string, KeyValuePair<int, int>> tasks) { Tasks = tasks; }
+        public void SetNoLevelNum()
+        {
+            LevelLabel = "";
+        }
+
+        public void SetLevelNum(int num)
+        {
+            LevelLabel = "Level " + num;
+        }
+
+        public void SetSeqLevelNum(int seqNum, int seqLength)
+        {
+            LevelLabel = seqNum + "/" + seqLength;
+        }
+
+        public void SetInfLevelNum()
+        {
+            LevelLabel = "Endless";
+        }
+
+        public void SetMovesCount(int count)
+        {
+            MovesCount = count;
+        }
+
+        public void SetTimeLeft(float time)
+        {
+            TimeLeft = time;
+        }
+
+        public void SetTimeLimitMode(bool timed)
+        {
+            TimeLimitMode = timed;
+        }
+
+        public void HideAlice(bool hide)
+        {
+        }
+
+        public void HideInventory()
+        {
+        }
+
+        public void ShowHUD()
+        {
+        }
+
+        public void ShowShufflePopup()
+        {
+            ShufflePopupShown = true;
+        }
+
+        public void HideShufflePopup()
+        {
+            ShufflePopupShown = false;
+        }
+
+        public void HideEnergyBar()
+        {
+            hiddenEnergyBar = true;
+        }
+
+        public void EnablePauseButton()
+        {
+        }
+
+        public void RefreshFinishButtonStatus(bool show)
+        {
+        }
+
+        public void LockUpdateProgress(bool locked)
+        {
+        }
+
+        public void ShowTaskPanel(int levelNum, Dictionary<string, KeyValuePair<int, int>> tasks)
+        {
+            Tasks = tasks;
+        }
 
         /// <summary>The booster buttons as shown: how many of each the player has, -1 for a locked one.</summary>
         public readonly Dictionary<BoosterType, int> BoosterButtons = new Dictionary<BoosterType, int>();
@@ -106,24 +172,44 @@ namespace Match3Engine
         public void SetScore(int energy, float fill)
         {
             Energy = energy;
-            EnergyFill = fill;
         }
 
         public int Energy { get; private set; }
-        public float EnergyFill { get; private set; }
 
-        /// <summary>The length of the last chain of explosions shown.</summary>
-        public int LastExplosionChain { get; private set; }
+        public void ShowExplosionChainPopup(Vector3 pos, int length)
+        {
+        }
 
-        public void ShowExplosionChainPopup(Vector3 pos, int length) { LastExplosionChain = length; }
+        public Vector3? GetCollectPanelSlotPos(UIMainScreen.SlotType slot)
+        {
+            return GetCollectPanelSlotPos((int)slot);
+        }
 
-        public Vector3? GetCollectPanelSlotPos(UIMainScreen.SlotType slot) { return GetCollectPanelSlotPos((int)slot); }
         /// <summary>Where the collect panel's slot is, for items flying to it.</summary>
-        public Vector3? GetCollectPanelSlotPos(int slotId) { return progressPanel.GetSlot(slotId).endPointForAnim.position; }
-        public void SetCollectPanelSlotData(int slotId, int value) { CollectPanel[slotId] = value; }
-        public void SetCollectPanelSlotData(int slotId, int value, int need) { CollectPanel[slotId] = value; }
-        public void AddSlotToCollectPanel(int slotId) { CollectPanel[slotId] = 0; }
-        public void ResetProgress() { CollectPanel.Clear(); }
+        public Vector3? GetCollectPanelSlotPos(int slotId)
+        {
+            return progressPanel.GetSlot(slotId).endPointForAnim.position;
+        }
+
+        public void SetCollectPanelSlotData(int slotId, int value)
+        {
+            CollectPanel[slotId] = value;
+        }
+
+        public void SetCollectPanelSlotData(int slotId, int value, int need)
+        {
+            CollectPanel[slotId] = value;
+        }
+
+        public void AddSlotToCollectPanel(int slotId)
+        {
+            CollectPanel[slotId] = 0;
+        }
+
+        public void ResetProgress()
+        {
+            CollectPanel.Clear();
+        }
     }
 
     /// <summary>The energy meter: full, it brings a rainbow onto the board.</summary>
@@ -135,15 +221,35 @@ namespace Match3Engine
 
         public bool Filled { get; private set; }
 
-        public void PlayFilledAnim() { Filled = true; }
-        public void StopFilledAnim() { Filled = false; }
-        public void HideRainbow() { Filled = false; }
+        public void PlayFilledAnim()
+        {
+            Filled = true;
+        }
+
+        public void StopFilledAnim()
+        {
+            Filled = false;
+        }
+
+        public void HideRainbow()
+        {
+            Filled = false;
+        }
 
         /// <summary>Where the meter's rainbow starts its flight to the board.</summary>
-        public Vector3 GetChipBornPos() { return bubblesPS.transform.position; }
+        public Vector3 GetChipBornPos()
+        {
+            return bubblesPS.transform.position;
+        }
 
-        public void PlayRefreshAnim() { }
-        public void SetX3Score(bool active) { IsX3ScoreActive = active; }
+        public void PlayRefreshAnim()
+        {
+        }
+
+        public void SetX3Score(bool active)
+        {
+            IsX3ScoreActive = active;
+        }
     }
 
     /// <summary>The panel the finish counts the leftover moves and coins on.</summary>
@@ -171,7 +277,10 @@ namespace Match3Engine
             return slot;
         }
 
-        public void SetMovesCount(int count) { MovesCount = count; }
+        public void SetMovesCount(int count)
+        {
+            MovesCount = count;
+        }
     }
 
     public class ProgressSlot : MonoBehaviour

@@ -120,7 +120,10 @@ namespace Match3Engine
 
         public CollectItem[] Collecting { get; private set; }
 
-        public void SetData(CollectItem[] collecting) { Collecting = collecting; }
+        public void SetData(CollectItem[] collecting)
+        {
+            Collecting = collecting;
+        }
 
         public void OnContinueButtonClick()
         {
@@ -146,7 +149,9 @@ namespace Match3Engine
         public float opacity;
 
         /// <summary>Pushes the mask's values to what draws it; nothing is drawn here.</summary>
-        public void ApplyParams() { }
+        public void ApplyParams()
+        {
+        }
     }
 
     /// <summary>Goods bought during a level.</summary>
@@ -173,84 +178,5 @@ namespace Match3Engine
     public class ReturnLizards : Goods
     {
         public int Count;
-    }
-
-    public static class Extensions
-    {
-        /// <summary>The vector turned by the angle in degrees about z.</summary>
-        public static Vector3 Rotate2DVec(this Vector3 v, float degrees)
-        {
-            float r = degrees * Mathf.Deg2Rad, cos = Mathf.Cos(r), sin = Mathf.Sin(r);
-            return new Vector3(v.x * cos - v.y * sin, v.x * sin + v.y * cos, v.z);
-        }
-
-        /// <summary>The rect the transform covers in world units.</summary>
-        public static Rect GetWorldRect(this RectTransform rt, Vector3 canvasScale)
-        {
-            var size = new Vector2(rt.sizeDelta.x * canvasScale.x, rt.sizeDelta.y * canvasScale.y);
-            var pos = rt.position;
-            return new Rect(pos.x - size.x / 2, pos.y - size.y / 2, size.x, size.y);
-        }
-    }
-
-    public static class Constants
-    {
-        public static readonly Color TRANSPARENT_COLOR = new Color(1, 1, 1, 0);
-
-        /// <summary>The sounds of bomb blasts by radius.</summary>
-        public static readonly string[] BombCrushSounds = { "BombCrush0", "BombCrush1", "BombCrush2", "BombCrush3", "BombCrush4" };
-
-        /// <summary>Coins a special pays when it goes off after the level is won, by chip id.</summary>
-        public static readonly System.Collections.Generic.Dictionary<int, int> CoinsForBomb = new System.Collections.Generic.Dictionary<int, int>();
-
-        /// <summary>The localization keys of the goals, by chip id.</summary>
-        public static readonly System.Collections.Generic.Dictionary<int, string> COLLECT_CHIP_LOC = new System.Collections.Generic.Dictionary<int, string>
-        {
-            { 0, "CollectRed" }, { 1, "CollectOrange" }, { 2, "CollectYellow" }, { 3, "CollectGreen" }, { 4, "CollectBlue" },
-            { 5, "CollectViolet" }, { 6, "CollectNut" }, { 12, "CollectCoins" }, { 13, "CollectLadybug" }, { 16, "ClearHoney" },
-            { 17, "CollectColorBlock" }, { 30, "CollectClover" }, { 31, "CollectEnergotank" },
-            { 40, "CollectRedStar" }, { 41, "CollectOrangeStar" }, { 42, "CollectYellowStar" }, { 43, "CollectGreenStar" },
-            { 44, "CollectBlueStar" }, { 45, "CollectVioletStar" }, { 47, "CollectStar" }
-        };
-    }
-
-    /// <summary>Calls an action after a delay of game time.</summary>
-    public static class InvokeHelper
-    {
-        public static void Invoke(Action action, float delay)
-        {
-            MonoSingleton<InvokeRunner>.Instance.StartCoroutine(Later(action, delay));
-        }
-
-        public static void Invoke<T>(Action<T> action, T arg, float delay)
-        {
-            Invoke(() => action(arg), delay);
-        }
-
-        private static System.Collections.IEnumerator Later(Action action, float delay)
-        {
-            yield return new WaitForSeconds(delay);
-            action();
-        }
-    }
-
-    /// <summary>Runs InvokeHelper's waits.</summary>
-    public class InvokeRunner : MonoSingleton<InvokeRunner>
-    {
-    }
-
-    public static class AppUtils
-    {
-        /// <summary>Reports a line to the remote log, with the level being played.</summary>
-        public static void LogToUnityServerWithLevel(string message)
-        {
-            RemoteLogging.RemoteLog.Send("[level " + MonoSingleton<LevelLoadController>.Instance.LoadedLevelNum + "] " + message);
-        }
-
-        /// <summary>Lets the screen sleep, or keeps it awake while a level plays.</summary>
-        public static void EnableScreenSleep(bool enable)
-        {
-            Screen.sleepTimeout = enable ? SleepTimeout.SystemSetting : SleepTimeout.NeverSleep;
-        }
     }
 }

@@ -111,9 +111,20 @@ namespace Match3Engine
                 ChipSet.RemoveChip((int)CollectItemId.Jam);
         }
 
-        public int GetBornCount() { return _born; }
-        public void AddJuiceInBubble() { _born++; }
-        public void HideJuice(Juice juice) { _born--; }
+        public int GetBornCount()
+        {
+            return _born;
+        }
+
+        public void AddJuiceInBubble()
+        {
+            _born++;
+        }
+
+        public void HideJuice(Juice juice)
+        {
+            _born--;
+        }
     }
 
     /// <summary>

@@ -226,7 +226,10 @@ namespace Match3Engine
     {
         public int Color { get; private set; }
 
-        public void SetColor(int color) { Color = color; }
+        public void SetColor(int color)
+        {
+            Color = color;
+        }
     }
 
     /// <summary>Flies its object to a point and calls back at the end.</summary>

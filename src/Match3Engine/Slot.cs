@@ -31,33 +31,102 @@ namespace Match3Engine
 
         private SlotForChip _slotForChip;
 
-        private SlotForChip SlotForChip { get { return _slotForChip ? _slotForChip : (_slotForChip = GetComponent<SlotForChip>()); } }
+        private SlotForChip SlotForChip
+        {
+            get { return _slotForChip ? _slotForChip : (_slotForChip = GetComponent<SlotForChip>()); }
+        }
 
-        public Chip GetChip() { return SlotForChip.GetChip(); }
-        public void SetChip(Chip chip) { SlotForChip.SetChip(chip); }
+        public Chip GetChip()
+        {
+            return SlotForChip.GetChip();
+        }
+
+        public void SetChip(Chip chip)
+        {
+            SlotForChip.SetChip(chip);
+        }
+
         private Block _block;
         private Honey _honey;
         private Lock _lock;
         private Snail _snail;
         private ColorBottle _colorBottle;
 
-        public Block GetBlock() { return _block ? _block : null; }
-        public void SetBlock(Block block) { _block = block; }
-        public Honey GetHoney() { return _honey ? _honey : null; }
-        public void SetHoney(Honey honey) { _honey = honey; }
-        public Lock GetLock() { return _lock ? _lock : null; }
-        public void SetLock(Lock l) { _lock = l; }
-        public Snail GetSnail() { return _snail ? _snail : null; }
-        public void SetSnail(Snail snail) { _snail = snail; }
-        public ColorBottle GetColorBottle() { return _colorBottle ? _colorBottle : null; }
-        public void SetColorBottle(ColorBottle bottle) { _colorBottle = bottle; }
+        public Block GetBlock()
+        {
+            return _block ? _block : null;
+        }
+
+        public void SetBlock(Block block)
+        {
+            _block = block;
+        }
+
+        public Honey GetHoney()
+        {
+            return _honey ? _honey : null;
+        }
+
+        public void SetHoney(Honey honey)
+        {
+            _honey = honey;
+        }
+
+        public Lock GetLock()
+        {
+            return _lock ? _lock : null;
+        }
+
+        public void SetLock(Lock l)
+        {
+            _lock = l;
+        }
+
+        public Snail GetSnail()
+        {
+            return _snail ? _snail : null;
+        }
+
+        public void SetSnail(Snail snail)
+        {
+            _snail = snail;
+        }
+
+        public ColorBottle GetColorBottle()
+        {
+            return _colorBottle ? _colorBottle : null;
+        }
+
+        public void SetColorBottle(ColorBottle bottle)
+        {
+            _colorBottle = bottle;
+        }
 
         /// <summary>The items laid on the cell that are not handed over: they sit on the slot's object.</summary>
-        public Jelly GetJelly() { return GetComponentInChildren<Jelly>(); }
-        public Portal GetPortal() { return GetComponentInChildren<Portal>(); }
-        public Obstacle GetObstacle() { return GetComponentInChildren<Obstacle>(); }
-        public Collector GetCollector() { return GetComponentInChildren<Collector>(); }
-        public Transporter GetTransporter() { return GetComponentInChildren<Transporter>(); }
+        public Jelly GetJelly()
+        {
+            return GetComponentInChildren<Jelly>();
+        }
+
+        public Portal GetPortal()
+        {
+            return GetComponentInChildren<Portal>();
+        }
+
+        public Obstacle GetObstacle()
+        {
+            return GetComponentInChildren<Obstacle>();
+        }
+
+        public Collector GetCollector()
+        {
+            return GetComponentInChildren<Collector>();
+        }
+
+        public Transporter GetTransporter()
+        {
+            return GetComponentInChildren<Transporter>();
+        }
 
         /// <summary>
         /// A match in this slot: the chain, block or shell over the chip takes it instead, jelly under the chip

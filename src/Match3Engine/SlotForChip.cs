@@ -8,7 +8,10 @@ namespace Match3Engine
         [System.NonSerialized] public Slot slot;
         [System.NonSerialized] public Chip chip;
 
-        public Chip GetChip() { return chip ? chip : null; }
+        public Chip GetChip()
+        {
+            return chip ? chip : null;
+        }
 
         /// <summary>Binds the chip to this slot, and unbinds it from the slot it was in. The chip is not moved.</summary>
         public void SetChip(Chip c)

@@ -31,7 +31,10 @@ namespace Match3Engine
         /// <summary>The name of the clip the animation plays now, or null.</summary>
         public static string GetCurrAnimationName(Animation animation)
         {
-            return animation.playingClipName;
+            foreach (AnimationState state in animation)
+                if (animation.IsPlaying(state.name))
+                    return state.name;
+            return null;
         }
 
         /// <summary>A child object with a sprite renderer drawn in the given order.</summary>

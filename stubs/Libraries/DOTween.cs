@@ -10,22 +10,22 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public delegate T DOGetter<out T>();
-    public delegate void DOSetter<in T>(T pNewValue);
+    public delegate void DOSetter<in T>(T value);
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
+    /// <summary>The curves the game sets; a tween with none set eases out.</summary>
+    public enum Ease { Linear, InOutQuad }
 
     public class Tween
     {
         internal float duration, delay, elapsed;
         internal object target;
-        internal Ease ease = Ease.OutQuad;
+        internal Ease? ease;
         internal TweenCallback onComplete;
         internal Action start;
         internal Action<float> apply;
         internal bool started, killed;
 
-        public float Duration(bool includeLoops = true) { return duration; }
-        public bool IsActive() { return !killed; }
+        public float Duration() { return duration; }
 
         public void Kill(bool complete = false)
         {
@@ -61,7 +61,6 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
                 case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - (-2 * t + 2) * (-2 * t + 2) / 2;
                 default: return 1 - (1 - t) * (1 - t);
             }
@@ -117,7 +116,7 @@ namespace DG.Tweening
     {
         private static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
 
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
         {
             return DOTween.Make(target, () => target.position, v => target.position = v, Lerp, endValue, duration);
         }

@@ -11,8 +11,8 @@ namespace SimpleJSON
 {
     public class JSONNode
     {
-        public virtual JSONNode this[string key] { get { return new JSONLazyCreator(this, key); } set { } }
-        public virtual JSONNode this[int index] { get { return new JSONLazyCreator(this, null); } set { } }
+        public virtual JSONNode this[string key] { get { return new JSONUnset(this, key); } set { } }
+        public virtual JSONNode this[int index] { get { return new JSONUnset(this, null); } set { } }
         public virtual int Count { get { return 0; } }
         public virtual string Value { get { return ""; } set { } }
 
@@ -92,14 +92,14 @@ namespace SimpleJSON
                     return arr;
                 }
             }
-            if (c == '"') return new JSONData(ParseString(s, ref i), true);
+            if (c == '"') return new JSONLeaf(ParseString(s, ref i), true);
             int start = i;
             while (i < s.Length && ",}] \t\r\n".IndexOf(s[i]) < 0) i++;
             string word = s.Substring(start, i - start);
             if (word == "null") return new JSONNode();
             if (word != "true" && word != "false" && !double.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
                 throw new FormatException("JSON: bad value '" + word + "'");
-            return new JSONData(word, false);
+            return new JSONLeaf(word, false);
         }
 
         private static void Expect(string s, ref int i, char c)
@@ -133,11 +133,12 @@ namespace SimpleJSON
         }
     }
 
-    public class JSONData : JSONNode
+    /// <summary>A string or a number.</summary>
+    public class JSONLeaf : JSONNode
     {
         private string _value;
         private bool _quoted;
-        public JSONData(string value, bool quoted = true) { _value = value; _quoted = quoted; }
+        public JSONLeaf(string value, bool quoted = true) { _value = value; _quoted = quoted; }
         public override string Value { get { return _value; } set { _value = value; } }
 
         public override int AsInt
@@ -158,7 +159,7 @@ namespace SimpleJSON
             get
             {
                 int i = _items.FindIndex(p => p.Key == key);
-                return i >= 0 ? _items[i].Value : new JSONLazyCreator(this, key);
+                return i >= 0 ? _items[i].Value : new JSONUnset(this, key);
             }
             set
             {
@@ -190,7 +191,7 @@ namespace SimpleJSON
 
         public override JSONNode this[int index]
         {
-            get { return index >= 0 && index < _items.Count ? _items[index] : new JSONLazyCreator(this, null); }
+            get { return index >= 0 && index < _items.Count ? _items[index] : new JSONUnset(this, null); }
             set
             {
                 if (index >= 0 && index < _items.Count) _items[index] = value; else _items.Add(value);
@@ -214,12 +215,12 @@ namespace SimpleJSON
     }
 
     /// <summary>What a missing key reads as: empty, until a value is set on it, which adds it to its parent.</summary>
-    internal class JSONLazyCreator : JSONNode
+    internal class JSONUnset : JSONNode
     {
         private readonly JSONNode _parent;
         private readonly string _key;
 
-        public JSONLazyCreator(JSONNode parent, string key) { _parent = parent; _key = key; }
+        public JSONUnset(JSONNode parent, string key) { _parent = parent; _key = key; }
 
         private JSONNode Set(JSONNode node)
         {
@@ -227,18 +228,18 @@ namespace SimpleJSON
             return node;
         }
 
-        public override string Value { get { return ""; } set { Set(new JSONData(value)); } }
-        public override int AsInt { get { return 0; } set { Set(new JSONData("0", false)).AsInt = value; } }
+        public override string Value { get { return ""; } set { Set(new JSONLeaf(value)); } }
+        public override int AsInt { get { return 0; } set { Set(new JSONLeaf("0", false)).AsInt = value; } }
 
         public override JSONNode this[string key]
         {
-            get { return new JSONLazyCreator(this, key); }
+            get { return new JSONUnset(this, key); }
             set { Set(new JSONClass())[key] = value; }
         }
 
         public override JSONNode this[int index]
         {
-            get { return new JSONLazyCreator(this, null); }
+            get { return new JSONUnset(this, null); }
             set { Set(new JSONArray())[index] = value; }
         }
     }

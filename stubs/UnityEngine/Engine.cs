@@ -2,6 +2,7 @@
 // instructions, Resources (reading the Resources folder beside the program), and the art components, which
 // keep their state and draw nothing.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -19,20 +20,20 @@ namespace UnityEngine
         internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
     }
 
-    public enum KeyCode { None = 0, Space = 32, Escape = 27, F = 102 }
+    public enum KeyCode { None = 0, F = 102 }
 
     /// <summary>Answers what the host has set: the pointer and its button, and keys. A press or release counts in the next frame.</summary>
     public static class Input
     {
         private static bool _button;
         private static int _downFrame = -1, _upFrame = -1;
-        private static readonly Dictionary<KeyCode, int> _keysDown = new Dictionary<KeyCode, int>();
 
         public static Vector3 mousePosition { get; private set; }
         public static bool GetMouseButton(int button) { return button == 0 && _button; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && _downFrame == Time.frameCount; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && _upFrame == Time.frameCount; }
-        public static bool GetKeyDown(KeyCode key) { return _keysDown.TryGetValue(key, out int f) && f == Time.frameCount; }
+        /// <summary>No keyboard is here: no key goes down.</summary>
+        public static bool GetKeyDown(KeyCode key) { return false; }
 
         /// <summary>Host side: the pointer goes down at a screen position.</summary>
         public static void Press(Vector3 screenPos) { mousePosition = screenPos; _button = true; _downFrame = Time.frameCount + 1; }
@@ -43,10 +44,7 @@ namespace UnityEngine
         /// <summary>Host side: the pointer is released.</summary>
         public static void Release() { _button = false; _upFrame = Time.frameCount + 1; }
 
-        /// <summary>Host side: a key goes down.</summary>
-        public static void PressKey(KeyCode key) { _keysDown[key] = Time.frameCount + 1; }
-
-        internal static void Reset() { _button = false; _downFrame = _upFrame = -1; _keysDown.Clear(); mousePosition = Vector3.zero; }
+        internal static void Reset() { _button = false; _downFrame = _upFrame = -1; mousePosition = Vector3.zero; }
     }
 
     /// <summary>Writes to standard error, so that standard output is the start's own.</summary>
@@ -202,9 +200,7 @@ namespace UnityEngine
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         public Color color = Color.white;
         public void SetFloat(string name, float value) { _values[name] = value; }
-        public float GetFloat(string name) { return _values.TryGetValue(name, out var v) ? (float)v : 0f; }
         public void SetColor(string name, Color value) { _values[name] = value; }
-        public Color GetColor(string name) { return _values.TryGetValue(name, out var v) ? (Color)v : Color.white; }
         public void SetTextureOffset(string name, Vector2 value) { _values[name + "_ST"] = value; }
     }
 
@@ -213,7 +209,6 @@ namespace UnityEngine
         private Material _material;
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material material { get { return _material ?? (_material = new Material { name = name }); } set { _material = value; } }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
@@ -222,7 +217,7 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
+        public bool flipX;
     }
 
     public class MeshRenderer : Renderer { }
@@ -241,7 +236,7 @@ namespace UnityEngine
     }
 
     /// <summary>A clip plays for its length; a name with no clip plays a blank one.</summary>
-    public class Animation : Behaviour
+    public class Animation : Behaviour, IEnumerable
     {
         private readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
         private readonly Dictionary<string, float> _playing = new Dictionary<string, float>();
@@ -280,54 +275,31 @@ namespace UnityEngine
         public bool IsPlaying(string name) { return _playing.TryGetValue(name, out float end) && Time.time < end; }
         public bool isPlaying { get { return _playing.Values.Any(end => Time.time < end); } }
 
-        internal IEnumerable<string> PlayingNames { get { return _playing.Where(p => Time.time < p.Value).Select(p => p.Key); } }
-
-        /// <summary>The name of the clip that plays now, or null.</summary>
-        public string playingClipName { get { return PlayingNames.FirstOrDefault(); } }
+        /// <summary>The states of its clips, as Unity enumerates them.</summary>
+        public IEnumerator GetEnumerator() { return _states.Values.ToList().GetEnumerator(); }
     }
 
     public struct AnimatorStateInfo
     {
         public float length;
-        public float normalizedTime;
     }
 
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, object> _params = new Dictionary<string, object>();
-        private float _stateStart;
-        public void SetInteger(string name, int value) { _params[name] = value; _stateStart = Time.time; }
+        public void SetInteger(string name, int value) { _params[name] = value; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
-            return new AnimatorStateInfo { length = 0.25f, normalizedTime = (Time.time - _stateStart) / 0.25f };
+            return new AnimatorStateInfo { length = 0.25f };
         }
     }
 
-    [Serializable]
-    public class Keyframe
-    {
-        public float time, value;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; }
-    }
-
-    /// <summary>Linear between its keys; with no keys it is the straight line from 0 to 1.</summary>
+    /// <summary>A curve as the editor leaves it blank: the straight line from 0 to 1.</summary>
     [Serializable]
     public class AnimationCurve
     {
-        public Keyframe[] keys = new Keyframe[0];
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public float Evaluate(float t)
-        {
-            if (keys.Length == 0) return Mathf.Clamp01(t);
-            if (t <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-                if (t <= keys[i].time)
-                    return Mathf.Lerp(keys[i - 1].value, keys[i].value, (t - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
-            return keys[keys.Length - 1].value;
-        }
+        public float Evaluate(float t) { return Mathf.Clamp01(t); }
     }
 
     public class ParticleSystem : Component
@@ -373,11 +345,8 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.Assertions
 {
+    /// <summary>The game names this namespace and calls nothing of it.</summary>
     public static class Assert
     {
-        public static void IsTrue(bool condition, string message = null)
-        {
-            if (!condition) throw new Exception("Assertion failed: " + message);
-        }
     }
 }

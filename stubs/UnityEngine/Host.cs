@@ -243,7 +243,7 @@ namespace UnityEngine
             if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("StartCoroutine on " + owner.name + ", whose object is not active: nothing runs");
                 return null;
             }
             var c = new Coroutine { owner = owner };
@@ -433,16 +433,19 @@ namespace UnityEngine
                 Wire(o, owner, null, depth + 1);
                 return o;
             }
-            if (ft.IsValueType && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsPrimitive && !ft.IsEnum)
-                return null;
             return null;
         }
 
         /// <summary>Makes a scene object carrying the given component, wired blank, as a scene in the editor holds it.</summary>
-        public static T CreateSceneObject<T>(string name = null) where T : Component
+        public static T CreateSceneObject<T>() where T : Component
         {
-            var go = new GameObject(name ?? typeof(T).Name, false);
-            var c = go.AddComponent<T>();
+            return (T)CreateSceneObject(typeof(T));
+        }
+
+        public static Component CreateSceneObject(Type type)
+        {
+            var go = new GameObject(type.Name, false);
+            var c = go.AddComponent(type);
             Wire(c, go);
             Activate(go);
             return c;

@@ -42,7 +42,6 @@ namespace Assets.Scripts.Core
         public int stars;
         public int keys;
         public int attempts;
-        public int levelsWon;
         public int boostersUsed;
         public List<string> unlockedPhotos = new List<string>();
         public List<string> items = new List<string>();
@@ -65,11 +64,13 @@ namespace Assets.Scripts.Core
     /// <summary>The player's achievements: levels won and boosters used.</summary>
     public class Achievements : MonoSingleton<Achievements>
     {
-        private PlayerProgress Progress { get { return MonoSingleton<StorageController>.Instance.Progress; } }
+        private PlayerProgress Progress
+        {
+            get { return MonoSingleton<StorageController>.Instance.Progress; }
+        }
 
         public void LevelComleted(int level)
         {
-            Progress.levelsWon++;
         }
 
         public void TrackUseBooster(BoosterType booster)

@@ -42,7 +42,10 @@ namespace Assets.Scripts.Match3.Stage1
     {
         public int extraMoves = 5;
 
-        protected override Goods Extra() { return new ExtraMoves { Count = extraMoves }; }
+        protected override Goods Extra()
+        {
+            return new ExtraMoves { Count = extraMoves };
+        }
     }
 
     /// <summary>Time is up.</summary>
@@ -50,7 +53,10 @@ namespace Assets.Scripts.Match3.Stage1
     {
         public float extraTime = 15f;
 
-        protected override Goods Extra() { return new ExtraTime { Count = extraTime }; }
+        protected override Goods Extra()
+        {
+            return new ExtraTime { Count = extraTime };
+        }
     }
 
     /// <summary>The level is won: its reward; continuing goes back to the garden.</summary>
