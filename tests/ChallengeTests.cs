@@ -72,8 +72,7 @@ namespace Game.Tests
             Assert.Equal(DailyChallengeState.Progress, StorageController.Instance.Progress.challengeState);
             Assert.True(GameController.Instance.DailyChallenges.GetCurrentPlayingChallenge().GetSecondsLeft() > 0);
 
-            CompleteGoals();
-            Assert.True(Host.RunUntil(() => llc.CurrSequenceNum == 3 && SessionAssistant.logic && !SessionAssistant.logic.IsFinished, 30f));
+            WinChallengeLevel();
             Assert.Equal(2, StorageController.Instance.Progress.challengePassed);
             Assert.Equal(1, llc.LoadedLevelNum);
             Assert.Equal("3/5", HUDController.Instance.LevelLabel);
@@ -125,6 +124,18 @@ namespace Game.Tests
             WinChallengeLevel();
             Assert.Equal(2, StorageController.Instance.Progress.challengePassed);
             Assert.Equal(0, GameController.Instance.GetCoins());
+        }
+
+        [Fact]
+        public void ALevelsRewardIsShownFromTheMap()
+        {
+            var map = OpenMap();
+            map.OpenRewardInfo(3);
+            var popup = UIMainController.Instance.GetWindow<UIChallengeRewardPopUp>("ChallengeRewardPopup");
+            Assert.Equal(WindowState.Opened, popup.CurrentState);
+            var item = Assert.Single(popup.rewardsRoot.GetComponentsInChildren<UIRewardItem>());
+            Assert.Equal(100, ((CoinsReward)item.Reward).GetAmount());
+            Assert.False(popup.butPlay.activeSelf);
         }
 
         [Fact]

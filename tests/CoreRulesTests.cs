@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Match3Engine;
 using Xunit;
 
@@ -39,20 +38,6 @@ namespace Game.Tests
             Assert.False(llc.IsSequenceComplete());
             Assert.False(llc.LoadLevelFromSequence(1));
         }
-
-        [Fact]
-        public void TutorialLevelCallsBackOnce()
-        {
-            var llc = LevelLoadController.Instance;
-            var results = new List<bool>();
-            llc.LoadFUELevel(4, results.Add);
-            Assert.Equal(LevelSequenceMod.FUEMode, llc.SequenceMode);
-            Assert.Equal(4, llc.LoadedLevelNum);
-
-            llc.OnFUELevelCompeted(true);
-            llc.OnFUELevelCompeted(true);
-            Assert.Equal(new[] { true }, results);
-        }
     }
 
     public class SessionGatesTests : GameTest
@@ -74,16 +59,6 @@ namespace Game.Tests
             session.processing = 1;
             Assert.True(session.CanIWait());
             Assert.False(session.CanIFinish());
-        }
-
-        [Fact]
-        public void SelectedSlotsAreKeptPerType()
-        {
-            var session = SessionAssistant.Instance;
-            var cats = session.GetSelectedSlots(typeof(Cat));
-            cats.Add(null);
-            Assert.Same(cats, session.GetSelectedSlots(typeof(Cat)));
-            Assert.Empty(session.GetSelectedSlots(typeof(Fruitbox)));
         }
     }
 

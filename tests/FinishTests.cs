@@ -57,15 +57,12 @@ namespace Game.Tests
             Assert.True(garden.HUDShown);
             Assert.Equal(2, garden.Level);
             Assert.Equal(data.coins, garden.Coins);
-        }
 
-        [Fact]
-        public void SavedPlayerIsReadBackAtTheStart()
-        {
-            StorageController.Instance.Progress.level = 7;
-            StorageController.Instance.SaveAll(true);
             Host.Reset();
-            Assert.Equal(7, GameController.Instance.GetMatch3Level());
+            StartScene();
+            LevelLoadController.Instance.StartMatch3Game();
+            Assert.Equal(2, LevelLoadController.Instance.LoadedLevelNum);
+            Assert.Equal(data.coins, GameController.Instance.GetCoins());
         }
 
         /// <summary>Plays level 1 down to its last move and spends it.</summary>

@@ -19,21 +19,18 @@ namespace Game.Tests
         public void MatchBesideABlockLowersItAndFreesItsChipAtZero()
         {
             Load(910);
-            var block = SlotAt(1, 3).GetBlock();
-            var chip = SlotAt(1, 3).GetChip();
+            var block = SlotAt(1, 1).GetBlock();
+            var chip = SlotAt(1, 1).GetChip();
             Assert.True(chip.lockMatch);
-            Assert.Equal(2, FieldAssistant.Instance.field.blocks[1, 3]);
+            Assert.Equal(2, FieldAssistant.Instance.field.blocks[1, 1]);
 
             MatchRow();
-            if (block)
-            {
-                Assert.Equal(1, block.level);
-                Assert.Same(chip, SlotAt(1, 3).GetChip());
-                Assert.True(chip.lockMatch);
-                Hammer(1, 3);
-            }
-            Assert.Null(SlotAt(1, 3).GetBlock());
-            Assert.Equal(0, FieldAssistant.Instance.field.blocks[1, 3]);
+            Assert.Equal(1, block.level);
+            Assert.Same(chip, SlotAt(1, 1).GetChip());
+            Assert.True(chip.lockMatch);
+            Hammer(1, 1);
+            Assert.Null(SlotAt(1, 1).GetBlock());
+            Assert.Equal(0, FieldAssistant.Instance.field.blocks[1, 1]);
             Assert.False(chip.lockMatch);
             Assert.True(chip.artRoot.activeSelf);
         }

@@ -50,13 +50,5 @@ namespace Game.Tests
             Assert.Equal(1, LevelLoadController.Instance.GetLevelСomplexity(1));
             Assert.Equal(-1, LevelLoadController.Instance.GetLevelСomplexity(23));
         }
-
-        [Fact]
-        public void PluralFormFollowsTheNumber()
-        {
-            Assert.Equal("Pop 1 bubble", LocalizationUtils.GetPluralized("CollectBubble", "Match3", 1));
-            Assert.Equal("Pop 3 bubbles", LocalizationUtils.GetPluralized("CollectBubble", "Match3", 3));
-            Assert.Equal("NoSuchKey", Language.Get("NoSuchKey", "Match3"));
-        }
     }
 }

@@ -101,6 +101,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StarredBerriesComeOnTheBoardAndCountWhenCleared()
+        {
+            Load(21);
+            var starred = FieldAssistant.Instance.GetCachedItems(typeof(BerryWithStar));
+            Assert.Equal(3, starred.Count);
+            var slot = ((BerryWithStar)starred[0]).GetChip().parentSlot.slot;
+            HUDController.Instance.OnBoosterButtonClick(BoosterType.Hammer);
+            Touch(slot.x, slot.y, Vector3.zero);
+            Settle();
+            Assert.Equal(1, Goal((int)CollectItemId.StarBerry));
+        }
+
+        [Fact]
+        public void CornPopsAChipIntoABombEveryThreeMoves()
+        {
+            Load(22);
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Empty(FieldAssistant.Instance.allBombs);
+                var move = SessionAssistant.Instance.FindMoves().First(m => m.solution != null && m.solution.count == 3);
+                Touch(move.fromX, move.fromY, move.toX > move.fromX ? Vector3.right : Vector3.up);
+                Settle();
+            }
+            Assert.Single(FieldAssistant.Instance.allBombs);
+        }
+
+        [Fact]
         public void JamReachingACollectorCounts()
         {
             Load(935);

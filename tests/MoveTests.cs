@@ -133,5 +133,14 @@ namespace Game.Tests
             Assert.Null(FieldAssistant.Instance.allSlotsForChip.Select(s => s.MatchAnaliz()).FirstOrDefault(s => s != null));
             Assert.Equal(16, FieldAssistant.Instance.allSlots.Count(s => s.GetChip()));
         }
+
+        [Fact]
+        public void IdleBoardFlashesTheChipsOfAValidMove()
+        {
+            Load(910);
+            System.Func<List<Chip>> flashing = () => FieldAssistant.Instance.allChips.Where(c => c && c.AnimationIsPlaying && c.GetAnimation().IsPlaying("Hint")).ToList();
+            Assert.True(Host.RunUntil(() => flashing().Count >= 3, 8f));
+            Assert.Single(flashing().Select(c => c.id).Distinct());
+        }
     }
 }

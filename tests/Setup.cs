@@ -21,6 +21,12 @@ namespace Game.Tests
             Dir = Path.Combine(Path.GetTempPath(), "m3test_" + System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
             Directory.SetCurrentDirectory(Dir);
+            StartScene();
+        }
+
+        /// <summary>Makes the match-3 scene's objects, as the program does when it starts.</summary>
+        protected static void StartScene()
+        {
             foreach (var root in Program.SceneRoots)
                 Host.CreateSceneObject(root);
         }
@@ -80,14 +86,6 @@ namespace Game.Tests
                     Settle();
             }
             Assert.True(logic.IsFinished);
-        }
-
-        /// <summary>Meets every goal of the level being played; the level is then won.</summary>
-        protected static void CompleteGoals()
-        {
-            foreach (var g in Match3Engine.SessionAssistant.logic.Collecting)
-                g.collected = g.need;
-            Match3Engine.SessionAssistant.logic.CheckComplete();
         }
 
         /// <summary>Loads a level as the bot does and lets it settle.</summary>

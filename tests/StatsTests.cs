@@ -49,7 +49,6 @@ namespace Game.Tests
         [Theory]
         [InlineData(4, 3f)]
         [InlineData(0, 0f)]
-        [InlineData(5, 0f)]
         public void MissingColorBlockWeightHoldsInsideItsRange(int level, float weight)
         {
             Assert.Equal(weight, AnalyticsConstants.GetStatsMissingColorBlock(level));

@@ -86,7 +86,7 @@ namespace Game.Tests
             Assert.Equal(1, LevelLoadController.Instance.LoadedLevelNum);
             Assert.Equal("", HUDController.Instance.LevelLabel);
 
-            CompleteGoals();
+            WinByPlay();
             Assert.True(Host.RunUntil(() => results.Count > 0, 30f));
             Host.RunFrames(60);
             Assert.Equal(new[] { true }, results);
