@@ -98,9 +98,9 @@ namespace DG.Tweening
             return tw;
         }
 
-        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
+        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float to, float duration)
         {
-            return Make(null, () => getter(), x => setter(x), (a, b, t) => a + (b - a) * t, endValue, duration);
+            return Make(null, () => getter(), x => setter(x), (a, b, t) => a + (b - a) * t, to, duration);
         }
 
         public static int Kill(object target, bool complete = false)
@@ -116,25 +116,25 @@ namespace DG.Tweening
     {
         private static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
 
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
+        public static Tweener DOMove(this Transform target, Vector3 to, float duration)
         {
-            return DOTween.Make(target, () => target.position, v => target.position = v, Lerp, endValue, duration);
+            return DOTween.Make(target, () => target.position, v => target.position = v, Lerp, to, duration);
         }
 
-        public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration)
+        public static Tweener DOColor(this SpriteRenderer target, Color to, float duration)
         {
-            return DOTween.Make(target, () => target.color, v => target.color = v, (a, b, t) => a + (b - a) * t, endValue, duration);
+            return DOTween.Make(target, () => target.color, v => target.color = v, (a, b, t) => a + (b - a) * t, to, duration);
         }
 
-        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration)
+        public static Tweener DOAnchorPosY(this RectTransform target, float to, float duration)
         {
             return DOTween.Make(target, () => target.anchoredPosition.y,
-                y => target.anchoredPosition = new Vector2(target.anchoredPosition.x, y), (a, b, t) => a + (b - a) * t, endValue, duration);
+                y => target.anchoredPosition = new Vector2(target.anchoredPosition.x, y), (a, b, t) => a + (b - a) * t, to, duration);
         }
 
-        public static Tweener DOFade(this TMP_Text target, float endValue, float duration)
+        public static Tweener DOFade(this TMP_Text target, float to, float duration)
         {
-            return DOTween.Make(target, () => target.alpha, a => target.alpha = a, (a, b, t) => a + (b - a) * t, endValue, duration);
+            return DOTween.Make(target, () => target.alpha, a => target.alpha = a, (a, b, t) => a + (b - a) * t, to, duration);
         }
 
         public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
