@@ -80,8 +80,9 @@ namespace Game.Tests
             {
                 var need = logic.GetNeedCollectList();
                 var moves = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(Match3Engine.SessionAssistant.Instance.FindMoves(), m => m.solution != null));
+                var toGoal = moves.Find(m => need.Contains(m.solution.id));
                 if (moves.Count > 0)
-                    PlayAnyMove(goal: System.Linq.Enumerable.Any(moves, m => need.Contains(m.solution.id)) ? System.Linq.Enumerable.First(moves, m => need.Contains(m.solution.id)).solution.id : -1);
+                    PlayAnyMove(goal: toGoal != null ? toGoal.solution.id : -1);
                 else
                     Settle();
             }

@@ -286,8 +286,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        private readonly Dictionary<string, object> _params = new Dictionary<string, object>();
-        public void SetInteger(string name, int value) { _params[name] = value; }
+        public void SetInteger(string name, int value) { }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {

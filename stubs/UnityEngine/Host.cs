@@ -165,9 +165,9 @@ namespace UnityEngine
                 bool active = go.activeInHierarchy;
                 foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
                 foreach (var c in go.components.ToArray()) DestroyComponent(c, active);
-                if (go.transform.parent != null) go.transform.parent.children.RemoveAll(t => ReferenceEquals(t, go.transform));
-                _objects.Remove(go);
                 go.destroyed = true;
+                if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
+                _objects.Remove(go);
             }
             else if (obj is Transform tr) DestroyNow(tr.gameObject);
             else if (obj is Component c)

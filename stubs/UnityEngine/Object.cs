@@ -32,7 +32,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             if (other == null) return IsNull(this);
-            return ReferenceEquals(this, other) && !destroyed;
+            return ReferenceEquals(this, other);
         }
 
         public override int GetHashCode() { return _id; }
