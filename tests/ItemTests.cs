@@ -84,6 +84,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelLoadedAfterAnotherBreaksItsShellOnTheCountThePreviousLevelEndedAt()
+        {
+            Load(913);
+            var hitAt = SessionAssistant.Instance.EventCount + 1;
+            MatchRow();
+            Assert.Equal(hitAt, SessionAssistant.Instance.EventCount);
+
+            Load(913);
+            var shelled = SlotAt(0, 2).GetChip();
+            MatchRow();
+            Assert.Null(shelled.shell);
+        }
+
+        [Fact]
         public void ColourBlockTakesOnlyItsColour()
         {
             Load(914);

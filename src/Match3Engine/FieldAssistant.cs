@@ -102,6 +102,8 @@ namespace Match3Engine
         {
             if (_slots != null)
                 RemoveFieldImmediately();
+            // The items are made with the count the level's session starts from.
+            SessionAssistant.Instance.EventCount = 0;
             field = f;
             fieldData = data;
             _slots = new Slot[f.width, f.height];
