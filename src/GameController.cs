@@ -75,15 +75,15 @@ public class GameController : MonoSingleton<GameController>
         return true;
     }
     /// <summary>
-    /// A level of a challenge is won: the sequence goes on with its next level, and after its last the player
-    /// is back in the garden with the challenge's map.
+    /// A level of a challenge is won: the sequence goes on with its next level, loaded once the finish is
+    /// handled as a level load is, and after its last the player is back in the garden with the challenge's map.
     /// </summary>
     public void QuitMatch3Level()
     {
         var llc = MonoSingleton<LevelLoadController>.Instance;
         if (llc.IsSequenceModeSequence() && !llc.IsSequenceComplete())
         {
-            llc.LoadNextLevelFromSequence();
+            llc.Invoke("LoadNextLevelFromSequence", 0f);
             return;
         }
         llc.EndMatch3Game();

@@ -24,6 +24,8 @@ namespace Game.Tests
             PlayAnyMove();
             Assert.Equal(0, game.GetBoosterCount(BoosterType.TwoBombs));
             Assert.Equal(1, Assets.Scripts.Core.StorageController.Instance.Progress.boostersUsed);
+            Assert.Equal(2, Assert.Single(Analytics.AnalyticsService.Sent, e => e.name == AnalyticsConstants.DTD_EVENT_BUY_BOOSTER_BEFORE_LEVEL)
+                .parameters[AnalyticsConstants.DTD_PARAM_BOOSTER_ID]);
         }
 
         [Fact]

@@ -82,6 +82,7 @@ namespace Game.Tests
         public void ChallengePlayedToItsEndIsCompletedAndSaved()
         {
             var map = StartChallenge();
+            var first = SessionAssistant.logic;
             for (int i = 0; i < 5; i++)
                 WinChallengeLevel();
             Assert.Equal(WindowState.Opened, map.CurrentState);
@@ -90,7 +91,10 @@ namespace Game.Tests
             var saved = System.IO.File.ReadAllText(StorageController.Instance.filePath);
             Assert.Contains("<challengeState>Completed</challengeState>", saved);
             Assert.Contains("<challengePassed>5</challengePassed>", saved);
-            Assert.Equal(5, Analytics.AnalyticsService.Sent.Count(e => e.name == AnalyticsConstants.DTD_EVENT_COMPLETE_CHALLENGE_LEVEL));
+            var completed = Analytics.AnalyticsService.Sent.Where(e => e.name == AnalyticsConstants.DTD_EVENT_COMPLETE_CHALLENGE_LEVEL).ToList();
+            Assert.Equal(5, completed.Count);
+            Assert.Equal(first.CurrLevelId, completed[0].parameters[AnalyticsConstants.DTD_PARAM_LEVEL]);
+            Assert.Equal(first.MovesCount, completed[0].parameters[AnalyticsConstants.DTD_PARAM_MOVES_LEFT]);
         }
 
         [Fact]

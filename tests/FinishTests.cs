@@ -25,6 +25,10 @@ namespace Game.Tests
         {
             LevelLoadController.Instance.StartMatch3Game();
             Settle();
+            HUDController.Instance.OnBoosterButtonClick(BoosterType.Swap);
+            Host.RunFrames(20);
+            Touch(0, 0, Vector3.right);
+            Settle();
             WinByPlay();
             int movesLeft = SessionAssistant.Instance.MovesCount;
 
@@ -50,6 +54,7 @@ namespace Game.Tests
             Assert.Equal(movesLeft, complete[AnalyticsConstants.DTD_PARAM_MOVES_LEFT]);
             Assert.Equal(25, complete[AnalyticsConstants.DTD_PARAM_MOVES_LIMIT]);
             Assert.Equal(data.coins, complete[AnalyticsConstants.DTD_PARAM_COINS]);
+            Assert.Equal(1, complete[AnalyticsConstants.DTD_PARAM_BOOST_USED_IN_LEVEL]);
 
             Window<UILevelCompleteWindow>("LevelComplete").OnContinueButtonClick();
             Assert.False(GameController.Instance.isMatch3Mode);

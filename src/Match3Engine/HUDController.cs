@@ -137,7 +137,8 @@ namespace Match3Engine
         /// <summary>The booster buttons as shown: how many of each the player has, -1 for a locked one.</summary>
         public readonly Dictionary<BoosterType, int> BoosterButtons = new Dictionary<BoosterType, int>();
 
-        private static readonly BoosterType[] InLevelBoosters = { BoosterType.Hammer, BoosterType.Swap };
+        /// <summary>The boosters used on the board during a level; the others are chosen before it.</summary>
+        public static readonly BoosterType[] InLevelBoosters = { BoosterType.Hammer, BoosterType.Swap };
 
         public void RefreshBoosterButtons()
         {

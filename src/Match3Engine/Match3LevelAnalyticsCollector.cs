@@ -46,10 +46,14 @@ namespace Match3Engine
             _movesLeft = _logic.MovesCount;
         }
 
+        /// <summary>A booster used: the in-level ones on the level, the others chosen before it. The swap booster gives its move back.</summary>
         public void OnUseBooster(BoosterType booster)
         {
             _boosters.Add(booster);
-            Send(AnalyticsConstants.DTD_EVENT_BUY_BOOSTER_ON_LEVEL, new Dictionary<string, object>
+            if (booster == BoosterType.Swap)
+                _movesMade--;
+            var onLevel = System.Array.IndexOf(HUDController.InLevelBoosters, booster) >= 0;
+            Send(onLevel ? AnalyticsConstants.DTD_EVENT_BUY_BOOSTER_ON_LEVEL : AnalyticsConstants.DTD_EVENT_BUY_BOOSTER_BEFORE_LEVEL, new Dictionary<string, object>
             {
                 { AnalyticsConstants.DTD_PARAM_BOOSTER_ID, System.Array.IndexOf(AnalyticsConstants.boosterAnalyticsIds, booster) }
             });
