@@ -131,8 +131,9 @@ public static class Program
 
     /// <summary>
     /// Puts the bot in the scene as the editor would, with its loops and whether it goes on through all the
-    /// levels, starts it the Unity way (Invoke "Work") and runs frames until it is done: nothing of it is
-    /// waiting and its moves are spent, or its level is won and left.
+    /// levels, starts it the Unity way (Invoke "Work") and runs frames until it stops: nothing of it is
+    /// waiting and its routine has ended, for whatever reason, or play is paused on a window the player
+    /// must answer.
     /// </summary>
     public static Bot RunBot(int loops, bool allLevels, float cap = 7200f)
     {
@@ -143,7 +144,8 @@ public static class Program
         bot.Loops = loops;
         bot.AllLevels = allLevels;
         bot.Invoke("Work", 0);
-        Host.RunUntil(() => !bot.IsInvoking() && SessionAssistant.Instance.MovesCount <= 0, cap);
+        Host.RunUntil(() => !bot.IsInvoking() && (!Host.IsRunningCoroutines(bot) || SessionAssistant.logic && !SessionAssistant.logic.IsFinished
+            && !SessionAssistant.Instance.IsPlaying && ControlAssistant.Instance.InputLocked), cap);
         UnityEngine.Object.Destroy(bot.gameObject);
         return bot;
     }

@@ -307,6 +307,12 @@ namespace UnityEngine
 
         // ---- invokes ----
 
+        /// <summary>Whether a coroutine the behaviour started is still running.</summary>
+        public static bool IsRunningCoroutines(MonoBehaviour owner)
+        {
+            return _coroutines.Any(c => c.owner == owner && !c.done);
+        }
+
         internal static void AddInvoke(MonoBehaviour owner, string name, float time, float repeat)
         {
             _invokes.Add(new InvokeEntry { owner = owner, name = name, time = Time.time + time, repeat = repeat });
