@@ -113,30 +113,13 @@ namespace Match3Engine
     }
 
     /// <summary>Told when a lizard escapes: the player may buy to push the lizards back and go on, or give up.</summary>
-    public class UILizardRunAwayWindow : UIBaseWindow
+    public class UILizardRunAwayWindow : Assets.Scripts.Match3.Stage1.UILevelFailWindow
     {
-        public int price = 900;
         public int steps = 3;
 
-        public CollectItem[] Collecting { get; private set; }
-
-        public void SetData(CollectItem[] collecting)
+        protected override Goods Extra()
         {
-            Collecting = collecting;
-        }
-
-        public void OnContinueButtonClick()
-        {
-            if (!MonoSingleton<GameController>.Instance.SpendCoins(price))
-                return;
-            CloseWindow();
-            SessionAssistant.logic.ApplyGoods(new ReturnLizards { Count = steps });
-        }
-
-        public void OnGiveUpButtonClick()
-        {
-            CloseWindow();
-            MonoSingleton<LevelLoadController>.Instance.EndMatch3Game();
+            return new ReturnLizards { Count = steps };
         }
     }
 

@@ -6,23 +6,29 @@ using UnityEngine;
 namespace Match3Engine
 {
     /// <summary>
+    /// A mode complete once its items are gone: the goal is met while the last one still stands, so the level is
+    /// checked again once none is left.
+    /// </summary>
+    public abstract class ItemsGoneMiniLogic : LevelMiniLogic
+    {
+        protected override IEnumerator MainRoutine()
+        {
+            yield return new WaitUntil(() => IsComplete);
+            SessionAssistant.logic.CheckComplete();
+        }
+    }
+
+    /// <summary>
     /// The colour bottles of a level: a destroyed chip of a bottle's colour pours into it, a full bottle counts
     /// and takes its next colour, and the mode is complete once every bottle has had all its colours.
     /// </summary>
-    public class ColorBottleMiniLogic : LevelMiniLogic
+    public class ColorBottleMiniLogic : ItemsGoneMiniLogic
     {
         public override void Initialize(FieldData fd)
         {
             base.Initialize(fd);
             SessionAssistant.logic.OnCollectItem = Pour;
             StartCoroutine(MainRoutine());
-        }
-
-        /// <summary>The goal is met while the last bottle still stands: the level is checked again once they are gone.</summary>
-        protected override IEnumerator MainRoutine()
-        {
-            yield return new WaitUntil(() => IsComplete);
-            SessionAssistant.logic.CheckComplete();
         }
 
         private bool Pour(CollectItemData data)
@@ -44,7 +50,7 @@ namespace Match3Engine
     }
 
     /// <summary>The honey of a level: the goal is all of it, each cleared honey counts, and the mode is complete when none is left.</summary>
-    public class HoneyMiniLogic : LevelMiniLogic
+    public class HoneyMiniLogic : ItemsGoneMiniLogic
     {
         public override void Initialize(FieldData fd)
         {
@@ -56,13 +62,6 @@ namespace Match3Engine
                 MonoSingleton<HUDController>.Instance.SetGoal(goal.id, goal.collected, goal.need);
             }
             StartCoroutine(MainRoutine());
-        }
-
-        /// <summary>The last honey counts before it is gone: the level is checked again once none is left.</summary>
-        protected override IEnumerator MainRoutine()
-        {
-            yield return new WaitUntil(() => IsComplete);
-            SessionAssistant.logic.CheckComplete();
         }
 
         public override bool IsComplete

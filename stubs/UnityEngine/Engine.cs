@@ -92,8 +92,7 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         private readonly byte[] _bytes;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text); }
+        public TextAsset() : this(new byte[0]) { }
         internal TextAsset(byte[] bytes) { _bytes = bytes; }
         public string text { get { return Encoding.UTF8.GetString(_bytes); } }
         public byte[] bytes { get { return _bytes; } }
@@ -110,8 +109,6 @@ namespace UnityEngine
         static Resources() { Host.ResetHandlers += () => _cache.Clear(); }
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static Object Load(string path, Type type)
         {
@@ -197,11 +194,8 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-        public Color color = Color.white;
-        public void SetFloat(string name, float value) { _values[name] = value; }
-        public void SetColor(string name, Color value) { _values[name] = value; }
-        public void SetTextureOffset(string name, Vector2 value) { _values[name + "_ST"] = value; }
+        public void SetFloat(string name, float value) { }
+        public void SetTextureOffset(string name, Vector2 value) { }
     }
 
     public class Renderer : Component
@@ -217,7 +211,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
     }
 
     public class MeshRenderer : Renderer { }

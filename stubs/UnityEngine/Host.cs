@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's player loop. Host runs frames at a fixed 1/60 s: pending Awake/Start,
 // Update, coroutines, Invokes, tweens (OnFrame), LateUpdate, end-of-frame waits, then destroys. It also
-// makes scene and view objects blank-wired as the editor would have left them (see shared/DESIGN.md).
+// makes scene and view objects blank-wired as the editor would have left them (see the README's section on the stand-ins).
 using System;
 using System.Collections;
 using System.Collections.Generic;

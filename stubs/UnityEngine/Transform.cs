@@ -73,10 +73,8 @@ namespace UnityEngine
         private Vector3 TransformPoint(Vector3 p, bool self)
         {
             Vector3 local = self ? localRotation * Vector3.Scale(localScale, p) + localPosition : localPosition;
-            return _parent == null ? local : _parent.TransformPoint(local);
+            return _parent == null ? local : _parent.TransformPoint(local, true);
         }
-
-        public Vector3 TransformPoint(Vector3 p) { return TransformPoint(p, true); }
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {

@@ -61,7 +61,7 @@ namespace Assets.Scripts.Core
         [XmlAttribute] public int count;
     }
 
-    /// <summary>The player's achievements: levels won and boosters used.</summary>
+    /// <summary>The player's achievements: only the boosters used are counted.</summary>
     public class Achievements : MonoSingleton<Achievements>
     {
         private PlayerProgress Progress

@@ -1,6 +1,6 @@
 namespace Assets.Scripts.Cutscene
 {
-    /// <summary>The garden's scripted actions and cutscenes; paused while the match-3 mode plays.</summary>
+    /// <summary>The garden's scripted actions and cutscenes: the garden is not here, so there is nothing to play or pause.</summary>
     public class ActionManager : MonoSingleton<ActionManager>
     {
         public bool IsCutSceneOpen { get; set; }

@@ -12,7 +12,7 @@ namespace Assets.Scripts.Match3.Stage1
         public CollectItem[] Collecting { get; private set; }
         public int FailsCount { get; private set; }
 
-        public void SetData(CollectItem[] collecting, int fails)
+        public void SetData(CollectItem[] collecting, int fails = 0)
         {
             Collecting = collecting;
             FailsCount = fails;
