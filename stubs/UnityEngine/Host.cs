@@ -305,13 +305,13 @@ namespace UnityEngine
             foreach (var c in _coroutines) if (c.owner == owner) c.done = true;
         }
 
-        // ---- invokes ----
-
         /// <summary>Whether a coroutine the behaviour started is still running.</summary>
         public static bool IsRunningCoroutines(MonoBehaviour owner)
         {
             return _coroutines.Any(c => c.owner == owner && !c.done);
         }
+
+        // ---- invokes ----
 
         internal static void AddInvoke(MonoBehaviour owner, string name, float time, float repeat)
         {
