@@ -119,6 +119,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARollersClearBreaksAStoneHitInTheSameEvent()
+        {
+            Load(938);
+            Hammer(3, 1);
+            Assert.Equal(1, SlotAt(3, 1).GetBlock().level);
+            SlotAt(3, 1).ProcessClear();
+            Host.RunFrames(60);
+            Assert.Null(SlotAt(3, 1).GetBlock());
+        }
+
+        [Fact]
         public void ABrokenMultiBlockLeavesNoLockedCell()
         {
             Load(922);
@@ -139,6 +150,19 @@ namespace Game.Tests
             Host.RunFrames(120);
             Settle();
             Assert.True(FieldAssistant.Instance.allChips.Any(c => c && c.id == 2) || SessionAssistant.logic.Collecting[0].collected > 0);
+        }
+
+        [Fact]
+        public void TwoFruitBoxesBurstingTogetherThrowAllTheirFruitToDifferentCells()
+        {
+            Load(939);
+            var collected = new List<int>();
+            SessionAssistant.logic.OnCollectItem = d => { collected.Add(d.id); return false; };
+            Touch(2, 1, Vector3.up);
+            Host.RunFrames(120);
+            Settle();
+            foreach (var id in new[] { 2, 4 })
+                Assert.Equal(5, FieldAssistant.Instance.allSlots.Count(s => s.GetChip() && s.GetChip().id == id) + collected.Count(c => c == id));
         }
 
         [Fact]
@@ -190,6 +214,36 @@ namespace Game.Tests
                 Hammer(4, 0);
             Host.RunFrames(60);
             Assert.NotEmpty(FieldAssistant.Instance.allBubbles);
+        }
+
+        [Fact]
+        public void BubbleHeldUnderHoneyRisesOnceTheHoneyIsGone()
+        {
+            Load(937);
+            for (int i = 0; i < 3; i++)
+                Hammer(4, 0);
+            var bubble = Assert.Single(FieldAssistant.Instance.allBubbles).GetChip();
+            MatchRow();
+            Assert.Equal(1, bubble.parentSlot.slot.y);
+            Touch(3, 4, Vector3.right);
+            Settle();
+            Assert.Null(SlotAt(4, 2).GetHoney());
+            Assert.Equal(2, bubble.parentSlot.slot.y);
+        }
+
+        [Fact]
+        public void BubbleBottleBlastedWithTheChipAboveItPopsItsBubble()
+        {
+            Load(918);
+            Hammer(4, 0);
+            Hammer(4, 0);
+            var slot = SlotAt(4, 2);
+            slot.GetChip().HideChip();
+            slot.SetChip(FieldAssistant.Instance.GetNewBombByRadius(4, 2, slot.transform.position, 21));
+            Touch(4, 2, Vector3.down);
+            Settle();
+            Assert.Empty(Host.Errors);
+            Assert.Empty(FieldAssistant.Instance.allBubbles);
         }
 
         [Fact]

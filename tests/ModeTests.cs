@@ -80,6 +80,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RollerFacingTheEdgeOfTheBoardIsSpentWithoutASweep()
+        {
+            Load(936);
+            MatchRow();
+            Host.RunFrames(180);
+            Settle();
+            Assert.Null(SlotAt(0, 4).GetBlock());
+            Assert.Null(SlotAt(4, 4).GetBlock());
+            Assert.Empty(FieldAssistant.Instance.GetCachedItems(typeof(Roller)));
+            Assert.DoesNotContain(FieldAssistant.Instance.allSlots, s => s.waitChip);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
         public void ColourBottleFillsAndCounts()
         {
             Load(934);

@@ -34,10 +34,10 @@ namespace Match3Engine
 		    _lastMovesCount = SessionAssistant.Instance.MovesCount;
 
             insiderImage.color = new Color(0f, 0f, 0f, 0f);
-			// A bubble cannot land on another bubble or be spawned to be destroyed; in either case
-			// it pops at once.
-			if(destroy || 
-                targetSlot.GetChip() && targetSlot.GetChip().chipType == "Bubble")
+			// A bubble cannot land on an empty slot or another bubble, or be spawned to be
+			// destroyed; in each case it pops at once.
+			if(destroy || !targetSlot.GetChip() ||
+                targetSlot.GetChip().chipType == "Bubble")
 			{
 				ClearChipFunction();
 			}
@@ -136,8 +136,8 @@ namespace Match3Engine
 	    {
 	        Chip chip = b.GetChip();
 
-            if (!b || !c) yield break;
-            if (chip.parentSlot.slot.locked || c.parentSlot.slot.locked) yield break;
+            if (!b || !c) { _movingUp = false; yield break; }
+            if (chip.parentSlot.slot.locked || c.parentSlot.slot.locked) { _movingUp = false; yield break; }
 
 	        // Animate counts running animations; every exit after this must call Animate(-1).
 	        SessionAssistant.Instance.Animate(1);
@@ -146,6 +146,7 @@ namespace Match3Engine
 
 	        if (!slotA || !slotB)
 	        {
+	            _movingUp = false;
 	            SessionAssistant.Instance.Animate(-1);
 	            yield break;
 	        }
@@ -159,9 +160,9 @@ namespace Match3Engine
 	        {
 	            if (b != null && chip.destroing == false)
 	                b.transform.position = Vector3.Lerp(posA, posB, progress/swapDuration);
-	            if (c != null && chip.destroing == false)
+	            if (c != null && c.destroing == false)
 	                c.transform.position = Vector3.Lerp(posB, posA, progress/swapDuration);
-	            if ((b == null || chip.destroing) && c == null && c.destroing) break;
+	            if ((b == null || chip.destroing) && (c == null || c.destroing)) break;
 	            progress += Time.deltaTime;
 	            yield return 0;
 	        }
@@ -194,9 +195,12 @@ namespace Match3Engine
         {
             Chip chip = b.GetChip();
 
-            if (!chip || !sb) yield break;
+            if (!chip || !sb) { _movingUp = false; yield break; }
             if (chip.parentSlot.slot.locked || FieldAssistant.Instance.IsSlotLocked(sb)) 
+            {
+                _movingUp = false;
                 yield break;
+            }
 
             // The target is reserved before animating and released once the chip is placed.
             sb.waitChip = true;
@@ -222,8 +226,9 @@ namespace Match3Engine
 
             sb.waitChip = false;
 
-            // An empty bubble swallows the target chip rather than replacing it.
-            if (hideChip && slotB.GetChip())
+            // An empty bubble swallows the target chip rather than replacing it, unless it was
+            // popped on the way.
+            if (hideChip && slotB.GetChip() && chip.destroing == false)
             {
                 EatSlotContent(slotB.slot);
             }

@@ -243,6 +243,7 @@ namespace Match3Engine
 			// The target cell may have gained a locked chip while the fade played, so the jump is
 			// dropped and the counters are rolled back.
 			if (slot.GetChip() && slot.GetChip().lockReplace) {
+				_chip.PlayAnimation("FadeIn", false);
 				MonoSingleton<SessionAssistant>.Instance.Animate(-1);
 				MonoSingleton<SessionAssistant>.Instance.Matching(-1);
 				globalSelSlots.Remove(slot);
@@ -303,10 +304,10 @@ namespace Match3Engine
 						x.GetChip() && x.GetChip().id == _collectId && !MonoSingleton<FieldAssistant>.Instance.IsSlotLocked(x)
 					);
 					
-					if (sl != null) {
+					if (sl != null && !exceptList.Contains(osl)) {
 						result.Add(osl);
-						// Stops at the first suitable cell in allSlots order, so the random pick
-						// below chooses from at most one cell.
+						// Stops at the first suitable cell not claimed by another cat, in allSlots
+						// order, so the random pick below chooses from at most one cell.
 						break;
 					}
 				}
@@ -326,7 +327,7 @@ namespace Match3Engine
 						x.GetChip() && x.GetChip().chipType == _collectChipType && !MonoSingleton<FieldAssistant>.Instance.IsSlotLocked(x)
 					);
 					
-					if (sl != null) {
+					if (sl != null && !exceptList.Contains(osl)) {
 						result.Add(osl);
 						break;
 					}

@@ -89,8 +89,8 @@ namespace Match3Engine
 		public override void TryCrush(bool force = false)
 		{
 			// _birth stores the event count of the last hit, so the block loses at most one level
-			// per session event, and none in the event it was created.
-			if (_birth == MonoSingleton<SessionAssistant>.Instance.EventCount)
+			// per session event, and none in the event it was created or once it is broken.
+			if (_birth == MonoSingleton<SessionAssistant>.Instance.EventCount || level <= 0)
 				return;
 
 			_birth = MonoSingleton<SessionAssistant>.Instance.EventCount;

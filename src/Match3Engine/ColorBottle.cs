@@ -54,7 +54,7 @@ namespace Match3Engine
 			_animation = GetComponent<Animation>();
 			// A bottle assigned in the inspector takes priority over the one found on the same
 			// object.
-			bottleImpl = bottleImpl ?? GetComponent<LiquidBottle>();
+			bottleImpl = bottleImpl ? bottleImpl : GetComponent<LiquidBottle>();
 			_targetColorIndex = -1;
 			TargetColor = -1;
 

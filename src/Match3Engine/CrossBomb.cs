@@ -113,9 +113,11 @@ namespace Match3Engine
 			
 			if (vertical) {
 				var size = MonoSingleton<FieldAssistant>.Instance.FieldHeight;
-				// The column loop does not skip the centre cell, so with both directions set that
-				// cell is exploded again.
+				// The centre cell has already exploded, so the column loop skips it too.
 				for (var i = 0; i < size; i++) {
+					if (i == y) {
+						continue;
+					}
 					var tempSlot = MonoSingleton<FieldAssistant>.Instance.GetSlot(x, i);
 					if (tempSlot != null) {
 						var dist = Mathf.Abs(y - tempSlot.y);

@@ -141,8 +141,13 @@ namespace Match3Engine
 			}
 
 			//Добавляем в словарь случайные слоты
+			// They are also reserved in globalSelectedSlots, so another box bursting meanwhile
+			// chooses other slots.
 			foreach (var s in slotsList)
+			{
 				usedSlots.Add(s, null);
+				globalSelectedSlots.Add(s);
+			}
 
 			//Разница между количество клеток для заполнения и заполнеными слотами useSlots
 			int lockedChipsCount = pointsCount - usedSlots.Count;

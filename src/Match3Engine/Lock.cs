@@ -93,8 +93,9 @@ namespace Match3Engine
         
         public bool ProcessClear()
         {
-            // Clear sets power to 1 so the next crush fully opens the lock.
-            power = 1;
+            // Clear sets power to at most 1 so the next crush fully opens the lock; an open lock
+            // stays open.
+            power = Mathf.Min(power, 1);
             StartCoroutine(TryDestroyFunction());
             return true;
         }

@@ -172,8 +172,10 @@ namespace Match3Engine
                     if (slot.GetSnail()) slot.GetSnail().ProcessExplodeIn();
                 }
 
-            // Snail slots were already hit through ProcessExplodeIn and must not be matched again.
-            slotList.RemoveAll(x => x.GetSnail());
+            // Snail slots were already hit through ProcessExplodeIn in the strike loop and must not
+            // be matched again; a bomb-style blast skips that loop, so it matches them.
+            if (!_destroyLikeBomb)
+                slotList.RemoveAll(x => x.GetSnail());
             MonoSingleton<PoolManager>.Instance.RainbowCrushEffect_Pool.GetObject().Spawn(null, transform.position);
             SessionAssistant.logic.CollectEnergy(1, this);
 

@@ -87,11 +87,11 @@ namespace Match3Engine
             slot.ProcessClear();
             if (directionX != 0)
             {
-                // The loop stops only when x equals target, so directionX must be a step that
-                // lands exactly on it.
+                // The loop stops when x equals target, so directionX must be a step that lands
+                // exactly on it; a roller already at its edge sweeps nothing.
                 int target = directionX <= 0 ? 0 : FieldAssistant.Instance.FieldWidth;
                 int x = slot.x;
-                do
+                while (x != target)
                 {
                     x += directionX;
                     var s = FieldAssistant.Instance.GetSlot(x, slot.y);
@@ -105,13 +105,13 @@ namespace Match3Engine
                         s.waitChip = true;
                         availSlots.Add(s);
                     }
-                } while (x != target);
+                }
             }
             else if (directionY != 0)
             {
                 int target = directionY <= 0 ? 0 : FieldAssistant.Instance.FieldHeight - 1;
                 int y = slot.y;
-                do
+                while (y != target)
                 {
                     y += directionY;
                     var s = FieldAssistant.Instance.GetSlot(slot.x, y);
@@ -123,13 +123,13 @@ namespace Match3Engine
                         s.waitChip = true;
                         availSlots.Add(s);
                     }
-                } while (y != target);
+                }
             }
             _animation.Play("Move");
             var time = dist / moveSpeed;
             // The roller moves to the furthest cleared slot in a time that matches the clear
-            // delays of the slots it passes.
-            var tween = this.transform.DOMove(maxSlot.transform.position, time).SetEase(Ease.Linear);
+            // delays of the slots it passes; with none to clear it stays where it is.
+            var tween = this.transform.DOMove(maxSlot ? maxSlot.transform.position : transform.position, time).SetEase(Ease.Linear);
             yield return new WaitForSeconds(tween.Duration());
 
             foreach (var s in availSlots)

@@ -148,13 +148,17 @@ namespace Match3Engine
                 MonoSingleton<AudioAssistant>.Instance.Shot(CrushSoundName);
                 if (power == 0)
                 {
-                    _chip.lockDestroy = _defChipLockDestroy;
-                    _chip.lockSwap = _defChipLockSwap;
-                    _chip.lockReplace = _defChipLockReplace;
-                    // The chip's shell is cleared only if it still points to this shell.
-                    if (_chip.shell == this)
+                    // A shell without a chip has nothing to give back.
+                    if (_chip)
                     {
-                        _chip.shell = null;
+                        _chip.lockDestroy = _defChipLockDestroy;
+                        _chip.lockSwap = _defChipLockSwap;
+                        _chip.lockReplace = _defChipLockReplace;
+                        // The chip's shell is cleared only if it still points to this shell.
+                        if (_chip.shell == this)
+                        {
+                            _chip.shell = null;
+                        }
                     }
                     Destroy(gameObject);
                 }

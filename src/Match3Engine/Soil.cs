@@ -127,7 +127,7 @@ namespace Match3Engine
             {
                 if (_topSr != null )
                 {
-                    Destroy(_topSr);
+                    Destroy(_topSr.gameObject);
                 }
             }
         }

@@ -21,9 +21,9 @@ namespace Match3Engine
 		{
             if (level <= 0)
                 return;
-            // At most one level is lost per event count, so a single event cannot crush several
-            // levels.
-            if (_birth == SessionAssistant.Instance.EventCount)
+            // At most one level is lost per event count unless forced, so a single event cannot
+            // crush several levels.
+            if (_birth == SessionAssistant.Instance.EventCount && !force)
                 return; 
             _birth = SessionAssistant.Instance.EventCount;
             PoolManager.Instance.StoneCrushEffect_Pool.GetObject().Spawn(null, this.transform.position);
