@@ -29,6 +29,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MegaBombAndDynamiteWithLightningArePlacedAsTheirPieces()
+        {
+            var game = GameController.Instance;
+            foreach (var type in new[] { BoosterType.MegaBomb, BoosterType.DynamiteAndLightning })
+            {
+                game.AddBooster(type, 1);
+                game.SelectBooster(type);
+            }
+            LevelLoadController.Instance.StartMatch3Game();
+            Settle();
+
+            Assert.Equal(new[] { 1, 3 }, FieldAssistant.Instance.allBombs.Select(b => b.Radius).OrderBy(r => r));
+            Assert.Single(FieldAssistant.Instance.allRainbows);
+        }
+
+        [Fact]
         public void HammerClearsTheTappedChipAndSpendsOne()
         {
             Load(901);

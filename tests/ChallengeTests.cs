@@ -131,6 +131,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATimedChallengeLevelOutOfTimeOpensItsOwnWindowAndCountsAFail()
+        {
+            StorageController.Instance.Progress.challengePassed = 1;
+            StartChallenge();
+            Assert.True(SessionAssistant.logic.IsTimerSession);
+            PlayAnyMove();
+            SessionAssistant.logic.TimeLeft = 2;
+            Assert.True(Host.RunUntil(() => UIMainController.Instance.GetWindow("SeqLevelTimeUp").CurrentState == WindowState.Opened, 10f));
+            Assert.Equal(2, UIMainController.Instance.GetWindow<UISeqLevelTimeUpWindow>("SeqLevelTimeUp").LevelId);
+            Assert.Equal(1, StorageController.Instance.Progress.challengeFails);
+        }
+
+        [Fact]
         public void ALevelsRewardIsShownFromTheMap()
         {
             var map = OpenMap();

@@ -62,6 +62,18 @@ namespace Game.Tests
         }
     }
 
+    public class BombPairMapTests : GameTest
+    {
+        [Fact]
+        public void TheRadius3And4PairHitsTheWholeBoardAndThe2And3PairHasNoMap()
+        {
+            Load(901);
+            var bombs = System.Array.ConvertAll(new[] { 23, 24, 25 }, id => FieldAssistant.Instance.GetNewBombByRadius(0, 0, UnityEngine.Vector3.zero, id).GetComponent<Bomb>());
+            Assert.Equal(new int[1, 2] { { -1, -1 } }, BoostManager.GetExplosionMapForBomb(bombs[1], bombs[2]));
+            Assert.Null(BoostManager.GetExplosionMapForBomb(bombs[0], bombs[1]));
+        }
+    }
+
     public class ExplosionPointsTests
     {
         [Fact]

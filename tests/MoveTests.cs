@@ -73,6 +73,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RunOfFourWhileBombsAreHeldBackIsClearedAsARun()
+        {
+            Load(902);
+            SessionAssistant.Instance.CanMatchingBombs(false);
+            Touch(2, 2, Vector3.down);
+            Settle();
+
+            Assert.Empty(FieldAssistant.Instance.allBombs);
+            Assert.Null(FieldAssistant.Instance.allSlotsForChip.Select(s => s.MatchAnaliz()).FirstOrDefault(s => s != null));
+        }
+
+        [Fact]
         public void RunOfFiveMakesALargerBomb()
         {
             Load(904);

@@ -108,5 +108,14 @@ namespace Game.Tests
             Assert.All(record.collectData, c => Assert.True(c.collected >= c.need));
             Assert.Empty(FieldAssistant.Instance.allSlots);
         }
+
+        [Fact]
+        public void BotPrefersARunOfFourOfItsGoalToALongerRunOfAnotherFruit()
+        {
+            Load(940);
+            Program.RunBot(0, false, 0.2f);
+            Settle();
+            Assert.Equal(4, SessionAssistant.logic.Collecting[0].collected);
+        }
     }
 }

@@ -855,7 +855,7 @@ namespace Match3Engine
                             return Bomb.mixExplosionMap[0];
                         else if (maxR == 2)
                             return Bomb.mixExplosionMap[1];
-                        else if (maxR == 3)
+                        else if (maxR == 4)
                             return new int[1, 2] { { -1, -1 } };
                     }
                 }

@@ -138,7 +138,7 @@ namespace Match3Engine
 					foreach (var chip in collectLogic.Collecting)
 					{
 						if (chip.collected >= chip.need) continue;
-						CalcMovesPotencialForChipsCollect(moves, chip.id, ChipCost);
+						CalcMovesPotencialForChipsCollect(moves, chip.id, chip.need - chip.collected, ChipCost);
 					}
 
 					if (FieldAssistant.Instance.HasCachedItems(typeof(Photo)))
@@ -325,7 +325,7 @@ namespace Match3Engine
 			return bmove;
 		}
 
-		private void CalcMovesPotencialForChipsCollect(List<SessionAssistant.Move> moves, int id, int cost = 2)
+		private void CalcMovesPotencialForChipsCollect(List<SessionAssistant.Move> moves, int id, int need, int cost = 2)
 		{
 			// Negative ids and id 8 are not scored as a collect goal. Id 6 is scored by adjacency
 			// rather than by the match itself.
@@ -335,11 +335,11 @@ namespace Match3Engine
 			}
 			if (id == 6)
 			{
-				CalcMovesPotencialForNutCollect(moves, cost);
+				CalcMovesPotencialForNutCollect(moves, need, cost);
 			}
 			else
 			{
-				CalcMovesPotencialForBerryCollect(moves, id, cost);
+				CalcMovesPotencialForBerryCollect(moves, id, need, cost);
 			}
 		}
 
@@ -1224,7 +1224,7 @@ namespace Match3Engine
 							{
 								// A 1-cell map whose two entries are both -1 means the whole board
 								// is hit, so every slot is used.
-								if (map.Length == 1 && map[0, 1] == -1 && map[0, 0] == -1)
+								if (map.GetLength(0) == 1 && map[0, 1] == -1 && map[0, 0] == -1)
 								{
 									cols = FieldAssistant.Instance.allSlots;
 								}

@@ -351,13 +351,13 @@ namespace Match3Engine
             if (DynamiteandLightningSelected)
             {
                 MonoSingleton<FieldAssistant>.Instance.ReplaceRandomChipToPowerup(2, RandomSlotForBombCondition);
-                MonoSingleton<FieldAssistant>.Instance.ReplaceRandomChipToPowerup(1, RandomSlotForBombCondition);
+                MonoSingleton<FieldAssistant>.Instance.ReplaceRandomChipToRainbow(RandomSlotForRainbowCondition);
                 DynamiteandLightningSelected = false;
             }
 
             if (MegaBombSelected)
             {
-                MonoSingleton<FieldAssistant>.Instance.ReplaceRandomChipToPowerup(3, RandomSlotForBombCondition);
+                MonoSingleton<FieldAssistant>.Instance.ReplaceRandomChipToPowerup(4, RandomSlotForBombCondition);
                 MegaBombSelected = false;
             }
 
@@ -1145,8 +1145,7 @@ namespace Match3Engine
                 yield return 0;
 
             MonoSingleton<SessionAssistant>.Instance.PauseSession();
-            UIBaseWindow window = UIMainController.Instance.GetWindow("TimeUp");
-            window.OpenWindow();
+            _finishHandler.OnLevelWasFailed();
         }
 
         /// <summary>

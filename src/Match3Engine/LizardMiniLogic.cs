@@ -110,7 +110,10 @@ namespace Match3Engine
             {
                 // проиграли
                 if (_failed)
+                {
                     yield return null;
+                    continue;
+                }
 
                 // нет ходов
                 if (SessionAssistant.Instance.MovesCount <= 0)
@@ -343,8 +346,9 @@ namespace Match3Engine
 
             List<LizardHole> locHoleRet = new List<LizardHole>();
 
-            // Pick a random hole and remove it each time, so each hole is tried once.
-            for (int i = locHoleList.Count - 1; i >= 0; i--)
+            // Pick a random hole and remove it each time, so each hole is tried once, until count
+            // holes are chosen.
+            for (int i = locHoleList.Count - 1; i >= 0 && locHoleRet.Count < count; i--)
             {
                 int r = Random.Range(0, locHoleList.Count);
                 LizardHole l = locHoleList[r] as LizardHole;

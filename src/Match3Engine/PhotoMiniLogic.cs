@@ -156,6 +156,8 @@ namespace Match3Engine
                 MonoSingleton<AudioAssistant>.Instance.Shot("MatchFly", 0.4f);
                 StartCoroutine(AddCollectSlotValue(photo.gameObject, (int)CollectLevelLogic.CollectItemId.Photo, 1, delay + 0.1f));
             }
+            else
+                StartCoroutine(AddCollectSlotValue(photo.gameObject, (int)CollectLevelLogic.CollectItemId.Photo, 1, 0f));
         }
 
         IEnumerator AddCollectSlotValue(GameObject go, int slotId, int count, float delay)

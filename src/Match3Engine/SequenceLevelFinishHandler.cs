@@ -66,6 +66,7 @@ public class SequenceLevelFinishHandler : LevelFinishHandler
         }
         else
         {
+            GameController.Instance.DailyChallenges.OnLevelFailed();
             UISeqLevelTimeUpWindow wnd =
                 UIMainController.Instance.GetWindow<UISeqLevelTimeUpWindow>
                     ("SeqLevelTimeUp");

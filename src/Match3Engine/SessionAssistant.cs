@@ -945,12 +945,12 @@ namespace Match3Engine
                             // count - 4 selects the bomb kind: four tiles give 0, five give 1.
                             AnimationAssistant.Instance.CollapseChipsToBomb(solution.count - 4, resX, resY, bonusChips,
                                 matchChips, solution);
-                        }
 
-                        // Returns whether or not the collapse ran. The per-chip ProcessMatch below
-                        // is reached only by three-tile runs or by longer runs where no chip can
-                        // become a bonus.
-                        return;
+                            // Returns once the collapse ran. Otherwise, as for three-tile runs and
+                            // longer runs where no chip can become a bonus, the per-chip
+                            // ProcessMatch below clears the run.
+                            return;
+                        }
                     }
                 }
 
