@@ -142,7 +142,7 @@ public class UIBaseMailPopup : UIPopupWindow
                 _callback = null;
             }
 
-            // With no coins reward, no animation runs and nothing here closes the window.
+            // With a coins reward the window closes once the coins have flown; without one, at once.
             CoinsMailReward coinsReward = GetCurrentCoinsReward();
             if (coinsReward != null)
             {
@@ -152,6 +152,8 @@ public class UIBaseMailPopup : UIPopupWindow
                     CloseWindow();
                 }, false);
             }
+            else
+                CloseWindow();
         }
     }
 }

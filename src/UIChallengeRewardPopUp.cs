@@ -124,7 +124,10 @@ public class UIChallengeRewardPopUp : UIBaseWindow
             UIChallengesProgressPopup progressPopup = UIMainController.Instance.GetWindow<UIChallengesProgressPopup>("ChallengeProgressPopup");
             progressPopup.EnableShtick(true);
         }
-        // Reset so the next SetData starts clean; _infoMode returns to false by default.
+        // Reset so the next SetData starts clean; _infoMode returns to false by default. A previewed
+        // reward item is removed, so the next opening shows only its own.
+        if (_infoMode && _rewardItem)
+            Destroy(_rewardItem.gameObject);
         _bReward = null;
         _rewardItem = null;
         _dc = null;

@@ -320,14 +320,16 @@ public class UIChallengesProgressPopup : UIPopupWindow
     private void MoveAnim()
     {
         int pos = (_challenge.GetCurrentMatch3UnlockCount());
+        // The circles are those GenerateMap built: one per level, as far as the map reaches.
+        int roomCount = Mathf.Min(_challenge.DCSO.map.Length, _challenge.Match3LevelListLength());
 
         if (pos > 0)
         {
-            if (pos < _challenge.DCSO.map.Length)
+            if (pos < roomCount)
             {
                 CenterToItem(_challenge.DCSO.map[pos].circlePos, 1f, () => OnCenterItemCallback(pos));
             }
-            else if (pos == _challenge.DCSO.map.Length)
+            else if (pos == roomCount)
             {
                 CenterToItem(_challenge.DCSO.map[pos - 1].circlePos, 1f);
                 shtick.MoveShtickImmediately(_challenge.DCSO.map[pos - 1].circlePos);
@@ -382,6 +384,11 @@ public class UIChallengesProgressPopup : UIPopupWindow
         }
         else if (CurrentState == WindowState.Closed)
         {
+            foreach (RectTransform rt in titleImageBGRoot)
+            {
+                Destroy(rt.gameObject);
+            }
+
             foreach (RectTransform rt in bg1.rectTransform)
             {
                 Destroy(rt.gameObject);

@@ -87,6 +87,8 @@ namespace Game.Tests
                 WinChallengeLevel();
             Assert.Equal(WindowState.Opened, map.CurrentState);
             Assert.Equal(5, map.circlesRoot.childCount);
+            Host.RunFrames(120);
+            Assert.Equal(GameController.Instance.DailyChallenges.GetCurrentPlayingChallenge().DCSO.map[4].circlePos, map.shtick.GetRectTr().anchoredPosition);
             Assert.Equal(DailyChallengeState.Completed, GameController.Instance.DailyChallenges.GetCurrentPlayingChallenge().CurrentState);
             var saved = System.IO.File.ReadAllText(StorageController.Instance.filePath);
             Assert.Contains("<challengeState>Completed</challengeState>", saved);
@@ -153,6 +155,11 @@ namespace Game.Tests
             var item = Assert.Single(popup.rewardsRoot.GetComponentsInChildren<UIRewardItem>());
             Assert.Equal(100, ((CoinsReward)item.Reward).GetAmount());
             Assert.False(popup.butPlay.activeSelf);
+
+            popup.CloseWindow();
+            map.OpenRewardInfo(3);
+            Host.RunFrames(1);
+            Assert.Single(popup.rewardsRoot.GetComponentsInChildren<UIRewardItem>());
         }
 
         [Fact]

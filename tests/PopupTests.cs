@@ -54,6 +54,9 @@ namespace Game.Tests
                 Assert.Equal(System.Array.IndexOf(placements, ((BoosterMailReward)item.Reward).Type), parents.IndexOf(item.transform.parent));
             Assert.Equal("2", System.Array.Find(items, i => ((BoosterMailReward)i.Reward).Type == BoosterType.Swap).amountText.text);
             Assert.False(popup.goCost.activeSelf);
+
+            popup.OnContinueButtonClick();
+            Assert.Equal(WindowState.Closed, popup.CurrentState);
         }
 
         [Fact]
