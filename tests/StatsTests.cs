@@ -110,6 +110,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BotReplayingALevelWaitsForTheBoardToRestAndRecordsEveryWin()
+        {
+            Random.InitState(5);
+            LevelLoadController.Instance.LoadLevel(1);
+            Program.RunBot(2, false, 60f);
+
+            LevelStat.Instance.RemoveDataForLevel(1);
+            LevelStat.Instance.LoadCurrent();
+            Assert.Equal(3, LevelStat.Instance.GetDataForLevel(1).Count);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
         public void BotPrefersARunOfFourOfItsGoalToALongerRunOfAnotherFruit()
         {
             Load(940);

@@ -19,13 +19,21 @@ namespace Match3Engine
             { Side.Right, new[] { 1, 0 } }
         };
 
-        /// <summary>Waits until the condition holds, then the delay.</summary>
+        /// <summary>Waits until the condition has held without a break for the delay.</summary>
         public static IEnumerator WaitFor(Func<bool> condition, float delay)
         {
             while (!condition())
                 yield return null;
-            if (delay > 0)
-                yield return new WaitForSeconds(delay);
+            float end = Time.time + delay;
+            while (Time.time < end)
+            {
+                yield return null;
+                if (!condition())
+                {
+                    yield return WaitFor(condition, delay);
+                    yield break;
+                }
+            }
         }
 
         /// <summary>The name of the clip the animation plays now, or null.</summary>
