@@ -233,9 +233,9 @@ namespace Match3Engine
 							toSlot.GetChip(),Side.Null);
 					}
 
-					// The bot waits until the session reports it can wait, plus MovesDelay, so the
-					// cascade from the last move finishes before the board is scanned or
-					// completion is checked.
+					// The bot waits until the session has reported it can wait for MovesDelay
+					// without a break, so the cascade from the last move finishes before the board
+					// is scanned or completion is checked.
 					yield return StartCoroutine(Utils.WaitFor(()=> SessionAssistant.Instance.CanIWait(), MovesDelay));
 
 					if (SessionAssistant.logic.IsComplete)

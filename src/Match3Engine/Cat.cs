@@ -212,7 +212,7 @@ namespace Match3Engine
 		
 		private IEnumerator ThieveChipsRoutine()
 		{
-			// Waits until the session allows a new action, checking every 0.2 seconds.
+			// Waits until the session has allowed a new action for 0.2 seconds.
 			yield return StartCoroutine(Utils.WaitFor(() => MonoSingleton<SessionAssistant>.Instance.CanIWait(), 0.2f));
 
 			if (MonoSingleton<SessionAssistant>.Instance.MovesCount <= 0) {

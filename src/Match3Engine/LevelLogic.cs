@@ -975,8 +975,8 @@ namespace Match3Engine
                 yield break;
             }
 
-            // The level result is only checked once the board has settled (CanIFinish), waiting at
-            // most 0.5 seconds between polls.
+            // The level result is only checked once the board has stayed settled (CanIFinish) for
+            // 0.5 seconds.
             yield return StartCoroutine(Utils.WaitFor(MonoSingleton<SessionAssistant>.Instance.CanIFinish, 0.5f));
 
             // The hard cast throws if this component is not a CollectLevelLogic, and the exception

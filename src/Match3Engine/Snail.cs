@@ -68,7 +68,7 @@ namespace Match3Engine
                 {
                     _lastMovesCount = SessionAssistant.Instance.MovesCount;
                     
-                    // Waits up to 0.3 seconds for the board to be able to wait before the current
+                    // Waits until the board has been able to wait for 0.3 seconds before the current
                     // state is advanced.
                     yield return Utils.WaitFor(SessionAssistant.Instance.CanIWait, 0.3f);
                     _state.FinishMove(this);
