@@ -47,8 +47,8 @@ namespace Game.Tests
         [Fact]
         public void ComplexityIsReadUpToThePlayableLimit()
         {
-            Assert.Equal(1, LevelLoadController.Instance.GetLevelСomplexity(1));
-            Assert.Equal(-1, LevelLoadController.Instance.GetLevelСomplexity(23));
+            Assert.Equal(1, LevelLoadController.Instance.GetLevelComplexity(1));
+            Assert.Equal(-1, LevelLoadController.Instance.GetLevelComplexity(23));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Match3Engine
     /// </summary>
     public class BoostManager : MonoSingleton<BoostManager>
     {
-        private const int RO_TPOINT_SCORE = 10;
+        private const int R0_TPOINT_SCORE = 10;
         private const int R1_TPOINT_SCORE = 20;
         private const int R2_TPOINT_SCORE = 40;
         private const int R3_TPOINT_SCORE = 60;
@@ -738,7 +738,7 @@ namespace Match3Engine
                     if (bombRadius < 2)
                     {
                         // Radius 0 gives 10 and radius 1 gives 20.
-                        score = (bombRadius + 1) * RO_TPOINT_SCORE;
+                        score = (bombRadius + 1) * R0_TPOINT_SCORE;
                     }
                     else if (bombRadius == 2)
                     {

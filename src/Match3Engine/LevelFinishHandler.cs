@@ -79,10 +79,10 @@ namespace Match3Engine
             // Progress is saved before any window opens, so closing the game from the share popup
             // or results window keeps the win.
             MonoSingleton<Assets.Scripts.Core.StorageController>.Instance.SaveAll(true);
-            int levelСomplexity = MonoSingleton<LevelLoadController>.Instance.GetLevelСomplexity(levelFinishData.levelNum);
+            int levelComplexity = MonoSingleton<LevelLoadController>.Instance.GetLevelComplexity(levelFinishData.levelNum);
             // Levels with complexity 0 never show the share popup; the results window opens either
             // directly or after the popup closes.
-            if (levelСomplexity > 0 && MonoSingleton<SocialController>.Instance.IsShareAvailable(SocialShareType.LevelCompleted))
+            if (levelComplexity > 0 && MonoSingleton<SocialController>.Instance.IsShareAvailable(SocialShareType.LevelCompleted))
             {
                 UIPopupWindow popup = UIMainController.Instance.GetWindow<UIPopupWindow>("ShareMotivationPopup");
                 // The callback ignores its argument, so any way of closing the popup leads on to

@@ -346,7 +346,7 @@ namespace Match3Engine
             return GetLevelTasks(LoadedLevelNum);
         }
 
-        public int GetLevelСomplexity(int levelNum)
+        public int GetLevelComplexity(int levelNum)
         {
             if(levelNum > ResourceManager.GetGameSettings().playableLevelsLimit)
             {
