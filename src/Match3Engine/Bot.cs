@@ -314,15 +314,15 @@ namespace Match3Engine
 		/// </summary>
 		private SessionAssistant.Move FindBestMove(List<SessionAssistant.Move> moves)
 		{
-			var bmove = moves[0];
+			var bestMove = moves[0];
 			foreach (var move in moves)
 			{
-				if (move.potencial > bmove.potencial)
+				if (move.potencial > bestMove.potencial)
 				{
-					bmove = move;
+					bestMove = move;
 				}
 			}
-			return bmove;
+			return bestMove;
 		}
 
 		private void CalcMovesPotencialForChipsCollect(List<SessionAssistant.Move> moves, int id, int need, int cost = 2)
@@ -440,7 +440,7 @@ namespace Match3Engine
 				move.potencial += count * cost;
 			}
 		}
-		private void CalcMovesPotencialForJuiceCollect(List<SessionAssistant.Move> moves, int cost = 1, int cost2 = 1)
+		private void CalcMovesPotencialForJuiceCollect(List<SessionAssistant.Move> moves, int cost = 1, int chainJuiceCost = 1)
 		{
 			var juices = FieldAssistant.Instance.allJuices;
 			var slots = new List<Slot>();
@@ -483,7 +483,7 @@ namespace Match3Engine
 						right = move.solution.x + move.solution.posH;
 						// A horizontal match cell counts for each juice that has a greater y in
 						// its column, excluding the swap column, which the check below covers. If
-						// the match row cell in that column is locked, the extra cost2 is added.
+						// the match row cell in that column is locked, the extra chainJuiceCost is added.
 						if (slot.x >= left && slot.x <= right
 							&& slot.x != move.solution.x
 							&& slot.y > move.solution.y)
@@ -525,7 +525,7 @@ namespace Match3Engine
 
 				// With default costs, one juice under the match adds 3, and one under a locked
 				// cell adds 3 + 8 = 11.
-				move.potencial += count * cost + countForChainJuice * cost2;
+				move.potencial += count * cost + countForChainJuice * chainJuiceCost;
 			}
 		}
 
@@ -622,7 +622,6 @@ namespace Match3Engine
 		{
 			foreach (var move in moves)
 			{
-				int left, right;
 				var count = 0;
 				if (move.powerup)
 				{
@@ -790,7 +789,6 @@ namespace Match3Engine
 			Predicate<Slot> cond = (s) => s.GetBlock() && s.GetBlock() is Stone && (s.GetBlock() as Stone).level == 1;
 			foreach (var move in moves)
 			{
-				int left, right;
 				var count = 0;
 				if (move.powerup)
 				{
@@ -893,7 +891,6 @@ namespace Match3Engine
 		{
 			foreach (var move in moves)
 			{
-				int left, right;
 				var count = 0;
 				if (move.powerup)
 				{
@@ -994,7 +991,6 @@ namespace Match3Engine
 		{
 			foreach (var move in moves)
 			{
-				int left, right;
 				var count = 0;
 				if (move.powerup)
 				{
@@ -1095,7 +1091,6 @@ namespace Match3Engine
 		{
 			foreach (var move in moves)
 			{
-				int left, right;
 				var count = 0;
 				if (move.powerup)
 				{
@@ -1164,22 +1159,22 @@ namespace Match3Engine
 				var bombSlot = bomb.GetChip().parentSlot.slot;
 				if (FieldAssistant.Instance.IsSlotLocked(bombSlot)) continue;
 
-				var cols = FieldAssistant.Instance.GetSlotsForMap(bombSlot.x, bombSlot.y, Bomb.explosionMap[bomb.Radius]);
+				var hitSlots = FieldAssistant.Instance.GetSlotsForMap(bombSlot.x, bombSlot.y, Bomb.explosionMap[bomb.Radius]);
 				// The scan walks backwards from the last index of the original area, so cells
 				// appended by the inner loop are not rescanned. Chains longer than one hop are
 				// therefore not followed.
-				for (var i = cols.Count - 1; i >= 0; i--)
+				for (var i = hitSlots.Count - 1; i >= 0; i--)
 				{
-					var col = cols[i];
-					if (col.GetChip() && col.GetChip().powerup == Chip.PowerupType.Bomb)
+					var hitSlot = hitSlots[i];
+					if (hitSlot.GetChip() && hitSlot.GetChip().powerup == Chip.PowerupType.Bomb)
 					{
-						var otherBomb = col.GetChip().GetComponent<Bomb>();
-						var cols2 = FieldAssistant.Instance.GetSlotsForMap(col.x, col.y, Bomb.explosionMap[otherBomb.Radius]);
-						foreach (var l in cols2)
+						var otherBomb = hitSlot.GetChip().GetComponent<Bomb>();
+						var otherHitSlots = FieldAssistant.Instance.GetSlotsForMap(hitSlot.x, hitSlot.y, Bomb.explosionMap[otherBomb.Radius]);
+						foreach (var slot in otherHitSlots)
 						{
-							if (!cols.Contains(l))
+							if (!hitSlots.Contains(slot))
 							{
-								cols.Add(l);
+								hitSlots.Add(slot);
 							}
 						}
 					}
@@ -1197,10 +1192,10 @@ namespace Match3Engine
 						id = -1,
 						x = bombSlot.x,
 						y = bombSlot.y,
-						slots = cols.ToArray(),
-						count = cols.Count
+						slots = hitSlots.ToArray(),
+						count = hitSlots.Count
 					},
-					potencial = cols.Count
+					potencial = hitSlots.Count
 				});
 			}
 
@@ -1216,7 +1211,7 @@ namespace Match3Engine
 						FieldAssistant.Instance.CanMakeSwap(bombSlot.x, bombSlot.y, nearSlot.x, nearSlot.y, true)
 					)
 					{
-						List<Slot> cols = null;
+						List<Slot> hitSlots = null;
 						if (nearSlot.GetChip().powerup == Chip.PowerupType.Bomb)
 						{
 							var map = BoostManager.GetExplosionMapForBomb(bomb, nearSlot.GetChip().GetComponent<Bomb>());
@@ -1226,25 +1221,25 @@ namespace Match3Engine
 								// is hit, so every slot is used.
 								if (map.GetLength(0) == 1 && map[0, 1] == -1 && map[0, 0] == -1)
 								{
-									cols = FieldAssistant.Instance.allSlots;
+									hitSlots = FieldAssistant.Instance.allSlots;
 								}
 								else
 								{
-									cols = FieldAssistant.Instance.GetSlotsForMap(nearSlot.x, nearSlot.y, map);
-									for (var i = cols.Count - 1; i >= 0; i--)
+									hitSlots = FieldAssistant.Instance.GetSlotsForMap(nearSlot.x, nearSlot.y, map);
+									for (var i = hitSlots.Count - 1; i >= 0; i--)
 									{
-										var col = cols[i];
+										var hitSlot = hitSlots[i];
 										// The swapped bomb's own cell is skipped so its explosion
 										// is not added a second time.
-										if (col != bombSlot && col.GetChip() && col.GetChip().powerup == Chip.PowerupType.Bomb)
+										if (hitSlot != bombSlot && hitSlot.GetChip() && hitSlot.GetChip().powerup == Chip.PowerupType.Bomb)
 										{
-											var otherBomb = col.GetChip().GetComponent<Bomb>();
-											var cols2 = FieldAssistant.Instance.GetSlotsForMap(col.x, col.y, Bomb.explosionMap[otherBomb.Radius]);
-											foreach (var l in cols2)
+											var otherBomb = hitSlot.GetChip().GetComponent<Bomb>();
+											var otherHitSlots = FieldAssistant.Instance.GetSlotsForMap(hitSlot.x, hitSlot.y, Bomb.explosionMap[otherBomb.Radius]);
+											foreach (var slot in otherHitSlots)
 											{
-												if (!cols.Contains(l))
+												if (!hitSlots.Contains(slot))
 												{
-													cols.Add(l);
+													hitSlots.Add(slot);
 												}
 											}
 										}
@@ -1255,21 +1250,21 @@ namespace Match3Engine
 
 						// This handles a neighbour that is not a bomb, or a pair with no combined
 						// map: the moving bomb explodes at the neighbour cell with its own radius.
-						if (cols == null)
+						if (hitSlots == null)
 						{
-							cols = FieldAssistant.Instance.GetSlotsForMap(nearSlot.x, nearSlot.y, Bomb.explosionMap[bomb.Radius]);
-							for (var i = cols.Count - 1; i >= 0; i--)
+							hitSlots = FieldAssistant.Instance.GetSlotsForMap(nearSlot.x, nearSlot.y, Bomb.explosionMap[bomb.Radius]);
+							for (var i = hitSlots.Count - 1; i >= 0; i--)
 							{
-								var col = cols[i];
-								if (col.GetChip() && col.GetChip().powerup == Chip.PowerupType.Bomb)
+								var hitSlot = hitSlots[i];
+								if (hitSlot.GetChip() && hitSlot.GetChip().powerup == Chip.PowerupType.Bomb)
 								{
-									var otherBomb = col.GetChip().GetComponent<Bomb>();
-									var cols2 = FieldAssistant.Instance.GetSlotsForMap(col.x, col.y, Bomb.explosionMap[otherBomb.Radius]);
-									foreach (var l in cols2)
+									var otherBomb = hitSlot.GetChip().GetComponent<Bomb>();
+									var otherHitSlots = FieldAssistant.Instance.GetSlotsForMap(hitSlot.x, hitSlot.y, Bomb.explosionMap[otherBomb.Radius]);
+									foreach (var slot in otherHitSlots)
 									{
-										if (!cols.Contains(l))
+										if (!hitSlots.Contains(slot))
 										{
-											cols.Add(l);
+											hitSlots.Add(slot);
 										}
 									}
 								}
@@ -1288,10 +1283,10 @@ namespace Match3Engine
 								id = -1,
 								x = nearSlot.x,
 								y = nearSlot.y,
-								slots = cols.ToArray(),
-								count = cols.Count
+								slots = hitSlots.ToArray(),
+								count = hitSlots.Count
 							},
-							potencial = cols.Count
+							potencial = hitSlots.Count
 						});
 					}
 				}
@@ -1319,14 +1314,14 @@ namespace Match3Engine
 					{
 						// Rainbow swaps with juice chips are not offered.
 						if (nearSlot.GetChip().chipType == "Juice") continue;
-						var cols = new List<Slot>();
+						var hitSlots = new List<Slot>();
 						var chipId = nearSlot.GetChip().id;
 						// Rainbow on rainbow hits every slot. It gets id -1 like a bomb, but its
 						// from and to cells differ, so it is still played as a swap.
 						if (nearSlot.GetChip().powerup == Chip.PowerupType.Rainbow)
 						{
 							chipId = -1;
-							cols = FieldAssistant.Instance.allSlots;
+							hitSlots = FieldAssistant.Instance.allSlots;
 						}
 						else
 						{
@@ -1337,7 +1332,7 @@ namespace Match3Engine
 								// out of the area.
 								if (chip.id == chipId && chip.parentSlot!=null)
 								{
-									cols.Add(chip.parentSlot.slot);
+									hitSlots.Add(chip.parentSlot.slot);
 								}
 							}
 						}
@@ -1353,10 +1348,10 @@ namespace Match3Engine
 								id = chipId,
 								x = nearSlot.x,
 								y = nearSlot.y,
-								slots = cols.ToArray(),
-								count = cols.Count
+								slots = hitSlots.ToArray(),
+								count = hitSlots.Count
 							},
-							potencial = cols.Count
+							potencial = hitSlots.Count
 						});
 					}
 				}
@@ -1373,8 +1368,8 @@ namespace Match3Engine
 		{
 			var left = FieldAssistant.Instance.GetSlot(x-1, y);
 			var right = FieldAssistant.Instance.GetSlot(x+1, y);
-			var up = FieldAssistant.Instance.GetSlot(x, y-1);
-			var down = FieldAssistant.Instance.GetSlot(x, y+1);
+			var down = FieldAssistant.Instance.GetSlot(x, y-1);
+			var up = FieldAssistant.Instance.GetSlot(x, y+1);
 			if (left && left.GetChip() && left.GetChip().id == id
 				&& !toList.Contains(left.GetChip()))
 			{
@@ -1385,15 +1380,15 @@ namespace Match3Engine
 			{
 				toList.Add(right.GetChip());
 			}
-			if (up && up.GetChip() && up.GetChip().id == id
-				&& !toList.Contains(up.GetChip()))
-			{
-				toList.Add(up.GetChip());
-			}
 			if (down && down.GetChip() && down.GetChip().id == id
 				&& !toList.Contains(down.GetChip()))
 			{
 				toList.Add(down.GetChip());
+			}
+			if (up && up.GetChip() && up.GetChip().id == id
+				&& !toList.Contains(up.GetChip()))
+			{
+				toList.Add(up.GetChip());
 			}
 		}
 		private void AddChipIn(List<Chip> toList, int x, int y, int id)
