@@ -792,8 +792,8 @@ namespace Match3Engine
 
             // Both rainbows are reported as collected before their objects are destroyed, while
             // their transforms are still valid.
-            SessionAssistant.logic.Collect(new CollectItemData { id = 25, bornPos = a.transform.position, item = a.transform, simple = true });
-            SessionAssistant.logic.Collect(new CollectItemData { id = 25, bornPos = b.transform.position, item = b.transform, simple = true });
+            SessionAssistant.logic.Collect(new CollectItemData { id = (int)CollectItemId.Rainbow, bornPos = a.transform.position, item = a.transform, simple = true });
+            SessionAssistant.logic.Collect(new CollectItemData { id = (int)CollectItemId.Rainbow, bornPos = b.transform.position, item = b.transform, simple = true });
 
             Destroy(a.gameObject);
             Destroy(b.gameObject);

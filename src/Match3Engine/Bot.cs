@@ -188,7 +188,7 @@ namespace Match3Engine
 
 					if (FieldAssistant.Instance.HasCachedItems(typeof(Ground)))
 					{
-						Predicate<Slot> jewCond = (s) => s.GetChip() != null && s.GetChip().id == 12 && s.GetChip().GetComponent<Ground>().Jewels > 0;
+						Predicate<Slot> jewCond = (s) => s.GetChip() != null && s.GetChip().id == (int)CollectItemId.Ground && s.GetChip().GetComponent<Ground>().Jewels > 0;
 						// The match condition always returns false, so this goal scores only cells
 						// next to the match and cells in a bomb's area. The cells of the match
 						// itself never count.
@@ -327,13 +327,13 @@ namespace Match3Engine
 
 		private void CalcMovesPotencialForChipsCollect(List<SessionAssistant.Move> moves, int id, int need, int cost = 2)
 		{
-			// Negative ids and id 8 are not scored as a collect goal. Id 6 is scored by adjacency
+			// Negative ids and jam are not scored as a collect goal. Nuts are scored by adjacency
 			// rather than by the match itself.
-			if (id<0 || id == 8)
+			if (id<0 || id == (int)CollectItemId.Jam)
 			{
 				return;
 			}
-			if (id == 6)
+			if (id == (int)ChipSet.ChipId.ChipIdXmas_Nut)
 			{
 				CalcMovesPotencialForNutCollect(moves, need, cost);
 			}
@@ -386,7 +386,7 @@ namespace Match3Engine
 		private void CalcMovesPotencialForNutCollect(List<SessionAssistant.Move> moves, int need, int cost = 2)
 		{
 			var lookChips = new List<Chip>();
-			var id = 6;
+			var id = (int)ChipSet.ChipId.ChipIdXmas_Nut;
 			var count = 0;
 			foreach (var move in moves)
 			{

@@ -202,7 +202,7 @@ namespace Match3Engine
             {
                 var old = slot.GetChip();
                 var chip = cell.empty ? NewChip("Empty", -1, slot.transform.position)
-                    : cell.cat > 0 ? NewChip("Cat", -1, slot.transform.position) : NewChip("Ground", 12, slot.transform.position);
+                    : cell.cat > 0 ? NewChip("Cat", -1, slot.transform.position) : NewChip("Ground", (int)CollectItemId.Ground, slot.transform.position);
                 old.HideChip();
                 slot.SetChip(chip);
                 if (cell.cat > 0)

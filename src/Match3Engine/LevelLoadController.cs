@@ -369,23 +369,23 @@ namespace Match3Engine
             // throw.
             if (fieldData.photoFragment != null && !string.IsNullOrEmpty(fieldData.photoFragment.photoId))
             {
-                tasks.Add(LocalizationUtils.GetPluralized("CollectGnome", "Match3", 1), new KeyValuePair<int, int>(11, 1));
+                tasks.Add(LocalizationUtils.GetPluralized("CollectGnome", "Match3", 1), new KeyValuePair<int, int>((int)CollectItemId.Photo, 1));
             }
 
             if (fieldData.turtleGoal != null)
-                tasks.Add(LocalizationUtils.GetPluralized("CollectTurtle", "Match3", fieldData.turtleGoal.count), new KeyValuePair<int, int>(52, fieldData.turtleGoal.count));
+                tasks.Add(LocalizationUtils.GetPluralized("CollectTurtle", "Match3", fieldData.turtleGoal.count), new KeyValuePair<int, int>((int)CollectItemId.Turtle, fieldData.turtleGoal.count));
 
             if (fieldData.bubbleGoal != null)
-                tasks.Add(LocalizationUtils.GetPluralized("CollectBubble", "Match3", fieldData.bubbleGoal.count), new KeyValuePair<int, int>(54, fieldData.bubbleGoal.count));
+                tasks.Add(LocalizationUtils.GetPluralized("CollectBubble", "Match3", fieldData.bubbleGoal.count), new KeyValuePair<int, int>((int)CollectItemId.Bubble, fieldData.bubbleGoal.count));
             if (fieldData.snailGoal != null)
-                tasks.Add(LocalizationUtils.GetPluralized("CollectSnail", "Match3", fieldData.snailGoal.count), new KeyValuePair<int, int>(50, fieldData.snailGoal.count));
+                tasks.Add(LocalizationUtils.GetPluralized("CollectSnail", "Match3", fieldData.snailGoal.count), new KeyValuePair<int, int>((int)CollectItemId.Snail, fieldData.snailGoal.count));
 
             if (fieldData.fruitsBasketGoal != null)
-                tasks.Add(LocalizationUtils.GetPluralized("CollectBasket", "Match3", fieldData.fruitsBasketGoal.count), new KeyValuePair<int, int>(53, fieldData.fruitsBasketGoal.count));
+                tasks.Add(LocalizationUtils.GetPluralized("CollectBasket", "Match3", fieldData.fruitsBasketGoal.count), new KeyValuePair<int, int>((int)CollectItemId.Basket, fieldData.fruitsBasketGoal.count));
 
 
             if (fieldData.jam != null)
-                tasks.Add(LocalizationUtils.GetPluralized("CollectJam", "Match3", fieldData.jam.total), new KeyValuePair<int, int>(8, fieldData.jam.total));
+                tasks.Add(LocalizationUtils.GetPluralized("CollectJam", "Match3", fieldData.jam.total), new KeyValuePair<int, int>((int)CollectItemId.Jam, fieldData.jam.total));
 
             if (fieldData.goal1 != null)
                 tasks.Add(LocalizationUtils.GetPluralized(Constants.COLLECT_CHIP_LOC[fieldData.goal1.colorId], "Match3", fieldData.goal1.count), new KeyValuePair<int, int>(fieldData.goal1.colorId, fieldData.goal1.count));
@@ -397,10 +397,10 @@ namespace Match3Engine
                 tasks.Add(LocalizationUtils.GetPluralized(Constants.COLLECT_CHIP_LOC[fieldData.goal3.colorId], "Match3", fieldData.goal3.count), new KeyValuePair<int, int>(fieldData.goal3.colorId, fieldData.goal3.count));
 
             if (fieldData.yogurt != null)
-                tasks.Add(Language.Get("ClearHoney", "Match3"), new KeyValuePair<int, int>(16, 0));
+                tasks.Add(Language.Get("ClearHoney", "Match3"), new KeyValuePair<int, int>((int)CollectItemId.Honey, 0));
 
             if (fieldData.lizardSettings != null)
-                tasks.Add(LocalizationUtils.GetPluralized("CollectLizards", "Match3", fieldData.lizardSettings.squidLevelTarget), new KeyValuePair<int, int>(15, fieldData.lizardSettings.squidLevelTarget));
+                tasks.Add(LocalizationUtils.GetPluralized("CollectLizards", "Match3", fieldData.lizardSettings.squidLevelTarget), new KeyValuePair<int, int>((int)CollectItemId.Lizard, fieldData.lizardSettings.squidLevelTarget));
 
             if (fieldData.starGoal1 != null)
                 tasks.Add(LocalizationUtils.GetPluralized(Constants.COLLECT_CHIP_LOC[fieldData.starGoal1.colorId], "Match3", fieldData.starGoal1.count), new KeyValuePair<int, int>(fieldData.starGoal1.colorId, fieldData.starGoal1.count));
@@ -422,7 +422,7 @@ namespace Match3Engine
             }
             if (coinCount > 0)
             {
-                tasks.Add(LocalizationUtils.GetPluralized(Constants.COLLECT_CHIP_LOC[12], "Match3", coinCount), new KeyValuePair<int, int>(12, coinCount));
+                tasks.Add(LocalizationUtils.GetPluralized(Constants.COLLECT_CHIP_LOC[(int)CollectItemId.Ground], "Match3", coinCount), new KeyValuePair<int, int>((int)CollectItemId.Ground, coinCount));
             }
 
             // An empty goal list is returned as null, while a missing level returns an empty
