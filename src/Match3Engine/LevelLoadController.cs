@@ -237,8 +237,7 @@ namespace Match3Engine
 
         private int GetRandomLevel()
         {
-            int getRandomLevel = MonoSingleton<GameController>.Instance.GetRandomM3Level();
-            return getRandomLevel;
+            return MonoSingleton<GameController>.Instance.GetRandomM3Level();
         }
 
         public bool RestartLevelSequence()

@@ -1109,8 +1109,7 @@ namespace Match3Engine
 
         private IEnumerator AddCollectSlotValue(GameObject go, int slotId, int count, float delay)
         {
-            var wait = new WaitForSeconds(delay);
-            yield return wait;
+            yield return new WaitForSeconds(delay);
             //bombs count = collected stars count
             _collectedCoinsCount += count;
             _collectedBombsCount += count;
@@ -1483,8 +1482,7 @@ namespace Match3Engine
         {
             // Coins are the sum of moves and powerups times a random factor from 1.2 to 2. For
             // example, 10 total gives 12 to 20.
-            var coinsCount = Mathf.RoundToInt((movesCount + powerupCount) * UnityEngine.Random.Range(1.2f, 2f));
-            return coinsCount;
+            return Mathf.RoundToInt((movesCount + powerupCount) * UnityEngine.Random.Range(1.2f, 2f));
         }
 
         public void AddTournamentPoints(int points, Vector3 startPos, FlyingElementAnimType flyingElementAnimType)

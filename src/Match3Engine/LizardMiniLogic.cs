@@ -187,8 +187,7 @@ namespace Match3Engine
                     // falling chips undo does not fail the level.
                     if (HasCanRunAwayLizards())
                     {
-                        var wait = new UnityEngine.WaitWhile(() => { return !SessionAssistant.Instance.CanIWait(); });
-                        yield return wait;
+                        yield return new UnityEngine.WaitWhile(() => { return !SessionAssistant.Instance.CanIWait(); });
 
                         if (HasCanRunAwayLizards())
                             ForceFailLevel();

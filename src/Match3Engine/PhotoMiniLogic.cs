@@ -91,14 +91,11 @@ namespace Match3Engine
                     // ToArray makes a copy, because CollectPhoto removes items from the cached
                     // list.
                     var photos = FieldAssistant.Instance.GetCachedItems(typeof(Photo)).ToArray();
-                    Photo ph;
 
                     // перебираем текущюю коллекцию фотографий
                     // перебираем не на прямую, т.к. изменяем коллекцию
-                    foreach (MonoBehaviour p in photos)
+                    foreach (Photo ph in photos)
                     {
-                        ph = p as Photo;
-
                         // проверим, есть ли желе на клетках занимаемых фотографией
                         bool jly = false;
                         foreach (Slot s in ph.Slots)
@@ -165,8 +162,7 @@ namespace Match3Engine
             // processing stays raised until the flight ends, so the session waits for the counter
             // and the Destroy.
             SessionAssistant.Instance.processing++;
-            var wait = new WaitForSeconds(delay);
-            yield return wait;
+            yield return new WaitForSeconds(delay);
 
             _collectedCount += count;
             HUDController.Instance.SetCollectPanelSlotData(slotId, _collectedCount, _needCount);

@@ -71,8 +71,7 @@ namespace Match3Engine
             if (!chip)
             {
                 chip = Instantiate(Resources.Load<GameObject>("Chips/" + view)).GetComponent<ChipBehaviour>();
-                var pooled = chip;
-                chip.DespawnAction = () => Return(view, pooled);
+                chip.DespawnAction = () => Return(view, chip);
             }
             chip.gameObject.SetActive(true);
             chip.OnPoolExit();
@@ -126,8 +125,7 @@ namespace Match3Engine
                     go.AddComponent<FlyAnimation>();
                     effect = go.AddComponent<EffectBase>();
                 }
-                var pooled = effect;
-                effect.DespawnAction = () => Return(pooled);
+                effect.DespawnAction = () => Return(effect);
                 effect.gameObject.SetActive(false);
             }
             return effect;

@@ -55,7 +55,6 @@ public class RollersMiniLogic : LevelMiniLogic
         else flyChip = CopyChip(data.item);
 
         flyChip.transform.position = data.bornPos;
-        flyChip.transform.position = data.bornPos;
         FlyAnimation fa = flyChip.GetComponent<FlyAnimation>();
         // The returned duration sets how long the routine waits before the chip reaches the
         // roller.
@@ -63,8 +62,7 @@ public class RollersMiniLogic : LevelMiniLogic
 
         AudioAssistant.Instance.Shot("MatchFly", 0.4f);
 
-        WaitForSeconds wait = new WaitForSeconds(animDuration);
-        yield return wait;
+        yield return new WaitForSeconds(animDuration);
 
 
         // Pooled flyers go back to their pool; anything else is destroyed.
