@@ -788,7 +788,7 @@ namespace Match3Engine
             // The short pause lets the match effects start before the two chips are removed.
             yield return new WaitForSeconds(0.1f);
 
-            int dest = 1;
+            int farthestRing = 1;
 
             // Both rainbows are reported as collected before their objects are destroyed, while
             // their transforms are still valid.
@@ -798,27 +798,27 @@ namespace Match3Engine
             Destroy(a.gameObject);
             Destroy(b.gameObject);
 
-            foreach (Slot nsl in slots)
+            foreach (Slot slot in slots)
             {
-                nsl.ProcessExplode();
+                slot.ProcessExplode();
                 // waitChip is held for every slot until the whole wave has passed, then released
                 // all together below.
-                nsl.waitChip = true;
+                slot.waitChip = true;
                 // The ring index is the Chebyshev distance to slotB. A pause happens only when a
                 // larger ring is first reached. Because the sort centers on the midpoint rather
                 // than slotB, the ring indices do not always grow in order.
-                int sl = Mathf.Max(Mathf.Abs(nsl.x - slotB.x), Mathf.Abs(nsl.y - slotB.y));
-                if (sl > dest)
+                int ring = Mathf.Max(Mathf.Abs(slot.x - slotB.x), Mathf.Abs(slot.y - slotB.y));
+                if (ring > farthestRing)
                 {
-                    dest = sl;
+                    farthestRing = ring;
                     yield return new WaitForSeconds(0.03f);
                 }
             }
 
             for (int k = 0; k < slots.Count; k++)
             {
-                Slot nsl = slots[k];
-                nsl.waitChip = false;
+                Slot slot = slots[k];
+                slot.waitChip = false;
             }
 
             yield return new WaitForSeconds(0.3f);
@@ -917,7 +917,7 @@ namespace Match3Engine
             // return the effect to its pool.
             _hammerBoosterInProgress = true;
 
-            var ham = PoolManager.Instance.HammerBoosterEffect_Pool.GetObject().Spawn(null, slot.transform.position);
+            var hammerEffect = PoolManager.Instance.HammerBoosterEffect_Pool.GetObject().Spawn(null, slot.transform.position);
             // One instance is reused for both half-second pauses.
             WaitForSeconds wait = new WaitForSeconds(0.5f);
             yield return wait;
@@ -981,7 +981,7 @@ namespace Match3Engine
             yield return wait;
 
             _hammerBoosterInProgress = false;
-            ham.Despawn();
+            hammerEffect.Despawn();
         }
         #endregion
     }

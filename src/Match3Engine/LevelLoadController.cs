@@ -446,8 +446,8 @@ namespace Match3Engine
                 var levelBalanceText = MonoSingleton<AssetBundlesLoader>.Instance.GetSettingsXMLAsset("match3_levels", null, "Levels/Match3Levels");
                 if (levelBalanceText)
                 {
-                    var _loader = new LevelLoaderXML(new MemoryStream(levelBalanceText.bytes));
-                    _levelsBalance = _loader.Load<Match3Level.LevelsBalance>();
+                    var balanceLoader = new LevelLoaderXML(new MemoryStream(levelBalanceText.bytes));
+                    _levelsBalance = balanceLoader.Load<Match3Level.LevelsBalance>();
                 }
             }
 

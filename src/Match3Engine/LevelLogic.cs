@@ -1401,31 +1401,31 @@ namespace Match3Engine
             while (!MonoSingleton<SessionAssistant>.Instance.CanIWait())
                 yield return 0;
 
-            var rainbows = FindRainbows();
-            rainbows.AddRange(FindBombs());
+            var powerups = FindRainbows();
+            powerups.AddRange(FindBombs());
             MonoSingleton<SessionAssistant>.Instance.EventCount++;
 
             // This comparer never returns a negative number, so the result is only a loose
             // shuffle, not a uniform one.
-            rainbows.Sort((a, b) => UnityEngine.Random.value > 0.5f ? 1 : 0);
+            powerups.Sort((a, b) => UnityEngine.Random.value > 0.5f ? 1 : 0);
 
             // The tournament points multiplier is 1.5 during the end-of-level powerup clear;
             // Initialize sets it back to 1.
             _tPointsMultiplier = 1.5f;
 
-            for (var i = 0; i < rainbows.Count; i++)
+            for (var i = 0; i < powerups.Count; i++)
             {
-                if (rainbows[i])
+                if (powerups[i])
                 {
-                    rainbows[i].lockDestroy = false;
-                    if (rainbows[i].powerup == Chip.PowerupType.Rainbow)
+                    powerups[i].lockDestroy = false;
+                    if (powerups[i].powerup == Chip.PowerupType.Rainbow)
                     {
-                        var rb = rainbows[i].GetComponent<Rainbow>();
+                        var rb = powerups[i].GetComponent<Rainbow>();
                         if (rb != null) rb.DestroyLikeBomb();
                     }
                     else
                     {
-                        rainbows[i].DestroyChip();
+                        powerups[i].DestroyChip();
                     }
 
                     // Detonations are spaced 0.2 seconds apart. Entries already destroyed by
@@ -1447,10 +1447,10 @@ namespace Match3Engine
         {
             var bombs = new List<Chip>();
 
-            var bombsWithCounts = MonoSingleton<FieldAssistant>.Instance.allBombs;
-            foreach (var col in bombsWithCounts)
-                if (col)
-                    bombs.Add(col.GetChip());
+            var fieldBombs = MonoSingleton<FieldAssistant>.Instance.allBombs;
+            foreach (var bomb in fieldBombs)
+                if (bomb)
+                    bombs.Add(bomb.GetChip());
 
             return bombs;
         }
@@ -1459,10 +1459,10 @@ namespace Match3Engine
         {
             var rainbows = new List<Chip>();
 
-            var rainbowsWithCounts = MonoSingleton<FieldAssistant>.Instance.allRainbows;
-            foreach (var col in rainbowsWithCounts)
-                if (col)
-                    rainbows.Add(col.GetChip());
+            var fieldRainbows = MonoSingleton<FieldAssistant>.Instance.allRainbows;
+            foreach (var rainbow in fieldRainbows)
+                if (rainbow)
+                    rainbows.Add(rainbow.GetChip());
 
             return rainbows;
         }

@@ -97,18 +97,18 @@ namespace Match3Engine
                     foreach (Photo ph in photos)
                     {
                         // проверим, есть ли желе на клетках занимаемых фотографией
-                        bool jly = false;
+                        bool hasJelly = false;
                         foreach (Slot s in ph.Slots)
                         {
                             if (s && s.GetJelly())
                             {
-                                jly = true;
+                                hasJelly = true;
                                 break;
                             }
                         }
 
                         // если желе есть то переходим к следующей проверке
-                        if (jly)
+                        if (hasJelly)
                             continue;
 
                         // уничтожаем и убираем с поля

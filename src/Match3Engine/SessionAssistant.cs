@@ -18,16 +18,16 @@ namespace Match3Engine
         /// </summary>
         public class Solution
         {
-            public int count;       //res1 match3 - 3, match4 - 4
-            public int potencial;   //res2 match3 - 3, match4 - 7 or (4 + 3)...
-            public int id;      //res3 id - chip.id for match chips!
-            public int x;       //res4
-            public int y;       //res5
-            public bool v;		//res6
-            public bool h;	    //res7
+            public int count;       // match3 - 3, match4 - 4
+            public int potencial;   // match3 - 3, match4 - 7 or (4 + 3)...
+            public int id;      // chip.id for match chips!
+            public int x;
+            public int y;
+            public bool v;
+            public bool h;
 
-            public int posV, negV;  //res8-B res12-T
-            public int posH, negH;  //res9-R res13-L
+            public int posV, negV;
+            public int posH, negH;
         }
 
         /// <summary>
@@ -36,13 +36,13 @@ namespace Match3Engine
         /// </summary>
         public class Move
         {
-            public int fromX;   //res14, fromX25
-            public int fromY;   //res15, fromY26
-            public int toX;     //res16 toX27
-            public int toY;     //res17 toY28
-            public Solution solution;   //res18
-            public int potencial;   //res19
-            public bool powerup;    //res20
+            public int fromX;
+            public int fromY;
+            public int toX;
+            public int toY;
+            public Solution solution;
+            public int potencial;
+            public bool powerup;
         }
 
         public class BombSolution : Solution
@@ -730,7 +730,7 @@ namespace Match3Engine
                 int resY = -1;
                 int movementID = -1;
                 Slot node;
-                Chip node2;
+                Chip nodeChip;
 
                 // A solution whose origin chip cannot match is dropped with no effect. Each walk
                 // below stops at the first missing slot, empty slot, chip of another id or
@@ -754,30 +754,30 @@ namespace Match3Engine
                         if (!node.GetChip())
                             break;
 
-                        node2 = node.GetChip();
-                        if (node2.id == chip.id)
+                        nodeChip = node.GetChip();
+                        if (nodeChip.id == chip.id)
                         {
-                            if (!node2.IsMatcheble())
+                            if (!nodeChip.IsMatcheble())
                                 break;
 
                             // The bomb position follows the chip with the highest movementID, i.e.
                             // the one moved most recently. movementID starts at -1, so any id from
                             // GetMovementID wins over it.
-                            if (node2.movementID > movementID)
+                            if (nodeChip.movementID > movementID)
                             {
-                                movementID = node2.movementID;
+                                movementID = nodeChip.movementID;
                                 resX = i;
                                 resY = y;
                             }
 
-                            matchChips.Add(node2);
+                            matchChips.Add(nodeChip);
 
-                            if (!node2.lockDestroy && !node.locked)
+                            if (!nodeChip.lockDestroy && !node.locked)
                             {
                                 // Horizontal neighbours go to healChips and vertical ones to
                                 // bonusChips. The two lists are merged only when a bomb forms, so
                                 // the split does not change which chips can carry the bomb.
-                                healChips.Add(node2);
+                                healChips.Add(nodeChip);
                             }
                         }
                         else
@@ -800,23 +800,23 @@ namespace Match3Engine
                         if (!node.GetChip())
                             break;
 
-                        node2 = node.GetChip();
-                        if (node2.id == chip.id)
+                        nodeChip = node.GetChip();
+                        if (nodeChip.id == chip.id)
                         {
-                            if (!node2.IsMatcheble())
+                            if (!nodeChip.IsMatcheble())
                                 break;
 
-                            if (node2.movementID > movementID)
+                            if (nodeChip.movementID > movementID)
                             {
-                                movementID = node2.movementID;
+                                movementID = nodeChip.movementID;
                                 resX = i;
                                 resY = y;
                             }
-                            matchChips.Add(node2);
+                            matchChips.Add(nodeChip);
 
-                            if (!node2.lockDestroy && !node.locked)
+                            if (!nodeChip.lockDestroy && !node.locked)
                             {
-                                healChips.Add(node2);
+                                healChips.Add(nodeChip);
                             }
                         }
                         else
@@ -838,23 +838,23 @@ namespace Match3Engine
                         if (!node.GetChip())
                             break;
 
-                        node2 = node.GetChip();
-                        if (node2.id == chip.id)
+                        nodeChip = node.GetChip();
+                        if (nodeChip.id == chip.id)
                         {
-                            if (!node2.IsMatcheble())
+                            if (!nodeChip.IsMatcheble())
                                 break;
 
-                            if (node2.movementID > movementID)
+                            if (nodeChip.movementID > movementID)
                             {
-                                movementID = node2.movementID;
+                                movementID = nodeChip.movementID;
                                 resX = x;
                                 resY = i;
                             }
-                            matchChips.Add(node2);
+                            matchChips.Add(nodeChip);
 
-                            if (!node2.lockDestroy && !node.locked)
+                            if (!nodeChip.lockDestroy && !node.locked)
                             {
-                                bonusChips.Add(node2);
+                                bonusChips.Add(nodeChip);
                             }
                         }
                         else
@@ -876,23 +876,23 @@ namespace Match3Engine
                         if (!node.GetChip())
                             break;
 
-                        node2 = node.GetChip();
-                        if (node2.id == chip.id)
+                        nodeChip = node.GetChip();
+                        if (nodeChip.id == chip.id)
                         {
-                            if (!node2.IsMatcheble())
+                            if (!nodeChip.IsMatcheble())
                                 break;
 
-                            if (node2.movementID > movementID)
+                            if (nodeChip.movementID > movementID)
                             {
-                                movementID = node2.movementID;
+                                movementID = nodeChip.movementID;
                                 resX = x;
                                 resY = i;
                             }
-                            matchChips.Add(node2);
+                            matchChips.Add(nodeChip);
 
-                            if (!node2.lockDestroy && !node.locked)
+                            if (!nodeChip.lockDestroy && !node.locked)
                             {
-                                bonusChips.Add(node2);
+                                bonusChips.Add(nodeChip);
                             }
                         }
                         else
@@ -1013,10 +1013,10 @@ namespace Match3Engine
 
         }
 
-        IEnumerator TryShuffle(bool f)
+        IEnumerator TryShuffle(bool force)
         {
             var moves = FindMoves();
-            if (CanMakeShuffle(f, moves))
+            if (CanMakeShuffle(force, moves))
             {
                 // The check at session start shuffles silently, with no popup, sound or delay.
                 // Later shuffles show the popup, wait 1 s, play the sound, then shuffle.
@@ -1031,7 +1031,7 @@ namespace Match3Engine
                     HUDController.Instance.ShowShufflePopup();
                     yield return new WaitForSeconds(1f);
                     AudioAssistant.Instance.Shot("Shuffle", 0f);
-                    yield return StartCoroutine(Shuffle(f, moves));
+                    yield return StartCoroutine(Shuffle(force, moves));
                     HUDController.Instance.HideShufflePopup();
                     yield return new WaitForSeconds(0.5f);
                     isPlaying = true;
@@ -1046,7 +1046,7 @@ namespace Match3Engine
 
         }
 
-        bool CanMakeShuffle(bool f, List<Move> moves)
+        bool CanMakeShuffle(bool force, List<Move> moves)
         {
             // Removes moves with no solution from the caller's list in place. TryShuffle then
             // hands that same filtered list to Shuffle.
@@ -1058,9 +1058,9 @@ namespace Match3Engine
                 }
             }
 
-            // Any real move blocks the shuffle unless f forces it. A free bomb or a swappable
+            // Any real move blocks the shuffle unless it is forced. A free bomb or a swappable
             // rainbow blocks it even when forced.
-            if (moves.Count > 0 && !f)
+            if (moves.Count > 0 && !force)
                 return false;
 			
             foreach (Bomb b in FieldAssistant.Instance.allBombs)
@@ -1086,7 +1086,7 @@ namespace Match3Engine
             return true;
         }
 
-        IEnumerator Shuffle( bool f, List<Move> moves )
+        IEnumerator Shuffle( bool force, List<Move> moves )
         {
             // Play stops for the whole shuffle. TryShuffle sets isPlaying back once Shuffle
             // returns.
@@ -1111,9 +1111,9 @@ namespace Match3Engine
             // Keeps reshuffling while a reshuffle is forced, while no move exists, or while the
             // board already holds a ready match. The board must end with at least one move and
             // nothing to auto-match.
-            while (f || (moves.Count == 0 || solutions.Count > 0))  // если не был запушен самим игроком
+            while (force || (moves.Count == 0 || solutions.Count > 0))  // если не был запушен самим игроком
             {
-                f = false;
+                force = false;
                 EventCount++;
                 int rand = 0;
                 for (int i = 0; i < availSlots.Count; i++)
