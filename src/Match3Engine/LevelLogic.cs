@@ -385,7 +385,7 @@ namespace Match3Engine
             }
 
             //Honey
-            if (HasCoral(fd))
+            if (HasHoney(fd))
             {
                 var logic = gameObject.AddComponent<HoneyMiniLogic>();
                 logic.Initialize(fd);
@@ -453,7 +453,7 @@ namespace Match3Engine
         /// Returns true if any cell has yogurt above zero. Levels with that are given the honey
         /// mini-logic.
         /// </summary>
-        private bool HasCoral(Match3Level.FieldData fd)
+        private bool HasHoney(Match3Level.FieldData fd)
         {
             foreach (Match3Level.LineData line in fd.lines)
             foreach (Match3Level.CellData cell in line.cells)
