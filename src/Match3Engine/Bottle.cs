@@ -22,7 +22,7 @@ namespace Match3Engine
 			_birth = SessionAssistant.Instance.EventCount;
             AudioAssistant.Instance.Shot("BlockCrush");
 			_animation.Play("Damage");
-			var logic = (CollectLevelLogic)SessionAssistant.logic;
+			var logic = SessionAssistant.logic;
 			// Each hit releases one creature, created off-screen and flown from the bottle.
 			CollectItemData item = new CollectItemData()
 			                       {

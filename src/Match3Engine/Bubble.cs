@@ -329,7 +329,7 @@ namespace Match3Engine
         {
             matching = true;
 
-            var logic = (CollectLevelLogic)SessionAssistant.logic;
+            var logic = SessionAssistant.logic;
             CollectItemData collectitem = new CollectItemData() 
             { id = 54, item = transform, bornPos = transform.position };
             if (logic.Collect(collectitem))

@@ -209,7 +209,7 @@ namespace Match3Engine
 				foreach (var s in usedSlots)
 				{
 					float duration = MonoSingleton<AnimationAssistant>.Instance.CollectElemFlyTo(s.Value.transform,
-						s.Key.transform.position, (Vector3)Vector3.up.Rotate2DVec(Random.Range(0, 360)) * 0.5f,
+						s.Key.transform.position, Vector3.up.Rotate2DVec(Random.Range(0, 360)) * 0.5f,
 						0.00001f, 0.5f, 0.9f, 0.7f, false, 8f);
 
 					if (duration > maxDuration)

@@ -69,7 +69,7 @@ namespace Match3Engine
                 {
                     // y is subtracted, so the area extends to lower rows from the anchor. Cells
                     // off the field are skipped and their entries stay at the default.
-                    Slot s = FieldAssistant.Instance.GetSlot(slot.x + x, slot.y - y);;
+                    Slot s = FieldAssistant.Instance.GetSlot(slot.x + x, slot.y - y);
                     if (s)
                     {
                         _defData[x * height + y] = new ChipDefData { gravitySlotLock = s.gravity };

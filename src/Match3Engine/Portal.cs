@@ -37,7 +37,7 @@ namespace Match3Engine
             // The chip must be at rest on its slot and both slots must be unlocked, not waiting
             // for a chip and gravity-enabled, with the output empty.
             return GetChip() != null && !GetChip().destroing && Connected.GetChip() == null
-                       && !GetChip().move && GetChip().transform.position == (Vector3)slot.transform.position
+                       && !GetChip().move && GetChip().transform.position == slot.transform.position
                        && !Connected.slot.locked && !slot.locked
                        && !Connected.slot.waitChip && !slot.waitChip
                        && Connected.slot.gravity && slot.gravity;
