@@ -140,9 +140,9 @@ namespace Match3Engine
             {
                 MonoSingleton<PoolManager>.Instance.BerryCrushEffect_Pools[_chip.id].GetObject().Spawn(null, transform.position);
             }
-            else if (_chip.id == 6)
+            else if (_chip.id == (int)ChipSet.ChipId.ChipIdXmas_Nut)
             {
-                MonoSingleton<PoolManager>.Instance.BerryCrushEffect_Pools[6].GetObject().Spawn(null, transform.position);
+                MonoSingleton<PoolManager>.Instance.BerryCrushEffect_Pools[(int)ChipSet.ChipId.ChipIdXmas_Nut].GetObject().Spawn(null, transform.position);
             }
 
             yield return new WaitForSeconds(0.1f);

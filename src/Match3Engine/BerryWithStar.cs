@@ -86,9 +86,9 @@ namespace Match3Engine
             var collectLevelLogic = SessionAssistant.logic;
             {
                 var data = new CollectItemData();
-                // The collect id is 47 in collect-all mode, otherwise 40 plus the chip id, so the
+                // The collect id is StarBerry in collect-all mode, otherwise 40 plus the chip id, so the
                 // chip id picks the goal. For example, id 3 gives 43.
-                data.id = BerryWithStarMiniLogic.CollectAllBerries ? 47 : 40 + _chip.id;
+                data.id = BerryWithStarMiniLogic.CollectAllBerries ? (int)CollectItemId.StarBerry : 40 + _chip.id;
                 data.item = transform;
                 data.bornPos = transform.position;
 

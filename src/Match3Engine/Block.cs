@@ -131,7 +131,7 @@ namespace Match3Engine
 				{
 					var collectLevelLogic = SessionAssistant.logic;
 					// Colored blocks report a collect item when fully broken.
-					var itemData = new CollectItemData() {id = 17, bornPos = transform.position, item = transform, simple = true};
+					var itemData = new CollectItemData() {id = (int)CollectItemId.ColorBlock, bornPos = transform.position, item = transform, simple = true};
 					if(collectLevelLogic.Collect(itemData))
 					{
 					}

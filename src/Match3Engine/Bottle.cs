@@ -26,7 +26,7 @@ namespace Match3Engine
 			// Each hit releases one creature, created off-screen and flown from the bottle.
 			CollectItemData item = new CollectItemData()
 			                       {
-				                       id = 13, 
+				                       id = (int)CollectItemId.Ladybug,
 				                       bornPos = transform.position, 
 				                       punchDir = new Vector3(3f, 4f, 0f), 
 				                       objGenerator = (() => PoolManager.Instance.FlyLadybug_Pool.GetObject().Spawn(null, Vector3.down * 100f).gameObject)

@@ -67,9 +67,9 @@ namespace Match3Engine
                 if (topSlot && 0 < SessionAssistant.Instance.MovesCount && !SessionAssistant.logic.IsFinished
                     && _lastMovesCount != SessionAssistant.Instance.MovesCount)
                 {
-                    // A bubble holding juice (id 8) that sits over a collector pops, releasing the
+                    // A bubble holding juice that sits over a collector pops, releasing the
                     // juice there.
-                    if (insiderEmpty == false && GetChip().id == 8 && GetChip().parentSlot &&
+                    if (insiderEmpty == false && GetChip().id == (int)CollectItemId.Jam && GetChip().parentSlot &&
                         GetChip().lockGravity == false && GetChip().swappingAnim == false && 
                         GetChip().parentSlot.slot && _chip.parentSlot.slot.GetCollector())
                     {
@@ -251,8 +251,8 @@ namespace Match3Engine
 			// Only these chip ids can be swallowed; EatSlotContent and DestroyChipFunction accept
 			// the same set.
 			if(chipId >= 0 && chipId <= 5 ||
-				chipId == 6 ||
-				chipId == 8 ||
+				chipId == (int)ChipSet.ChipId.ChipIdXmas_Nut ||
+				chipId == (int)CollectItemId.Jam ||
 				chipId >= 21 && chipId <= 25)
 			{
 				return true;
@@ -283,11 +283,11 @@ namespace Match3Engine
 		{
             int chipId = slot.GetChip().id;
             if (chipId >= 0 && chipId <= 5 ||
-                chipId == 6 ||
-                chipId == 8 ||
+                chipId == (int)ChipSet.ChipId.ChipIdXmas_Nut ||
+                chipId == (int)CollectItemId.Jam ||
                 chipId >= 21 && chipId <= 25)
             {
-                if (chipId == 8)
+                if (chipId == (int)CollectItemId.Jam)
                 {
                     SessionAssistant.logic.GetMiniLogic<JuiceMiniLogic>().AddJuiceInBubble();
                 }
@@ -322,7 +322,7 @@ namespace Match3Engine
 
 
         /// <summary>
-        /// If a goal counts bubbles (id 54), the bubble is simply removed; otherwise its content is
+        /// If a goal counts bubbles, the bubble is simply removed; otherwise its content is
         /// put back first.
         /// </summary>
         IEnumerator DestroyChipFunction()
@@ -331,7 +331,7 @@ namespace Match3Engine
 
             var logic = SessionAssistant.logic;
             CollectItemData collectitem = new CollectItemData() 
-            { id = 54, item = transform, bornPos = transform.position };
+            { id = (int)CollectItemId.Bubble, item = transform, bornPos = transform.position };
             if (logic.Collect(collectitem))
             {
                 AudioAssistant.Instance.Shot("ChipCrush");
@@ -351,11 +351,11 @@ namespace Match3Engine
                     // Swallowed chips come back as new pieces in the slot with the same id.
                     FieldAssistant.Instance.GetNewBerry(slot.x, slot.y, slot.transform.position, chipId);
                 }
-                else if (chipId == 6)
+                else if (chipId == (int)ChipSet.ChipId.ChipIdXmas_Nut)
                 {
                     FieldAssistant.Instance.GetNewNut(slot.x, slot.y, slot.transform.position);
                 }
-                else if (chipId == 8)
+                else if (chipId == (int)CollectItemId.Jam)
                 {
                     FieldAssistant.Instance.GetNewJuice(slot.x, slot.y, slot.transform.position);
                 }

@@ -115,7 +115,7 @@ namespace Match3Engine
 		}
 		
 		/// <summary>
-		/// behType 1..6 maps to chip ids 0..5, 7 to 6, 8 to 8, and 9 targets Lizard chips by type;
+		/// behType 1..6 maps to chip ids 0..5, 7 to nuts, 8 to jam, and 9 targets Lizard chips by type;
 		/// any other value leaves both targets unset, so the creature never jumps.
 		/// </summary>
 		public void Initialize()
@@ -123,9 +123,9 @@ namespace Match3Engine
 			if (behType <= 6) {
 				_collectId = behType - 1;
 			} else if (behType == 7) {
-				_collectId = 6;
+				_collectId = (int)ChipSet.ChipId.ChipIdXmas_Nut;
 			} else if (behType == 8) {
-				_collectId = 8;
+				_collectId = (int)CollectItemId.Jam;
 			} else if (behType == 9) {
 				_collectChipType = "Lizard";
 			}

@@ -190,9 +190,9 @@ namespace Match3Engine
 				var s = MonoSingleton<FieldAssistant>.Instance.GetSlot(sl.x + o[0], sl.y + o[1]);
 				
 				if (s != null && s.GetChip() != null) {
-					// A side counts as open unless the neighbour is chip id 12 or is shelled by
+					// A side counts as open unless the neighbour is a ground chip or is shelled by
 					// Soil; cells that are missing or empty also count as open.
-					_tile.Env[dir.Key] = s.GetChip().id != 12 && (s.GetChip().shell == null || s.GetChip().shell as Soil == null);
+					_tile.Env[dir.Key] = s.GetChip().id != (int)CollectItemId.Ground && (s.GetChip().shell == null || s.GetChip().shell as Soil == null);
 				} else {
 					_tile.Env[dir.Key] = true;
 				}

@@ -143,7 +143,7 @@ namespace Match3Engine
                 // created lazily.
                 SessionAssistant.logic.Collect(new CollectItemData()
                 {
-                    id = 16,
+                    id = (int)CollectItemId.Honey,
                     item = transform,
                     bornPos = transform.position,
                     objGenerator = () => PoolManager.Instance.FlyHoney_Pool.GetObject().Spawn(null, Vector3.down * 100).gameObject

@@ -73,7 +73,7 @@ namespace Match3Engine
 		}
 		
 		/// <summary>
-		/// The goal uses item id 15, while the flying copy is taken from the pool indexed by the
+		/// The goal uses the lizard item id, while the flying copy is taken from the pool indexed by the
 		/// chip's own id.
 		/// </summary>
 		private IEnumerator DestroyChipFunction()
@@ -86,7 +86,7 @@ namespace Match3Engine
 			
 			var level = SessionAssistant.logic;
 			var collectData = new CollectItemData();
-			collectData.id = 15;
+			collectData.id = (int)CollectItemId.Lizard;
 			collectData.item = transform;
 			collectData.bornPos = transform.position;
 			collectData.objGenerator = () => MonoSingleton<PoolManager>.Instance.CollectLizard_Pools[_chip.id].GetObject().Spawn(null, Vector3.down * 100f).gameObject;

@@ -97,8 +97,8 @@ namespace Match3Engine
             var anim = GetComponent<Animation>();
             _chip.PlayAnimation("Destroy");
             MonoSingleton<AudioAssistant>.Instance.Shot("ChipCrush");
-            if (_chip.id == 6)
-                MonoSingleton<PoolManager>.Instance.BerryCrushEffect_Pools[6].GetObject().Spawn(null, transform.position);
+            if (_chip.id == (int)ChipSet.ChipId.ChipIdXmas_Nut)
+                MonoSingleton<PoolManager>.Instance.BerryCrushEffect_Pools[(int)ChipSet.ChipId.ChipIdXmas_Nut].GetObject().Spawn(null, transform.position);
 
             // The parent link stays for a short moment so the crush starts in place before the
             // slot is released.

@@ -180,7 +180,7 @@ namespace Match3Engine
             SessionAssistant.logic.CollectEnergy(1, this);
 
             var collectData = new CollectItemData();
-            collectData.id = 25;
+            collectData.id = (int)CollectItemId.Rainbow;
             collectData.bornPos = transform.position;
             collectData.item = transform;
             collectData.simple = true;

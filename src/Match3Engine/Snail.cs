@@ -44,10 +44,10 @@ namespace Match3Engine
 
         void OnDestroy()
         {
-            // On destruction the shell goes to the collect logic as item id 50, launched from the
+            // On destruction the shell goes to the collect logic as a snail item, launched from the
             // snail's position.
             if (SessionAssistant.logic != null) 
-                SessionAssistant.logic.Collect(new CollectItemData() { id = 50, item = this.shell.transform, bornPos = this.transform.position, simple = false });
+                SessionAssistant.logic.Collect(new CollectItemData() { id = (int)CollectItemId.Snail, item = this.shell.transform, bornPos = this.transform.position, simple = false });
 
             this._explosionEventState = null;
             this.StopCoroutine(_mainRoutine);

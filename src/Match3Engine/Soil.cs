@@ -203,7 +203,7 @@ namespace Match3Engine
                 var offset = item.Value;
                 var otherSlot = MonoSingleton<FieldAssistant>.Instance.GetSlot(pos.x + offset[0], pos.y + offset[1]);
                 if (otherSlot != null && otherSlot.GetChip() != null)
-                    _tile.Env[item.Key] = otherSlot.GetChip().id != 12 &&
+                    _tile.Env[item.Key] = otherSlot.GetChip().id != (int)CollectItemId.Ground &&
                                           (otherSlot.GetChip().shell == null || !(otherSlot.GetChip().shell is Soil));
                 else
                     _tile.Env[item.Key] = true;
