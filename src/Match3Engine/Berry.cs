@@ -149,8 +149,7 @@ namespace Match3Engine
             matching = false;
             _chip.ParentRemove();
 
-            var wait_anim = new WaitWhile(() => _chip.AnimationIsPlaying);
-            yield return wait_anim;
+            yield return new WaitWhile(() => _chip.AnimationIsPlaying);
             Despawn();
 
         }

@@ -397,8 +397,7 @@ namespace Match3Engine
             yield return new WaitForSeconds(0.1f);
             matching = false;
             GetChip().ParentRemove();
-            var wait_anim = new WaitWhile(() => _chip.AnimationIsPlaying);
-            yield return wait_anim;
+            yield return new WaitWhile(() => _chip.AnimationIsPlaying);
             Despawn();
         }
 

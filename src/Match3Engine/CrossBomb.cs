@@ -76,8 +76,7 @@ namespace Match3Engine
 			MonoSingleton<PoolManager>.Instance.BombCrushEffect_Pools[1].GetObject().Spawn(null, transform.position);
 			MonoSingleton<PoolManager>.Instance.BombBlotEffect_Pools[1].GetObject().Spawn(null, transform.position);
 
-			var parentSlotTemp = chip.parentSlot;
-			if (parentSlotTemp == null) {
+			if (chip.parentSlot == null) {
 				Debug.LogError("[Bomb.DestroyChipFunction] Bomb not in slot");
 				matching = false;
 				chip.destroing = false;

@@ -173,8 +173,7 @@ namespace Match3Engine
 			matching = false;
 			_chip.ParentRemove();
 			
-			var wait_anim = new WaitWhile(() => anim.isPlaying);
-			yield return wait_anim;
+			yield return new WaitWhile(() => anim.isPlaying);
 			Destroy(gameObject);
 		}
 

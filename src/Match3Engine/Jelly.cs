@@ -63,8 +63,7 @@ namespace Match3Engine
             {
                 Animation anim = GetComponent<Animation>();
                 anim.Play("Destroy");
-                WaitWhile wait = new WaitWhile(() => anim.isPlaying);
-                yield return wait;
+                yield return new WaitWhile(() => anim.isPlaying);
                 // The cell is marked empty only after the destroy animation finishes.
                 FieldAssistant.Instance.field.jellies[slot.x, slot.y] = 0;
                 Destroy(gameObject);

@@ -107,8 +107,7 @@ namespace Match3Engine
             _chip.ParentRemove();
 
             // Despawn waits until the Destroy animation finishes, or pooling would cut it off.
-            var wait_anim = new WaitWhile(() => anim.isPlaying);
-            yield return wait_anim;
+            yield return new WaitWhile(() => anim.isPlaying);
             Despawn();
         }
     }

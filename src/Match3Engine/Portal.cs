@@ -49,8 +49,7 @@ namespace Match3Engine
             // before the transfer starts.
             yield return new WaitForSeconds(delay);
 
-            var wait_gravity = new WaitWhile(() => { return !SessionAssistant.Instance.CanIGravity(); });
-            yield return wait_gravity;
+            yield return new WaitWhile(() => { return !SessionAssistant.Instance.CanIGravity(); });
 
             if (GetChip() == null || GetChip().destroing || Connected.GetChip() != null)
             {

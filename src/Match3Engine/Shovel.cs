@@ -102,8 +102,7 @@ namespace Match3Engine
             _chip.ParentRemove();
 
             // Despawn waits for the Destroy animation to end.
-            var wait_anim = new WaitWhile(() => anim.isPlaying);
-            yield return wait_anim;
+            yield return new WaitWhile(() => anim.isPlaying);
             Despawn();
         }
     }
