@@ -251,10 +251,10 @@ namespace Match3Engine
 				yield break;
 			}
 			
-			var osl = _chip.parentSlot.slot;
+			var oldSlot = _chip.parentSlot.slot;
 			// The cell being left is opened to gravity, and the target cell is closed so chips do
 			// not fall into it.
-			osl.gravity = true;
+			oldSlot.gravity = true;
 			_chip.ParentRemove();
 			
 			if (slot.GetChip()) {
@@ -287,48 +287,48 @@ namespace Match3Engine
 			var result = new List<Slot>();
 			
 			if (_collectId != -1) {
-				foreach (var osl in MonoSingleton<FieldAssistant>.Instance.allSlots) {
-					if (MonoSingleton<FieldAssistant>.Instance.IsSlotLocked(osl, true)) {
+				foreach (var candidate in MonoSingleton<FieldAssistant>.Instance.allSlots) {
+					if (MonoSingleton<FieldAssistant>.Instance.IsSlotLocked(candidate, true)) {
 						continue;
 					}
 
-					if (osl.GetChip()) {
+					if (candidate.GetChip()) {
 						// Cells that already hold a target chip, or hold a chip that cannot be
 						// replaced, are not landing spots.
-						if (osl.GetChip().id == _collectId || osl.GetChip().lockReplace) {
+						if (candidate.GetChip().id == _collectId || candidate.GetChip().lockReplace) {
 							continue;
 						}
 					}
 					
-					var sl = MonoSingleton<FieldAssistant>.Instance.GetSlotAround(osl, x =>
+					var nearTarget = MonoSingleton<FieldAssistant>.Instance.GetSlotAround(candidate, x =>
 						x.GetChip() && x.GetChip().id == _collectId && !MonoSingleton<FieldAssistant>.Instance.IsSlotLocked(x)
 					);
 					
-					if (sl != null && !exceptList.Contains(osl)) {
-						result.Add(osl);
+					if (nearTarget != null && !exceptList.Contains(candidate)) {
+						result.Add(candidate);
 						// Stops at the first suitable cell not claimed by another cat, in allSlots
 						// order, so the random pick below chooses from at most one cell.
 						break;
 					}
 				}
 			} else if (!string.IsNullOrEmpty(_collectChipType)) {
-				foreach (var osl in MonoSingleton<FieldAssistant>.Instance.allSlots) {
-					if (MonoSingleton<FieldAssistant>.Instance.IsSlotLocked(osl, true)) {
+				foreach (var candidate in MonoSingleton<FieldAssistant>.Instance.allSlots) {
+					if (MonoSingleton<FieldAssistant>.Instance.IsSlotLocked(candidate, true)) {
 						continue;
 					}
 					
-					if (osl.GetChip()) {
-						if (osl.GetChip().chipType == _collectChipType || osl.GetChip().lockReplace) {
+					if (candidate.GetChip()) {
+						if (candidate.GetChip().chipType == _collectChipType || candidate.GetChip().lockReplace) {
 							continue;
 						}
 					}
 
-					var sl = MonoSingleton<FieldAssistant>.Instance.GetSlotAround(osl, x =>
+					var nearTarget = MonoSingleton<FieldAssistant>.Instance.GetSlotAround(candidate, x =>
 						x.GetChip() && x.GetChip().chipType == _collectChipType && !MonoSingleton<FieldAssistant>.Instance.IsSlotLocked(x)
 					);
 					
-					if (sl != null && !exceptList.Contains(osl)) {
-						result.Add(osl);
+					if (nearTarget != null && !exceptList.Contains(candidate)) {
+						result.Add(candidate);
 						break;
 					}
 				}

@@ -98,14 +98,14 @@ namespace Match3Engine
 					if (i == x) {
 						continue;
 					}
-					var tempSlot = MonoSingleton<FieldAssistant>.Instance.GetSlot(i, y);
-					if (tempSlot != null)
+					var slot = MonoSingleton<FieldAssistant>.Instance.GetSlot(i, y);
+					if (slot != null)
 					{
-						var dist = Mathf.Abs(x - tempSlot.x);
+						var dist = Mathf.Abs(x - slot.x);
 						// Cells farther away explode later; on a width of 8, a cell 4 away waits
 						// 0.5 + 4/8 × 0.2 = 0.6 seconds.
 						var delay = explosionDelay + (((float)dist / size) * 0.2f);
-						tempSlot.Invoke("ProcessExplode", delay);
+						slot.Invoke("ProcessExplode", delay);
 					}
 				}
 			}
@@ -117,11 +117,11 @@ namespace Match3Engine
 					if (i == y) {
 						continue;
 					}
-					var tempSlot = MonoSingleton<FieldAssistant>.Instance.GetSlot(x, i);
-					if (tempSlot != null) {
-						var dist = Mathf.Abs(y - tempSlot.y);
+					var slot = MonoSingleton<FieldAssistant>.Instance.GetSlot(x, i);
+					if (slot != null) {
+						var dist = Mathf.Abs(y - slot.y);
 						var delay = explosionDelay + (((float)dist / size) * 0.2f);
-						tempSlot.Invoke("ProcessExplode", delay);
+						slot.Invoke("ProcessExplode", delay);
 					}
 				}
 			}

@@ -128,7 +128,7 @@ namespace Match3Engine
 				matching = true;
 				
 				if (Jewels > 0) {
-					var level = SessionAssistant.logic;
+					var logic = SessionAssistant.logic;
 					var collectData = new CollectItemData();
 					collectData.id = _chip.id;
 					collectData.item = transform;
@@ -136,7 +136,7 @@ namespace Match3Engine
 					collectData.objGenerator = () => MonoSingleton<PoolManager>.Instance.GroundCoin_Pool.GetObject().Spawn(null, Vector3.down * 100f).gameObject;
 					// When the level accepts the coin, the tile is removed without the crush
 					// animation.
-					if (level.Collect(collectData)) {
+					if (logic.Collect(collectData)) {
 						matching = false;
 						_chip.ParentRemove();
 						Destroy(gameObject);
@@ -183,10 +183,10 @@ namespace Match3Engine
 				return;
 			}
 			
-			var sl = _chip.parentSlot.slot;
+			var chipSlot = _chip.parentSlot.slot;
 			foreach (var dir in Utils.DirMap) {
 				var o = dir.Value;
-				var s = MonoSingleton<FieldAssistant>.Instance.GetSlot(sl.x + o[0], sl.y + o[1]);
+				var s = MonoSingleton<FieldAssistant>.Instance.GetSlot(chipSlot.x + o[0], chipSlot.y + o[1]);
 				
 				if (s != null && s.GetChip() != null) {
 					// A side counts as open unless the neighbour is a ground chip or is shelled by

@@ -96,14 +96,14 @@ namespace Match3Engine
 			
 			yield return new WaitForSeconds(0.2f);
 			
-			var level = SessionAssistant.logic;
+			var logic = SessionAssistant.logic;
 			{
 				var collectData = new CollectItemData();
 				collectData.id = _chip.id;
 				collectData.item = transform;
 				collectData.bornPos = transform.position;
 				
-				if (level.Collect(collectData)) {
+				if (logic.Collect(collectData)) {
 					MonoSingleton<AudioAssistant>.Instance.Shot("JamBottom");
 					matching = false;
 					_chip.ParentRemove();

@@ -84,7 +84,7 @@ namespace Match3Engine
 			}
 			matching = true;
 			
-			var level = SessionAssistant.logic;
+			var logic = SessionAssistant.logic;
 			var collectData = new CollectItemData();
 			collectData.id = (int)CollectItemId.Lizard;
 			collectData.item = transform;
@@ -92,7 +92,7 @@ namespace Match3Engine
 			collectData.objGenerator = () => MonoSingleton<PoolManager>.Instance.CollectLizard_Pools[_chip.id].GetObject().Spawn(null, Vector3.down * 100f).gameObject;
 			// Despawn returns the lizard to the pool; OnPoolEnter then removes it from the field
 			// cache.
-			if (level.Collect(collectData)) {
+			if (logic.Collect(collectData)) {
 				MonoSingleton<AudioAssistant>.Instance.Shot("JamBottom");
 				_chip.collapseToPowerup = false;
 				matching = false;

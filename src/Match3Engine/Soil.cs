@@ -196,12 +196,12 @@ namespace Match3Engine
             if (!_chip || !_chip.parentSlot)
                 return;
             
-            var pos = _chip.parentSlot.slot;
+            var chipSlot = _chip.parentSlot.slot;
 
             foreach (var item in Utils.DirMap)
             {
                 var offset = item.Value;
-                var otherSlot = MonoSingleton<FieldAssistant>.Instance.GetSlot(pos.x + offset[0], pos.y + offset[1]);
+                var otherSlot = MonoSingleton<FieldAssistant>.Instance.GetSlot(chipSlot.x + offset[0], chipSlot.y + offset[1]);
                 if (otherSlot != null && otherSlot.GetChip() != null)
                     _tile.Env[item.Key] = otherSlot.GetChip().id != (int)CollectItemId.Ground &&
                                           (otherSlot.GetChip().shell == null || !(otherSlot.GetChip().shell is Soil));
