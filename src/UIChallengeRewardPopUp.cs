@@ -54,8 +54,7 @@ public class UIChallengeRewardPopUp : UIBaseWindow
                     {
                         _simpleRewards.SetActive(false);
                         _imageReward.gameObject.SetActive(true);
-                       Sprite _imageResource = MonoSingleton<AssetBundlesLoader>.Instance.GetBundleAssetByName<Sprite>(_dc.DCSO.bundlesName, _reward.iconName, true);
-                        _imageReward.sprite = _imageResource;
+                        _imageReward.sprite = MonoSingleton<AssetBundlesLoader>.Instance.GetBundleAssetByName<Sprite>(_dc.DCSO.bundlesName, _reward.iconName, true);
                          break;
                     }
                 default:

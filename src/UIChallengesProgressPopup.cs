@@ -177,11 +177,11 @@ public class UIChallengesProgressPopup : UIPopupWindow
     {
         // A negative value means the challenge has ended; challenges are then refreshed and play
         // is disabled.
-        int secPassed = _challenge.GetSecondsLeft();
+        int secondsLeft = _challenge.GetSecondsLeft();
 
-        if (secPassed >= 0)
+        if (secondsLeft >= 0)
         {
-            timerText.text = TextUtils.SecondsToText(secPassed);
+            timerText.text = TextUtils.SecondsToText(secondsLeft);
         }
         else
         {
@@ -210,7 +210,7 @@ public class UIChallengesProgressPopup : UIPopupWindow
 
         // Fraction of the map used; with 20 of 30 entries it is 0.667, and a random window of that
         // size within 0 to 1 limits scrolling in LimitScroll.
-        float sliderVal = (float)roomCount / (float)_challenge.DCSO.map.Length;
+        float sliderVal = (float)roomCount / _challenge.DCSO.map.Length;
 
         _minSlValue = UnityEngine.Random.Range(0f, 1f - sliderVal);
         _maxSlValue = _minSlValue + sliderVal;
@@ -224,11 +224,11 @@ public class UIChallengesProgressPopup : UIPopupWindow
             {
                 circle.textElement.alpha = 1;
             }
-            var cirlceRt = circle.GetComponent<RectTransform>();
-            cirlceRt.anchoredPosition = _challenge.DCSO.map[i].circlePos;
+            var circleRt = circle.GetComponent<RectTransform>();
+            circleRt.anchoredPosition = _challenge.DCSO.map[i].circlePos;
 
-            bool isPasssed = (i < lastCompleteLvl);
-            circle.UpdateElement(isPasssed);
+            bool isPassed = (i < lastCompleteLvl);
+            circle.UpdateElement(isPassed);
             // Without match-3, the map centres on the next level to play; otherwise on the last
             // passed one, and MoveAnim then moves it on.
             if (lastCompleteLvl >= 0)
@@ -256,7 +256,7 @@ public class UIChallengesProgressPopup : UIPopupWindow
             {
                 circle.SetLevelNum(i + 1);
 
-                if (isPasssed)
+                if (isPassed)
                 {
                     circle.SetRewardToggle(false);
                 }
@@ -286,11 +286,9 @@ public class UIChallengesProgressPopup : UIPopupWindow
             if (i < roomCount - 1)
             {
                 string id = ids[i];
-                int numL;
-                char symbId = id[0];
                 // Only the first character is parsed, so a sprite index must be a single digit
                 // from 1 to 9.
-                numL = int.Parse(symbId.ToString()) - 1;
+                int numL = int.Parse(id[0].ToString()) - 1;
 
                 UITrackElement track = Instantiate(_trackPrefab, tracksRoot, false);
                 track.name = "track" + i;

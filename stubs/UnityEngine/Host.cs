@@ -258,7 +258,7 @@ namespace UnityEngine
             if (c.readyFrame > Time.frameCount) return false;
             switch (c.wait)
             {
-                case WaitForSeconds w: return Time.time >= c.until - 0.0001f;
+                case WaitForSeconds _: return Time.time >= c.until - 0.0001f;
                 case CustomYieldInstruction y: return !y.keepWaiting;
                 case Coroutine other: return other.done;
                 default: return true;
