@@ -12,13 +12,6 @@ public enum WindowState
 /// </summary>
 public class UIBaseWindow : MonoBehaviour
 {
-    /// <summary>The window states under their older name.</summary>
-    public static class eWindowState
-    {
-        public const WindowState Closed = WindowState.Closed;
-        public const WindowState Opened = WindowState.Opened;
-    }
-
     public Transform ContainerForPopups;
 
     private bool _created;

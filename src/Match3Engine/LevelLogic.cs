@@ -1156,7 +1156,7 @@ namespace Match3Engine
             {
                 var m3UIWindow =
                     UIMainController.Instance.GetWindow<UIMatch3FUEAnimationWindow>("Match3FUEAnimationPopUp");
-                if (m3UIWindow != null && m3UIWindow.CurrentState == UIBaseWindow.eWindowState.Opened)
+                if (m3UIWindow != null && m3UIWindow.CurrentState == WindowState.Opened)
                 {
                     m3UIWindow.CloseWindow();
                 }
