@@ -38,11 +38,6 @@ namespace Match3Engine
     /// </summary>
     public class CollectLevelLogic : LevelLogic
     {
-        public enum CollectItemId
-        {
-            Photo = Match3Engine.CollectItemId.Photo
-        }
-
         public CollectItem[] Collecting { get; set; }
 
         /// <summary>The goals are the level's tasks: an item id and how many are needed.</summary>

@@ -128,7 +128,7 @@ namespace Match3Engine
             if (photo == null)
                 return;
 
-            var pos = HUDController.Instance.GetCollectPanelSlotPos((int)CollectLevelLogic.CollectItemId.Photo);
+            var pos = HUDController.Instance.GetCollectPanelSlotPos((int)CollectItemId.Photo);
             // Removed from the cache at once so IsComplete sees it, while the object stays alive
             // for the fly animation.
             FieldAssistant.Instance.RemoveCachedItem(photo);
@@ -136,7 +136,7 @@ namespace Match3Engine
             // увеличиваем цель
             SessionAssistant.logic.Collect(new CollectItemData()
             {
-                id = (int)CollectLevelLogic.CollectItemId.Photo,
+                id = (int)CollectItemId.Photo,
                 manual = true
             });
 
@@ -151,10 +151,10 @@ namespace Match3Engine
                 var delay = anim.FlyTo(pos.Value, photo.transform.localScale.x + 0.2f, 1, null);
 
                 MonoSingleton<AudioAssistant>.Instance.Shot("MatchFly", 0.4f);
-                StartCoroutine(AddCollectSlotValue(photo.gameObject, (int)CollectLevelLogic.CollectItemId.Photo, 1, delay + 0.1f));
+                StartCoroutine(AddCollectSlotValue(photo.gameObject, (int)CollectItemId.Photo, 1, delay + 0.1f));
             }
             else
-                StartCoroutine(AddCollectSlotValue(photo.gameObject, (int)CollectLevelLogic.CollectItemId.Photo, 1, 0f));
+                StartCoroutine(AddCollectSlotValue(photo.gameObject, (int)CollectItemId.Photo, 1, 0f));
         }
 
         IEnumerator AddCollectSlotValue(GameObject go, int slotId, int count, float delay)
