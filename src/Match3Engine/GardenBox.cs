@@ -217,7 +217,7 @@ namespace Match3Engine
             {
                 PoolManager.Instance.LockCrushEffect_Pool.GetObject().Spawn(null, transform.position);
                 AudioAssistant.Instance.Shot("RopeCrush");
-                slot.SetBlock(default(Block));
+                slot.SetBlock(null);
                 Destroy(gameObject);
                 slot.gravity = true;
                 // level is 0 here, so the field block map records the cell as empty.
