@@ -150,7 +150,7 @@ namespace Match3Engine
         private void Update()
         {
             var field = MonoSingleton<FieldAssistant>.Instance;
-            var needed = SessionAssistant.logic.GetNeedCollectList().Where(id => id >= 40 && id <= 47).ToList();
+            var needed = SessionAssistant.logic.GetNeedCollectList().Where(id => id >= 40 && id <= (int)CollectItemId.StarBerry).ToList();
             if (needed.Count == 0 || field.GetCachedItemsCount(typeof(BerryWithStar)) >= OnBoard || !MonoSingleton<SessionAssistant>.Instance.CanIWait())
                 return;
             int color = CollectAllBerries || _colors.Length == 0 ? ChipSet.GetRandomBerryId() : _colors[Random.Range(0, _colors.Length)];
