@@ -24,16 +24,8 @@ namespace Match3Engine
         {
             while (!condition())
                 yield return null;
-            float end = Time.time + delay;
-            while (Time.time < end)
-            {
-                yield return null;
-                if (!condition())
-                {
-                    yield return WaitFor(condition, delay);
-                    yield break;
-                }
-            }
+            if (delay > 0)
+                yield return new WaitWhile(condition, delay);
         }
 
         /// <summary>The name of the clip the animation plays now, or null.</summary>
