@@ -334,14 +334,6 @@ namespace Match3Engine
 				}
 			}
 			
-			if (exceptList.Count > 0 && result.Count > 0) {
-				for (var i = result.Count - 1; i >= 0; i--) {
-					if (exceptList.Contains(result[i])) {
-						result.RemoveAt(i);
-					}
-				}
-			}
-			
 			return result.Count == 0 ? null : result[UnityEngine.Random.Range(0, result.Count)];
 		}
 		
