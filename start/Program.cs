@@ -14,6 +14,12 @@ public static class Program
 {
     private const float Cap = 30f;
 
+    /// <summary>
+    /// Frames the board must stay idle before a command's printout: one second, longer than the game's wait at rest
+    /// before a level's result (LevelLogic.MainRoutine, 0.5 s) and the frames its window then takes to open.
+    /// </summary>
+    private const int IdleFrames = 60;
+
     /// <summary>The objects the match-3 scene holds; the game's singletons find them there.</summary>
     public static readonly Type[] SceneRoots = { typeof(LevelLoadController), typeof(UIMainController), typeof(GameController),
         typeof(SessionAssistant), typeof(FieldAssistant), typeof(FieldCamera), typeof(ControlAssistant), typeof(HUDController) };
@@ -213,11 +219,11 @@ public static class Program
     }
 
     /// <summary>Runs frames until the board is idle, or the cap of game time passes.</summary>
-    private static void Settle()
+    public static void Settle()
     {
         int idle = 0;
         Host.RunFrames(30);
-        Host.RunUntil(() => (idle = !SessionAssistant.Instance.isPlaying || SessionAssistant.Instance.CanIWait() ? idle + 1 : 0) > 30, Cap);
+        Host.RunUntil(() => (idle = !SessionAssistant.Instance.isPlaying || SessionAssistant.Instance.CanIWait() ? idle + 1 : 0) > IdleFrames, Cap);
     }
 
     private static void Print()

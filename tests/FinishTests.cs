@@ -104,6 +104,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStartPrintsALostLevelOnlyOnceItsWindowHasOpened()
+        {
+            LevelLoadController.Instance.StartMatch3Game();
+            Settle();
+            SessionAssistant.Instance.MovesCount = 1;
+            var move = SessionAssistant.Instance.FindMoves().First(m => m.solution != null);
+            Touch(move.fromX, move.fromY, move.toX > move.fromX ? Vector3.right : Vector3.up);
+            Program.Settle();
+            Assert.True(IsOpen("OutOfMoves"));
+        }
+
+        [Fact]
         public void TimedLevelRunningOutOfTimeOpensTimeUp()
         {
             LevelLoadController.Instance.LoadLevel(2);
